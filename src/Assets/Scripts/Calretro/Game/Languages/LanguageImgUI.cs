@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Calretro.Game.Languages
+{
+    public class LanguageImgUI : MonoBehaviour
+    {
+        [Serializable]
+        public class LangImg
+        {
+            public SystemLanguage lang;
+            public Sprite img;
+        }
+
+        public LanguageImgUI.LangImg[] units;
+
+        public void Start()
+        {
+            Image component = base.GetComponent<Image>();
+            if (component != null)
+            {
+                for (int i = 0; i < this.units.Length; i++)
+                {
+                    if (this.units[i].lang == Application.systemLanguage)
+                    {
+                        component.sprite = this.units[i].img;
+                        break;
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using Calretro.Game.Inputs;
+using System.IO;
+using System.Xml.Serialization;
+namespace Calretro.Game.Fx
+{
+    public class FxKeyboardReadToTxt : MonoBehaviour
+    {
+        public PropertyKey.KeyType type;
+		public void Start(){
+			TextMesh txt = GetComponent<TextMesh> ();
+			XmlSerializer ser = new	XmlSerializer(typeof(PropertyControls));
+			TextReader reader = new StreamReader(Utils.streamAssets + InputControl.DATA_MAP);
+			PropertyControls allControls = ser.Deserialize (reader) as PropertyControls;
+			foreach(PropertyControl c in allControls.controls){
+
+				if (c.Type.Value == PropertyControl.ControlType.key) {
+					foreach(PropertyKey pKey in c.keys){
+						if (pKey.Type.Value == type) {
+							txt.text = pKey.KeyValue.HasValue ? pKey.KeyValue.Value.ToString() : "null";
+							return;
+						}
+					}
+				}
+			}
+		}
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace Calretro.Game.Gui.GameGUI.Fuel
+{
+    class UIFuel
+    {
+        static readonly string NAME = "UI_Fuel";
+
+
+        GameObject ui;
+        Animator uiAnims;
+
+        UIFuelPoints fuelPoints;
+
+        //=============================================================
+
+        public static UIFuel Build(Transform root, string name = null)
+        {
+            Transform lv = root.Find(name == null ? NAME : name);
+            if (lv == null) return null;
+
+            UIFuelPoints lvFualPoints = UIFuelPoints.Build(lv);
+            if (lvFualPoints == null) return null;
+
+
+            UIFuel ret = new UIFuel();
+            ret.ui = lv.gameObject;
+            ret.uiAnims = ret.ui.GetComponent<Animator>();
+            ret.fuelPoints = lvFualPoints;
+
+            return ret;
+        }
+
+
+        public void SetFuelCount(int val)
+        {
+            fuelPoints.FuelCount = val;
+            if (fuelPoints.FuelCount > 0) uiAnims.SetBool("isFuel", true);
+            else uiAnims.SetBool("isFuel", false);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+namespace Calretro.Game.Gui.GameGUI.Grenades
+{
+    class UIGrenade
+    {
+        static readonly string NAME = "UI_Grenade";
+        static readonly string NAME_SECOND = "UICO_Granade";
+
+        GameObject ui;
+        Animator uiAnims;
+
+        UIGrenadePoints points;
+
+        //=============================================================
+
+        public static UIGrenade Build(Transform root, string name = null)
+        {
+            Transform lv = root.Find(name == null ? NAME : name);
+            if (lv == null) lv = root.Find(NAME_SECOND);
+            if (lv == null) return null;
+
+            UIGrenadePoints lvFualPoints = UIGrenadePoints.Build(lv);
+            if (lvFualPoints == null) return null;
+
+
+            UIGrenade ret = new UIGrenade();
+            ret.ui = lv.gameObject;
+            ret.uiAnims = ret.ui.GetComponent<Animator>();
+            ret.points = lvFualPoints;
+
+            return ret;
+        }
+
+
+        public void SetCount(int val)
+        {
+            points.pointsCount = val;
+            if (points.pointsCount > 0) SetAnimBool(true); 
+            else SetAnimBool(false);
+        }
+
+        private void SetAnimBool(bool val)
+        {
+            foreach(var p in uiAnims.parameters)
+            {
+                if(p.name == "isFuel" || p.name == "show")
+                {
+                    uiAnims.SetBool(p.name, val);
+                    break;
+                }
+            }
+            
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Calretro.Game
+{
+	public class Tags
+	{
+		public static readonly string TAG_BELT = "Belt";
+
+		public Tags()
+		{
+		}
+	}
+}

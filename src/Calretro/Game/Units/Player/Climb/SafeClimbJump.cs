@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace Calretro.Game.Units.Player.Climb
+{
+    public class SafeClimbJump : MonoBehaviour
+    {
+
+        public string[] colliLayers;
+        public float colliRay = 1f;
+
+        private int layers;
+        private Transform tme;
+        private Guy guy;
+
+        public bool isCanCatch
+        {
+            get
+            {
+                var col = Physics2D.OverlapCircle((Vector2)(tme.position + new Vector3(0, Calretro.Game.Unit.UnitBase.ConvertVelocityToTransformOffset(guy.body.velocity.y))), colliRay, layers);
+                return col == null;
+            }
+        }
+
+        public void OnDrawGizmos()
+        {
+            Gizmos.color = Color.green;
+            Gizmos.DrawWireSphere(transform.position, colliRay);
+        }
+
+        public void Start()
+        {
+            tme = transform;
+            guy = tme.parent.parent.GetComponent<Guy>();
+            layers = LayersManager.GetLayerMask(colliLayers);
+        }
+    }
+}

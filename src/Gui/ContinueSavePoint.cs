@@ -1,0 +1,20 @@
+using Calretro.Game.Singleton;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIContinueSavePoint : MonoBehaviour 
+{
+	public void Start()
+	{
+		if (SingleDontDestroy<Calretro.Game.SaveDatas.SaveDatasManager>.instance != null && SingleDontDestroy<Calretro.Game.SaveDatas.SaveDatasManager>.instance.isSavePoint) 
+		{
+			gameObject.GetComponent<Button>().interactable = true;		
+		}
+	}
+
+	public void OnContinue()
+	{
+		if(SingleDontDestroy<Calretro.Game.SaveDatas.SaveDatasManager>.instance != null)
+			SingleDontDestroy<Calretro.Game.SaveDatas.SaveDatasManager>.instance.OnLoadContinue();
+	}
+}

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Calretro.Game.Inputs.MusicSound;
+using Calretro.Game.Singleton;
+using Calretro.Game.State;
+
+namespace Calretro.Game.Music.Units
+{
+	public class MusicUnitTimeToPlay : MusicUnit
+    {
+        protected static readonly string STATE_MSG_FASTER_END = "faster end";
+
+        protected float timeToPlay;
+
+        public override void OnMusicEnd()
+        {
+        }
+
+        public virtual void OnFasterEnd()
+        {
+            this.state.SetMarkerBool("faster end", true);
+        }
+
+        public static new MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
+        {
+            GameObject gameObject = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
+            MusicUnitTimeToPlay musicUnitTimeToPlay = gameObject.AddComponent<MusicUnitTimeToPlay>();
+            musicUnitTimeToPlay.audioSource = gameObject.AddComponent<AudioSource>();
+            musicUnitTimeToPlay.audioSource.clip = unit.music;
+            musicUnitTimeToPlay.audioSource.playOnAwake = false;
+            musicUnitTimeToPlay.audioSource.loop = true;
+            musicUnitTimeToPlay.unit = unit;
+            musicUnitTimeToPlay.timeToPlay = timeToPlay;
+            Object.DontDestroyOnLoad(gameObject);
+            return musicUnitTimeToPlay;
+        }
+
+        protected override IEnumerator<bool> StPlay()
+        {
+            float time = Time.time + 0.3f;
+            float playTime = Time.time + this.timeToPlay;
+            while (true)
+            {
+                if (Time.time > playTime || this.state.GetMarkerBoolAndClean("faster end"))
+                {
+                    this.state.SetState(new States.StateMethod(base.StFadeOut));
+                    break;
+                }
+                if (this.state.GetMarkerBoolAndClean(MusicUnit.STATE_MSG_PAUSE_ON))
+                {
+                    this.state.SetState(new States.StateMethod(base.StPauseOn));
+                    break;
+                }
+                if (Time.time > time)
+                {
+                    time = Time.time + 0.3f;
+                    this.audioSource.volume = SingleDontDestroy<Preferency>.instance.volumeMusic;
+                }
+                yield return true;
+            }
+            yield break;
+        }
+
+        protected override IEnumerator<bool> StEnd()
+        {
+            if (MusicManager.instance != null)
+            {
+                MusicManager.instance.OnTimePlayEnd();
+            }
+            this.audioSource.Stop();
+            Object.Destroy(base.gameObject);
+            while (true)
+            {
+                yield return true;
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Calretro.Game.State;
+using Calretro.Game.Game.Ads;
+using Calretro.Game.Singleton;
+using Calretro.Game.Units.Player;
+using Calretro.Game.GUIExtentions;
+using Calretro.Game.Inputs.VControl;
+using Calretro.Game.Gui.Shop.Buy;
+
+using Random=UnityEngine.Random;
+
+namespace Calretro.Game.Gui.Shop
+{
+    using Object=UnityEngine.Object;
+
+    /// <summary>
+    /// Покупка за просмотр видео.
+    /// </summary>
+    public class ShopVideoRew : MonoBehaviour
+    {
+    }
+}
