@@ -5,9 +5,7 @@ using Calretro.Game.Singleton;
 using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.Inputs;
 using Calretro.Game.State;
-using Calretro.Game.Units.Guys;
 using Calretro.Game.Fx;
-using Calretro.Game.Units.Stars;
 using Calretro.Game.Adverts;
 using Calretro.Game.Units.Teleports;
 

@@ -15,7 +15,7 @@ namespace Calretro.Game.Fx
 			PropertyControls allControls = ser.Deserialize (reader) as PropertyControls;
 			foreach(PropertyControl c in allControls.controls){
 
-				if (c.Type.Value == PropertyControl.ControlType.pad) {
+				if (c.Type.Value == PropertyControl.ControlType.joy) {
 					foreach(PropertyKey pKey in c.keys){
 						if (pKey.Type.Value == type) {
 							txt.text = pKey.joyButton;

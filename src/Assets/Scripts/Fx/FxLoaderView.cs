@@ -58,7 +58,7 @@ namespace Calretro.Game.Fx
 		}
 		public void LateUpdate ()
 		{
-			Camera c = Camera.current;
+			UnityEngine.Camera c = UnityEngine.Camera.current;
 			if (c != null)
 				transform.position = (Vector2)c.transform.position;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Calretro.Game.State;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units.Player;
-using Calretro.Game.Saveables;
 using Calretro.Game.Inputs.VControl;
 using UnityEngine.UI;
 using Calretro.Game.SaveDatas.Shop;

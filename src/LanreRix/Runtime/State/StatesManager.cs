@@ -13,10 +13,11 @@ namespace Calretro.Game.State
 
 		public bool isTimeScale = true;
 
-		public States(StateMethod method, bool isTimeScale = true)
+		public States(StateMethod method, bool isTimeScale = true, bool immedeateStart = false)
 		{
 			this.isTimeScale = isTimeScale;
 			SetState(method);
+			if (immedeateStart) Update();
 		}
 
 		Dictionary<string, bool> markerBool = new Dictionary<string, bool>();

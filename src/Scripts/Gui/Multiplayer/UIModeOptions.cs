@@ -1,7 +1,6 @@
 using Calretro.Game.Fx;
 using Calretro.Game.Gui.Multiplayer.ModeOptions.XML;
 using Calretro.Game.Inputs;
-using Calretro.Game.Multiplayer.Level;
 using Calretro.Game.Singleton;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Calretro.Game.Unit.UnitBase;
+using static Calretro.Game.Unit.UnitBase;
 using Calretro.Game.Units.Player;
 using Calretro.Game.Singleton;
 

@@ -5,7 +5,6 @@ using Calretro.Game.Unit;
 using Calretro.Game.Inputs;
 using Calretro.Game.Singleton;
 using Calretro.Game.Music;
-using Calretro.Game.Units.Player.States;
 using Calretro.Game.SaveDatas.Map;
 using System.Collections.Generic;
 using Calretro.Game.State;

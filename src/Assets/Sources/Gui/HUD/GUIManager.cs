@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Calretro.Game.Fx;
-using Calretro.Game.Loader;
-using Calretro.Game.Physics;
-using Calretro.Game.Pooling;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units.Player;
 using Calretro.Game.Gui.GameGUI.Fuel;

@@ -5,7 +5,6 @@ using Calretro.Game.Blueprint;
 using Calretro.Game.Camera;
 using Calretro.Game.Fx;
 using Calretro.Game.SaveDatas.Map;
-using Calretro.Game.SaveDatas.Map.DataPlane;
 using Calretro.Game.SaveDatas.SavePoint.Xml;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units;

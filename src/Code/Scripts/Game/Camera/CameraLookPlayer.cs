@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Calretro.Game.Units.Player;
 using Calretro.Game.Singleton;
-using Calretro.Game.Unit.UnitBase;
+using static Calretro.Game.Unit.UnitBase;
 using Calretro.Game.ZoneLimit;
 
 namespace Calretro.Game.Camera

@@ -7,7 +7,6 @@ using Calretro.Game.Hit;
 using Calretro.Game.Units.Belt;
 using Calretro.Game.State;
 using Calretro.Game.Units.Player;
-using Calretro.Entity;
 
 namespace Calretro.Game.Units.Enemys.Box
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Calretro.Game.Ragdolls;
 using Calretro.Game.Singleton;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Calretro.Game.Ragdolls;
 using Calretro.Game.Units.Boxs;
 using Calretro.Game.Units.Player.Guns;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Calretro.Game.Ragdolls;
 using Calretro.Game.Singleton;
 using UnityEngine;
 

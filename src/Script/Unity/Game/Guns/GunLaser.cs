@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Calretro.Game.Ragdolls;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units.Boxs;
 using Calretro.Game.Units.Player.Guns;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Calretro.Game.State;
-using Calretro.Game.Game.Ads;
 using Calretro.Game.Singleton;
 using Calretro.Game.Units.Player;
-using Calretro.Game.GUIExtentions;
 using Calretro.Game.Inputs.VControl;
 using Calretro.Game.Gui.Shop.Buy;
 

@@ -25,7 +25,9 @@ public class PropertyControl {
 
   private ControlType? _type;
 
-  [XmlAttribute ("type")] public ControlType? Type {
+  [XmlAttribute ("type")] public ControlType TypeXml { get { return Type.Value; } set { Type = value; } }
+  public bool TypeXmlSpecified { get { return Type != null; } set { } }
+  [XmlIgnore] public ControlType? Type {
     get { return _type; }
     set { _type = value; }
   }

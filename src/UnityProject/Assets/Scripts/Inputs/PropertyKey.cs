@@ -9,12 +9,16 @@ public class PropertyKey {
   [XmlAttribute ("joyButton")] public string joyButton;
 
   #region SET / GET
-  [XmlAttribute ("type")] public KeyType? Type {
+  [XmlAttribute ("type")] public KeyType TypeXml { get { return Type.Value; } set { Type = value; } }
+  public bool TypeXmlSpecified { get { return Type != null; } set { } }
+  [XmlIgnore] public KeyType? Type {
     get { return _type; }
     set { _type = value; }
   }
 
-  [XmlAttribute ("keyValue")] public KeyCode? KeyValue {
+  [XmlAttribute ("keyValue")] public KeyCode KeyValueXml { get { return KeyValue.Value; } set { KeyValue = value; } }
+  public bool KeyValueXmlSpecified { get { return KeyValue != null; } set { } }
+  [XmlIgnore] public KeyCode? KeyValue {
     get { return _keyValue; }
     set { _keyValue = value; }
   }

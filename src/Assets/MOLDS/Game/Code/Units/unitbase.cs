@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Calretro.Game.Pushable;
-using Calretro.Experiment;
 using Calretro.Game.Hit;
 using Calretro.Game.Units.Enemys.Box;
 using Calretro.Game.Unit;

@@ -19,6 +19,9 @@ namespace Calretro.Game.UIDialog.xml
 	public class Dialog
 	{
 		[XmlAttribute("id")]
+		public DialogIDs idXml { get { return id.Value; } set { id = value; } }
+		public bool idXmlSpecified { get { return id != null; } set { } }
+		[XmlIgnore]
 		public DialogIDs? id;
 		[XmlElement("lang")]
 		public List<Lang> langs;
@@ -30,6 +33,9 @@ namespace Calretro.Game.UIDialog.xml
 	public class Lang
 	{
 		[XmlAttribute("language")]
+		public SystemLanguage langXml { get { return lang.Value; } set { lang = value; } }
+		public bool langXmlSpecified { get { return lang != null; } set { } }
+		[XmlIgnore]
 		public SystemLanguage? lang;
 		[XmlText]
 		public string txt;

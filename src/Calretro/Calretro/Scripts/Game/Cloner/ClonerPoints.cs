@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using Calretro.Game.Common;
 
 namespace Calretro.Game.Cloner {
    public class ClonerPoints : MonoBehaviour {

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Calretro.Game.Common;
 using Calretro.Game.Units.Player;
 
 namespace Calretro.Game.Fx {

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Calretro.Game.Common;
 
 namespace Calretro.Game.Fx {
    public class FxCloner : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Calretro.Game.Fx;
-using Calretro.Game.Common;
 using Calretro.Game.Singleton;
 using Calretro.Game.Gui;
 using Calretro.Game.Gui.Multiplayer;

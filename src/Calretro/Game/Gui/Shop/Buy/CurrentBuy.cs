@@ -3,7 +3,6 @@ namespace Calretro.Game.Gui.Shop.Buy
     using SaveDatas.Shop;
     using Singleton;
     using State;
-    using std;
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;

@@ -4,7 +4,6 @@ namespace Calretro.Game.Gui.Shop.Buy
     using SaveDatas.Furnshing.Xml;
     using Singleton;
     using State;
-    using std;
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;

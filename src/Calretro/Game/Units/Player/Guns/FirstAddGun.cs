@@ -1,12 +1,10 @@
 using UnityEngine;
 using Calretro.Game.Guns;
-using UnityStandardAssets._2D;
 using Calretro.Game.Camera;
 using Calretro.Game.Units.Boxs;
 using Calretro.Game.Sound;
 using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Shop;
-using Calretro.Game.Boss;
 
 namespace Calretro.Game.Units.Player.Guns
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Calretro.Game.State;
 using Calretro.Game.Hit;
-using Calretro.Game.Effects.Scenario.Actions;
 using Calretro.Game.Anim;
 
 namespace Calretro.Game.Units.Enemys {

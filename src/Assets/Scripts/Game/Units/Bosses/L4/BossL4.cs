@@ -1,6 +1,5 @@
 using Calretro.Game.Guns;
 using Calretro.Game.Hit;
-using Calretro.Game.Level.Lvl3;
 using Calretro.Game.State;
 using Calretro.Game.Unit;
 using Calretro.Game.Units.Enemys.Thug;

@@ -1,10 +1,8 @@
-using Calretro.Game.Data;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
 using Calretro.Game.Unit;
-using Calretro.Game.Unit.Interfaces;
 using Calretro.Game.Hit;
 using Calretro.Game.State;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Calretro.Game.State;
 using Calretro.Game.Unit;
-using Calretro.Game.Bullet;
 using Calretro.Game.Sound;
 
 

@@ -1,4 +1,3 @@
-using Calretro.Game.Field;
 using Calretro.Game.State;
 using Calretro.Game.Unit;
 using Calretro.Game.Units.Bosses.L2.Main;

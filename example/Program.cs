@@ -1,0 +1,64 @@
+// The start: what Unity's player does for this game. It builds the objects each scene holds with the game's own
+// components (Scenes.cs), loads the first scene "menu_main", runs frames, passes typed keys to the engine
+// stand-in's input and prints what the game does: scene loads, log lines and texts that change.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Calretro.Example
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Scenes.Register();
+            Engine.LoadScene("menu_main");
+            var watch = new Watcher();
+            Console.WriteLine("Type keys (Unity KeyCode names: UpArrow DownArrow LeftArrow RightArrow Return Escape Space X Z ...),");
+            Console.WriteLine("'wait' for a second, 'pad:NAME' to plug a pad, 'pad:' to unplug it, 'quit' to stop.");
+            watch.Run(50);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                foreach (var token in line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (token == "quit") return;
+                    if (token == "wait") { watch.Run(50); continue; }
+                    if (token.StartsWith("pad:")) { Input.SetJoystickNames(token.Length > 4 ? new[] { token.Substring(4) } : new string[0]); watch.Run(30); continue; }
+                    if (!Enum.TryParse(token, true, out KeyCode key)) { Console.WriteLine("? unknown key " + token); continue; }
+                    Console.WriteLine("> " + key);
+                    Input.Press(key);
+                    watch.Run(3);
+                    Input.Release(key);
+                    watch.Run(12);
+                }
+            }
+            watch.Run(100);
+        }
+    }
+
+    // Runs frames and prints what changed on screen.
+    public class Watcher
+    {
+        string scene = "";
+        readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
+
+        public void Run(int frames)
+        {
+            for (int i = 0; i < frames && !Application.isQuitting; i++)
+            {
+                Engine.Frame();
+                if (Application.loadedLevelName != scene) { scene = Application.loadedLevelName; texts.Clear(); Console.WriteLine("[scene] " + scene); }
+                foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) Show(t, t.text);
+                foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) Show(t, t.text);
+            }
+        }
+
+        void Show(Component c, string text)
+        {
+            if (texts.TryGetValue(c, out var old) && old == text) return;
+            texts[c] = text;
+            Console.WriteLine("[text] " + c.name + ": " + text);
+        }
+    }
+}

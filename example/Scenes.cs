@@ -1,0 +1,85 @@
+// The scenes' content, as the game's scene files would hold it: objects with the game's own components and
+// the values set on them in the editor. The Animators get the state tables of their controllers.
+using System;
+using Calretro.Game.Adverts;
+using Calretro.Game.ControlPad;
+using Calretro.Game.Fx;
+using Calretro.Game.Gui;
+using Calretro.Game.Gui.Options;
+using Calretro.Game.Gui.Units;
+using Calretro.Game.Languages;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Calretro.Example
+{
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("menu_main", MenuMain);
+        }
+
+        public static GameObject Obj(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (var t in components) go.AddComponent(t);
+            return go;
+        }
+
+        static Text Label(string name, Transform parent, string text, string languageId = null)
+        {
+            var t = Obj(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+            t.text = text;
+            if (languageId != null) t.gameObject.AddComponent<LangText>().id = languageId;
+            return t;
+        }
+
+        static Button ButtonWith(string name, Transform parent, string text, string languageId = null)
+        {
+            var b = Obj(name, parent, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            Label("Text", b.transform, text, languageId);
+            return b;
+        }
+
+        // The persistent managers the first scene holds; each keeps itself across scenes.
+        static void Managers()
+        {
+            Obj("LanguageManager", null, typeof(LanguageManager));
+            Obj("ControlPadManager", null, typeof(ControlPadManager));
+            var loader = Obj("FxLoaderView", null, typeof(FxLoaderView));
+            Obj("show", loader.transform).SetActive(false);
+            Obj("AdvertAdmob", null, typeof(AdvertAdmob)).GetComponent<AdvertAdmob>().isDontShowInterstitial = false;
+        }
+
+        static Menu MenuPanel(string name, Transform canvas)
+        {
+            var go = Obj(name, canvas, typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Menu));
+            go.GetComponent<Animator>().SetStateTable("Closed", ("IsOpen", true, "Open"), ("IsOpen", false, "Closed"));
+            return go.GetComponent<Menu>();
+        }
+
+        static void MenuMain()
+        {
+            Managers();
+            var canvas = Obj("Canvas", null, typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
+            var main = MenuPanel("MainMenu", canvas);
+            ButtonWith("ButtonStart", main.transform, "Start", "menu_start");
+            ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
+            ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
+            ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit");
+
+            var options = MenuPanel("Options", canvas);
+            Label("FullscreenLabel", options.transform, "Fullscreen", "menu_fullscreen");
+            var full = ButtonWith("ButtonFullscreen", options.transform, "?");
+            full.onClick.AddListener(full.gameObject.AddComponent<UIFullscreen>().ChangeFullScreen);
+            var res = Obj("Resolution", options.transform, typeof(RectTransform));
+            Label("Text", res.transform, "?");
+            Obj("left", res.transform, typeof(RectTransform), typeof(Image));
+            Obj("right", res.transform, typeof(RectTransform), typeof(Image));
+            res.AddComponent<UIUnitLabelRes>();
+            main.GetComponent<Animator>().SetBool("IsOpen", true);
+        }
+    }
+}

@@ -1,0 +1,52 @@
+// Plain stand-in for Steamworks.NET (no Steam client), written from the game's calls.
+using System;
+using System.Collections.Generic;
+
+namespace Steamworks
+{
+    public static class SteamAPI
+    {
+        private static readonly Queue<Action> s_pending = new Queue<Action>();
+
+        internal static void Enqueue<T>(T value) => s_pending.Enqueue(() => Callback<T>.Dispatch(value));
+
+        /// <summary>Raises the callbacks queued so far (ones queued while dispatching wait for the next call).</summary>
+        public static void RunCallbacks()
+        {
+            for (int n = s_pending.Count; n > 0 && s_pending.Count > 0; n--)
+                s_pending.Dequeue()();
+        }
+
+        /// <summary>Stand-in only (tests/host): forgets kept achievements and queued callbacks.</summary>
+        public static void ResetStandIn()
+        {
+            s_pending.Clear();
+            SteamUserStats.ResetState();
+        }
+    }
+
+    public sealed class Callback<T> : IDisposable
+    {
+        public delegate void DispatchDelegate(T param);
+
+        private static readonly List<Callback<T>> s_registered = new List<Callback<T>>();
+        private readonly DispatchDelegate m_Func;
+
+        private Callback(DispatchDelegate func)
+        {
+            m_Func = func ?? throw new ArgumentNullException(nameof(func));
+            s_registered.Add(this);
+        }
+
+        /// <summary>Registers <paramref name="func"/> to be invoked by SteamAPI.RunCallbacks for each queued T.</summary>
+        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>(func);
+
+        public void Dispose() => s_registered.Remove(this);
+
+        internal static void Dispatch(T value)
+        {
+            foreach (Callback<T> cb in s_registered.ToArray())
+                cb.m_Func(value);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using Calretro.Game.ControlPad;
+using Calretro.Game.ControlPad.Pads;
+using Calretro.Game.Fx;
+using Calretro.Game.Gui.Units;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Calretro.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void LabelsShowTheSystemLanguageTextFromTheShippedLanguages()
+        {
+            World.Fresh();
+            Application.systemLanguage = SystemLanguage.Polish;
+            Engine.LoadScene("menu_main");
+            Engine.Frames(2);
+            Assert.Equal("Rozpocznij kampanię", World.Find<Text>("Canvas/MainMenu/ButtonStart/Text").text);
+            Assert.Equal("Wyjście", World.Find<Text>("Canvas/MainMenu/ButtonExit/Text").text);
+        }
+
+        [Fact]
+        public void ALabelWithoutTranslationKeepsItsText()
+        {
+            World.Fresh();
+            Application.systemLanguage = SystemLanguage.German;
+            Engine.LoadScene("menu_main");
+            Engine.Frames(2);
+            Assert.Equal("Start", World.Find<Text>("Canvas/MainMenu/ButtonStart/Text").text);
+        }
+
+        [Fact]
+        public void PadsNamedByTheJoystickListArePluggedAndUnplugged()
+        {
+            World.Menu();
+            ControlBase added = null, removed = null;
+            ControlPadManager.instance.evtNewControl += c => added = c;
+            ControlPadManager.instance.evtRemoveControl += c => removed = c;
+            Input.SetJoystickNames("SteelSeries FREE");
+            Engine.RunSeconds(1);
+            Assert.Equal(1, ControlPadManager.instance.controllsCount);
+            Assert.Same(added, ControlPadManager.instance[0]);
+            Input.SetJoystickNames();
+            Engine.RunSeconds(1);
+            Assert.Equal(0, ControlPadManager.instance.controllsCount);
+            Assert.Same(added, removed);
+        }
+
+        [Fact]
+        public void FullscreenAndResolutionOptionsChangeTheScreen()
+        {
+            World.Menu();
+            Screen.fullScreen = true;
+            Engine.RunSeconds(1.2f);
+            World.Find<Button>("Canvas/Options/ButtonFullscreen").onClick.Invoke();
+            Assert.False(Screen.fullScreen);
+            Engine.RunSeconds(1.2f);
+            Assert.Equal("OFF", World.Find<Text>("Canvas/Options/ButtonFullscreen/Text").text);
+
+            var res = World.Find<UIUnitLabelRes>("Canvas/Options/Resolution");
+            res.ChangeLeft();
+            res.ConfirmSelected();
+            Assert.Equal(1600, Screen.currentResolution.width);
+            Assert.Equal("1600x900", World.Find<Text>("Canvas/Options/Resolution/Text").text);
+        }
+
+        [Fact]
+        public void TheLoaderShowsUntilTheNewLevelHasFadedIn()
+        {
+            World.Menu();
+            GameObject fade = null;
+            Engine.RegisterScene("level_1", () =>
+            {
+                fade = new GameObject("fade") { tag = "fade_start" };
+                fade.AddComponent<Animator>().SetStateTable("Idle", ("start", true, "Fade_start"));
+            });
+            FxLoaderView.LoadScene("level_1");
+            Engine.Frame();
+            Assert.Equal("level_1", Application.loadedLevelName);
+            Assert.True(FxLoaderView.instance.isShow);
+            Engine.RunSeconds(2);
+            Assert.True(FxLoaderView.instance.isShow);
+            fade.GetComponent<Animator>().SetBool("start", true);
+            Engine.RunSeconds(2);
+            Assert.False(FxLoaderView.instance.isShow);
+        }
+    }
+}

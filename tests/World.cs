@@ -1,0 +1,33 @@
+// Each test starts from a fresh world of the engine stand-in, with the start's scenes registered and saved
+// data kept in a folder of its own.
+using System.IO;
+using Calretro.Example;
+using UnityEngine;
+
+namespace Calretro.Tests
+{
+    public static class World
+    {
+        public static void Fresh()
+        {
+            Engine.Reset();
+            var dir = Path.Combine(Path.GetTempPath(), "calretro-tests", Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            Application.persistentDataPath = dir;
+            Application.systemLanguage = SystemLanguage.English;
+            Scenes.Register();
+        }
+
+        public static void Menu()
+        {
+            Fresh();
+            Engine.LoadScene("menu_main");
+            Engine.Frames(2);
+        }
+
+        public static T Find<T>(string path) where T : Component
+        {
+            return GameObject.Find(path).GetComponent<T>();
+        }
+    }
+}
