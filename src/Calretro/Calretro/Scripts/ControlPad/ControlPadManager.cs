@@ -92,6 +92,12 @@ namespace Calretro.Game.ControlPad {
 
       private ControlBase MakeRightControler(string controlName, int index) {
          index++; // change number
+         switch (Application.platform) {
+            case RuntimePlatform.WindowsPlayer: case RuntimePlatform.WindowsEditor: return ControlXbox.MakeControl(controlName, index, dirStickHorizontal, dirStickVertical, dirPadHorizontal, dirPadVertical);
+            case RuntimePlatform.OSXPlayer: case RuntimePlatform.OSXEditor: return ControlMac.MakeControl(controlName, index, dirStickHorizontal, dirStickVertical, dirPadHorizontal, dirPadVertical);
+            case RuntimePlatform.LinuxPlayer: case RuntimePlatform.LinuxEditor: return ControlLinux.MakeControl(controlName, index, dirStickHorizontal, dirStickVertical, dirPadHorizontal, dirPadVertical);
+            case RuntimePlatform.IPhonePlayer: return ControlIOS.MakeControl(controlName, index, dirStickHorizontal, dirStickVertical, dirPadHorizontal, dirPadVertical);
+         }
          return ControlAndroid.MakeControl(controlName, index, dirStickHorizontal, dirStickVertical, dirPadHorizontal, dirPadVertical);
       }
 

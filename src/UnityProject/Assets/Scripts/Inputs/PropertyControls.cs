@@ -8,9 +8,9 @@ namespace Calretro.Game.Inputs {
 public class PropertyControls {
   [XmlElement ("control")] public List<PropertyControl> controls;
 
-  public PropertyControl joypad        { get; private set; }
-  public PropertyControl keyboardFirst { get; private set; }
-  public int             keyboardsCount { get; private set; }
+  [XmlIgnore] public PropertyControl joypad        { get; private set; }
+  [XmlIgnore] public PropertyControl keyboardFirst { get; private set; }
+  [XmlIgnore] public int             keyboardsCount { get; private set; }
 
   [XmlIgnore]
   private List<PropertyControl> _keyboardAll;

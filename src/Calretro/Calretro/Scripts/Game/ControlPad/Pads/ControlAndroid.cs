@@ -190,7 +190,7 @@ namespace Calretro.Game.ControlPad.Pads {
          }
 
          if (name.Contains(CONTROL_NAME_AMAZON)) {
-            return MakeSteel(name, id, dirSH, dirSV, dirPH, dirPV);
+            return MakeAmazon(name, id, dirSH, dirSV, dirPH, dirPV);
          }
 
          return MakeDefault(name, id, dirSH, dirSV, dirPH, dirPV);

@@ -1,7 +1,6 @@
 using Calretro.Game.State;
 using Calretro.Game.Unit;
 using Calretro.Game.Units.Bosses.L2.Main;
-using Calretro.Game.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,7 +61,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         public float TimeOfWait()
         {
-            return Utils.Utils.RandomRange(-normalAttack.timeWaitWhenGoOffset, normalAttack.timeWaitWhenGoOffset)
+            return Utils.RandomRange(-normalAttack.timeWaitWhenGoOffset, normalAttack.timeWaitWhenGoOffset)
                    * normalAttack.timeWaitWhenGo + normalAttack.timeWaitWhenGo + Time.time;
         }
 

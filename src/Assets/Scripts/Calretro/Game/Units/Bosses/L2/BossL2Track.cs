@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Calretro.Game.Utils;
 
 
 namespace Calretro.Game.Units.Bosses.L2
@@ -149,7 +148,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         public float RandomDystance(float val)
         {
-            return Utils.Utils.RandomRange(val * 1000, 1000f) * 0.001f;
+            return Utils.RandomRange(val * 1000, 1000f) * 0.001f;
         }
     }
 }

@@ -1,6 +1,5 @@
 using Calretro.Game.Unit;
 using Calretro.Game.Units.Enemys;
-using Calretro.Game.Utils;
 using System.Collections;
 using UnityEngine;
 
@@ -23,7 +22,7 @@ namespace Calretro.Game.Units.Bosses.L2.Main
         {
             get
             {
-                return Utils.Utils.RandomRange(1, 2);
+                return Utils.RandomRange(1, 2);
             }
         }
 

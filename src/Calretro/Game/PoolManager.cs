@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Calretro.Game
+{
+    /// <summary>
+    /// Keeps pushed objects and gives them back on pull instead of making new ones; runs the effect
+    /// coroutines that outlive the unit that started them.
+    /// </summary>
+    public class PoolManager : MonoBehaviour
+    {
+        public static PoolManager Instance { get; private set; }
+
+        private readonly Dictionary<GameObject, GameObject> prefabOf = new Dictionary<GameObject, GameObject>();
+        private readonly Dictionary<GameObject, Stack<GameObject>> pool = new Dictionary<GameObject, Stack<GameObject>>();
+
+        public void Awake()
+        {
+            Instance = this;
+        }
+
+        public GameObject Pull(GameObject prefab, Vector3 position, Quaternion rotation)
+        {
+            if (prefab == null)
+                return null;
+
+            Stack<GameObject> free;
+            GameObject go = null;
+            if (pool.TryGetValue(prefab, out free))
+                while (go == null && free.Count > 0)
+                    go = free.Pop();
+
+            if (go == null)
+            {
+                go = (GameObject)Instantiate(prefab, position, rotation);
+                go.name = prefab.name;
+                prefabOf[go] = prefab;
+                go.SetActive(true);
+                return go;
+            }
+
+            go.transform.position = position;
+            go.transform.rotation = rotation;
+            go.SetActive(true);
+            return go;
+        }
+
+        /// <summary>
+        /// Pull of the prefab with this tag (a prefab pulled or pushed before, or an object of the scene).
+        /// </summary>
+        public GameObject Pull(string tag, Vector3 position, Quaternion rotation)
+        {
+            foreach (var prefab in pool.Keys)
+                if (prefab != null && prefab.tag == tag)
+                    return Pull(prefab, position, rotation);
+            return Pull(GameObject.FindWithTag(tag), position, rotation);
+        }
+
+        public void Push(GameObject go)
+        {
+            if (go == null)
+                return;
+
+            go.SetActive(false);
+            GameObject prefab;
+            if (!prefabOf.TryGetValue(go, out prefab))
+                prefabOf[go] = prefab = go;
+
+            Stack<GameObject> free;
+            if (!pool.TryGetValue(prefab, out free))
+                pool[prefab] = free = new Stack<GameObject>();
+            if (!free.Contains(go))
+                free.Push(go);
+        }
+    }
+}
