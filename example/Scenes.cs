@@ -7,6 +7,8 @@ using Calretro.Game.Fx;
 using Calretro.Game.Gui;
 using Calretro.Game.Gui.Options;
 using Calretro.Game.Gui.Units;
+using Calretro.Game.Inputs;
+using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Languages;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,8 +48,10 @@ namespace Calretro.Example
         // The persistent managers the first scene holds; each keeps itself across scenes.
         static void Managers()
         {
+            Obj("Preferency", null, typeof(Preferency));
             Obj("LanguageManager", null, typeof(LanguageManager));
             Obj("ControlPadManager", null, typeof(ControlPadManager));
+            Obj("InputControl", null, typeof(InputControl));
             var loader = Obj("FxLoaderView", null, typeof(FxLoaderView));
             Obj("show", loader.transform).SetActive(false);
             Obj("AdvertAdmob", null, typeof(AdvertAdmob)).GetComponent<AdvertAdmob>().isDontShowInterstitial = false;
@@ -79,6 +83,14 @@ namespace Calretro.Example
             Obj("left", res.transform, typeof(RectTransform), typeof(Image));
             Obj("right", res.transform, typeof(RectTransform), typeof(Image));
             res.AddComponent<UIUnitLabelRes>();
+            var music = Obj("MusicVolume", options.transform, typeof(RectTransform), typeof(Slider), typeof(UIMusic));
+            music.GetComponent<Slider>().onValueChanged.AddListener(v => music.GetComponent<UIMusic>().OnChangeVolume());
+            var sound = Obj("SoundVolume", options.transform, typeof(RectTransform), typeof(Slider), typeof(UISound));
+            sound.GetComponent<Slider>().onValueChanged.AddListener(v => sound.GetComponent<UISound>().OnChangeVolume());
+            var vsync = ButtonWith("ButtonVSync", options.transform, "?");
+            vsync.onClick.AddListener(vsync.gameObject.AddComponent<UIVSync>().ChangeVSync);
+            var pad = Obj("AlwaysShowTouchPad", options.transform, typeof(RectTransform), typeof(Toggle), typeof(UIVControlAlwayCheck));
+            pad.GetComponent<Toggle>().onValueChanged.AddListener(v => pad.GetComponent<UIVControlAlwayCheck>().OnChangeVisible());
             main.GetComponent<Animator>().SetBool("IsOpen", true);
         }
     }

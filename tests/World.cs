@@ -25,6 +25,15 @@ namespace Calretro.Tests
             Engine.Frames(2);
         }
 
+        /// <summary>The game started again on the same machine: saved data stays.</summary>
+        public static void Restart()
+        {
+            Engine.Reset();
+            Scenes.Register();
+            Engine.LoadScene("menu_main");
+            Engine.Frames(2);
+        }
+
         public static T Find<T>(string path) where T : Component
         {
             return GameObject.Find(path).GetComponent<T>();

@@ -82,7 +82,7 @@ namespace UnityEngine
         }
         internal static void Forget() { values = null; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static void SetString(string key, string value) { Values[key] = value; }
+        public static void SetString(string key, string value) { Values[key] = value; Save(); } // Unity writes them at quit; written at once here
         public static int GetInt(string key, int defaultValue = 0) { return int.TryParse(GetString(key, null), out var v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
         public static float GetFloat(string key, float defaultValue = 0) { return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : defaultValue; }
