@@ -40,7 +40,7 @@ namespace Calretro.Example
     // Runs frames and prints what changed on screen.
     public class Watcher
     {
-        string scene = "";
+        string scene = "", selected = "";
         readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
 
         public void Run(int frames)
@@ -49,6 +49,9 @@ namespace Calretro.Example
             {
                 Engine.Frame();
                 if (Application.loadedLevelName != scene) { scene = Application.loadedLevelName; texts.Clear(); Console.WriteLine("[scene] " + scene); }
+                var sel = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
+                if ((sel != null ? sel.name : "") != selected) { selected = sel != null ? sel.name : ""; Console.WriteLine("[selected] " + selected); }
+                foreach (var m in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Gui.Menu>()) Show(m, m.IsOpen ? "open" : "closed");
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) Show(t, t.text);
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) Show(t, t.text);
             }
@@ -58,7 +61,7 @@ namespace Calretro.Example
         {
             if (texts.TryGetValue(c, out var old) && old == text) return;
             texts[c] = text;
-            Console.WriteLine("[text] " + c.name + ": " + text);
+            Console.WriteLine((c is Calretro.Game.Gui.Menu ? "[menu] " : "[text] ") + c.name + ": " + text);
         }
     }
 }

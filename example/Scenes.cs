@@ -6,11 +6,13 @@ using Calretro.Game.ControlPad;
 using Calretro.Game.Fx;
 using Calretro.Game.Gui;
 using Calretro.Game.Gui.Options;
+using Calretro.Game.Gui.MobileGUI.MainMenu.CentralOptions;
 using Calretro.Game.Gui.Units;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Languages;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Calretro.Example
@@ -57,6 +59,12 @@ namespace Calretro.Example
             Obj("AdvertAdmob", null, typeof(AdvertAdmob)).GetComponent<AdvertAdmob>().isDontShowInterstitial = false;
         }
 
+        // Lays the children out top to bottom, as the menu's layout group does.
+        static void Column(Transform panel)
+        {
+            for (int i = 0; i < panel.childCount; i++) panel.GetChild(i).localPosition = new Vector3(0, -120 * i, 0);
+        }
+
         static Menu MenuPanel(string name, Transform canvas)
         {
             var go = Obj(name, canvas, typeof(RectTransform), typeof(CanvasGroup), typeof(Animator), typeof(Menu));
@@ -68,13 +76,27 @@ namespace Calretro.Example
         {
             Managers();
             var canvas = Obj("Canvas", null, typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
+            var menus = Obj("MenuManager", canvas, typeof(RectTransform)).AddComponent<MenuManager>();
+            var fade = Obj("FADE_IN_menu", menus.transform, typeof(Animator)).GetComponent<Animator>();
+            fade.SetStateTable("fade_in_menu_off", ("start", true, "fade_in_menu_on"));
+            var input = Obj("EventSystem", null, typeof(EventSystem)).AddComponent<KeyboardInputMode>();
+            input.menuManager = menus;
+
             var main = MenuPanel("MainMenu", canvas);
-            ButtonWith("ButtonStart", main.transform, "Start", "menu_start");
-            ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
+            var central = main.gameObject.AddComponent<CentralOptions>();
+            var start = ButtonWith("ButtonStart", main.transform, "Start", "menu_start");
+            var toOptions = ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
             ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
-            ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit");
+            ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
+            Column(main.transform);
+            menus.currentMenu = main;
+            menus.firstSelected = start.gameObject;
 
             var options = MenuPanel("Options", canvas);
+            var back = ButtonWith("ButtonBack", options.transform, "Back");
+            back.onClick.AddListener(options.gameObject.AddComponent<Calretro.Game.Gui.MobileGUI.MainMenu.Options.Options>().OnButtonBack);
+            toOptions.onClick.AddListener(() => central.OnButtonOptions(options));
+            toOptions.onClick.AddListener(() => menus.SelectedButton(back.gameObject));
             Label("FullscreenLabel", options.transform, "Fullscreen", "menu_fullscreen");
             var full = ButtonWith("ButtonFullscreen", options.transform, "?");
             full.onClick.AddListener(full.gameObject.AddComponent<UIFullscreen>().ChangeFullScreen);
@@ -91,7 +113,7 @@ namespace Calretro.Example
             vsync.onClick.AddListener(vsync.gameObject.AddComponent<UIVSync>().ChangeVSync);
             var pad = Obj("AlwaysShowTouchPad", options.transform, typeof(RectTransform), typeof(Toggle), typeof(UIVControlAlwayCheck));
             pad.GetComponent<Toggle>().onValueChanged.AddListener(v => pad.GetComponent<UIVControlAlwayCheck>().OnChangeVisible());
-            main.GetComponent<Animator>().SetBool("IsOpen", true);
+            Column(options.transform);
         }
     }
 }

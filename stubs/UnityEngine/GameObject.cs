@@ -14,7 +14,7 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool pending;   // built but not yet started: no Awake/OnEnable until Activate()
         internal bool keep;      // DontDestroyOnLoad
-        readonly Transform tr;
+        Transform tr;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Engine.building) { }
@@ -59,11 +59,26 @@ namespace UnityEngine
 
         internal Component AddComponentRaw(Type t)
         {
+            if (typeof(Transform).IsAssignableFrom(t)) return t == tr.GetType() ? tr : ReplaceTransform(t);
             var c = (Component)Activator.CreateInstance(t);
             c.go = this;
             components.Add(c);
             Cloner.FillSerialized(c);
             return c;
+        }
+
+        // A RectTransform takes the place of the plain Transform, as in Unity.
+        Transform ReplaceTransform(Type t)
+        {
+            var n = (Transform)Activator.CreateInstance(t);
+            n.go = this;
+            n.localPosition = tr.localPosition; n.localRotation = tr.localRotation; n.localScale = tr.localScale;
+            var p = tr.parent;
+            if (p != null) { p.children[p.children.IndexOf(tr)] = n; n.parentValue = p; }
+            foreach (var c in tr.children) { c.parentValue = n; n.children.Add(c); }
+            components[0] = n;
+            tr.destroyed = true;
+            return tr = n;
         }
 
         public Component AddComponent(Type t)

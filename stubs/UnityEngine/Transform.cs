@@ -9,7 +9,7 @@ namespace UnityEngine
 
     public class Transform : Component, IEnumerable
     {
-        Transform parentValue;
+        internal Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.RectTransform, Canvas and CanvasGroup (Unity engine, not rebuilt): the UI layout data the
-// scripts read. Here a RectTransform is a component added next to the object's Transform (GetComponent<RectTransform>()
-// finds it; Graphic.rectTransform adds one when missing); position and parent still come from the object's transform.
+// scripts read. Adding a RectTransform puts it in the place of the object's Transform, as in Unity
+// (Graphic.rectTransform adds one when missing).
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
