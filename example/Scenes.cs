@@ -113,7 +113,30 @@ namespace Calretro.Example
             vsync.onClick.AddListener(vsync.gameObject.AddComponent<UIVSync>().ChangeVSync);
             var pad = Obj("AlwaysShowTouchPad", options.transform, typeof(RectTransform), typeof(Toggle), typeof(UIVControlAlwayCheck));
             pad.GetComponent<Toggle>().onValueChanged.AddListener(v => pad.GetComponent<UIVControlAlwayCheck>().OnChangeVisible());
+            var toControls = ButtonWith("ButtonControls", options.transform, "Controls", "menu_controls");
             Column(options.transform);
+
+            // The key remap screen: a canvas for each keyboard profile and one for the pad.
+            var controls = MenuPanel("Controls", canvas);
+            var controlsBack = ButtonWith("ButtonBack", controls.transform, "Back");
+            controlsBack.onClick.AddListener(options.GetComponent<Calretro.Game.Gui.MobileGUI.MainMenu.Options.Options>().OnButtonBack);
+            toControls.onClick.AddListener(() => central.OnButtonOptions(controls));
+            toControls.onClick.AddListener(() => menus.SelectedButton(controlsBack.gameObject));
+            foreach (var profile in new[] { "Key1", "Key2", "Key3", "Key4", "Joy" })
+            {
+                var fields = Obj(profile, controls.transform, typeof(RectTransform)).transform;
+                bool joy = profile == "Joy";
+                var names = joy ? new[] { "Input_SHOOT", "Input_JUMP", "Input_THROW" }
+                    : new[] { "Input_UP", "Input_DOWN", "Input_LEFT", "Input_RIGHT", "Input_SHOOT", "Input_JUMP", "Input_THROW" };
+                for (int i = 0; i < names.Length; i++)
+                {
+                    var field = ButtonWith(names[i], fields, "?").gameObject;
+                    field.AddComponent(joy ? typeof(UIManagerInputJoy) : typeof(UIManagerInputKey));
+                    field.transform.localPosition = new Vector3(150 * i, 0, 0);
+                }
+            }
+            controls.gameObject.AddComponent<UIManagerInput>();
+            Column(controls.transform);
         }
     }
 }

@@ -1,4 +1,9 @@
+using System.IO;
+using Calretro.Game;
+using Calretro.Game.Gui;
 using Calretro.Game.Inputs;
+using Calretro.Game.Singleton;
+using UnityEngine.EventSystems;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +40,27 @@ namespace Calretro.Tests
             Input.SetJoystickNames();
             Engine.RunSeconds(1);
             Assert.False(handling.IsButton("A"));
+        }
+
+        [Fact]
+        public void ARemappedKeySwapsWithTheKeyThatHeldItAndIsSavedInTheControlsDocument()
+        {
+            string doc = Utils.streamAssets + InputControl.DATA_MAP;
+            string shipped = File.ReadAllText(doc);
+            try
+            {
+                World.Menu();
+                SingleTemp<MenuManager>.instance.ShowMenu(World.Find<Menu>("Canvas/Controls"));
+                Engine.Frames(5);
+                EventSystem.current.SetSelectedGameObject(GameObject.Find("Canvas/Controls/Key1/Input_UP"));
+                MenuTests.Type(KeyCode.Return);
+                MenuTests.Type(KeyCode.Z);
+                MenuTests.Type(KeyCode.Escape);
+                World.Restart();
+                Assert.Equal(KeyCode.Z, InputControl.instance.keyboardFirst.KeyUp);
+                Assert.Equal(KeyCode.UpArrow, InputControl.instance.keyboardFirst.KeyJump);
+            }
+            finally { File.WriteAllText(doc, shipped); }
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Calretro.Tests
     {
         static string Selected() { return EventSystem.current.currentSelectedGameObject.name; }
 
-        static void Type(KeyCode key)
+        public static void Type(KeyCode key)
         {
             Input.Press(key);
             Engine.Frames(3);
