@@ -37,6 +37,9 @@ namespace Calretro.Tests
             Engine.Frame();
             Assert.True(handling.IsButton("A"));
             Assert.True(InputControl.instance.joypad.IsJump);
+            Assert.False(InputControl.instance.joypad.IsBackPressDown);
+            Input.PressButton("1 button 1");
+            Assert.True(InputControl.instance.joypad.IsBackPressDown);
             Input.SetJoystickNames();
             Engine.RunSeconds(1);
             Assert.False(handling.IsButton("A"));
