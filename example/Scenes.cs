@@ -7,6 +7,7 @@ using Calretro.Game.Fx;
 using Calretro.Game.Gui;
 using Calretro.Game.Gui.Options;
 using Calretro.Game.Gui.MobileGUI.MainMenu.CentralOptions;
+using Calretro.Game.Gui.MobileGUI.MainMenu.StateSelected;
 using Calretro.Game.Gui.Units;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.MusicSound;
@@ -22,6 +23,8 @@ namespace Calretro.Example
         public static void Register()
         {
             Engine.RegisterScene("menu_main", MenuMain);
+            Engine.RegisterScene("level_1", Level);
+            Engine.RegisterScene("level_2", Level);
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)
@@ -72,6 +75,36 @@ namespace Calretro.Example
             return go.GetComponent<Menu>();
         }
 
+        // The zone/level picker: a zone's level buttons load their level through the menu's fade.
+        static Menu Levels(Transform canvas)
+        {
+            var menu = MenuPanel("Levels", canvas);
+            var panel = Obj("Panel", menu.transform, typeof(RectTransform));
+            var picker = panel.AddComponent<StateSelected>();
+            ButtonWith("ButtonBack", panel.transform, "Back").onClick.AddListener(picker.OnButtonBack);
+            picker.buttonLeft = ButtonWith("ButtonLeft", panel.transform, "<");
+            picker.buttonLeft.onClick.AddListener(picker.OnButtonZoneLeft);
+            picker.buttonRight = ButtonWith("ButtonRight", panel.transform, ">");
+            picker.buttonRight.onClick.AddListener(picker.OnButtonZoneRight);
+            var zone = Obj("Zone1", panel.transform, typeof(RectTransform)).AddComponent<Zone>();
+            var buttons = Obj("buttons", zone.transform, typeof(RectTransform)).transform;
+            foreach (var level in new[] { "level_1", "level_2" })
+                ButtonWith(level.Replace("_", ""), buttons, level).onClick.AddListener(() => zone.OnButtonLevel(level));
+            Column(buttons);
+            picker.zones = new[] { zone };
+            Column(panel.transform);
+            return menu;
+        }
+
+        // A level: its "fade_start" Animator reaches "Fade_start" when the level's fade-in has played.
+        static void Level()
+        {
+            var fade = Obj("fade_start", null, typeof(Animator));
+            fade.tag = "fade_start";
+            fade.GetComponent<Animator>().SetStateTable("fade");
+            fade.GetComponent<Animator>().AddTimedTransition("fade", 1f, "Fade_start");
+        }
+
         static void MenuMain()
         {
             Managers();
@@ -89,6 +122,8 @@ namespace Calretro.Example
             ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
             ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
             Column(main.transform);
+            var levels = Levels(canvas);
+            start.onClick.AddListener(() => central.OnButtonStartCampain(levels));
             menus.currentMenu = main;
             menus.firstSelected = start.gameObject;
 
