@@ -1,0 +1,4 @@
+namespace Calretro.Game.Gui.Multiplayer.ModeOptions
+{
+    public enum MatchTypes { death, race }
+}
