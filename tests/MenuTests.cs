@@ -33,5 +33,21 @@ namespace Calretro.Tests
             Assert.True(World.Find<Menu>("Canvas/MainMenu").IsOpen);
             Assert.Equal("ButtonOptions", Selected());
         }
+
+        [Fact]
+        public void ALevelChosenInThePickerLoadsThroughTheFadeAndTheLoader()
+        {
+            World.Menu();
+            Engine.Frames(5);
+            Type(KeyCode.Return);
+            Assert.True(World.Find<Menu>("Canvas/Levels").IsOpen);
+            Assert.Equal("level2", Selected());
+            Type(KeyCode.UpArrow);
+            Type(KeyCode.Return);
+            Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "level_1"));
+            Assert.True(Calretro.Game.Fx.FxLoaderView.instance.isShow);
+            Engine.RunSeconds(3);
+            Assert.False(Calretro.Game.Fx.FxLoaderView.instance.isShow);
+        }
     }
 }
