@@ -42,7 +42,7 @@ namespace Calretro.Game.Gui.Shop.Buy
             else
             {
                 List<Level> levels = SingleDontDestroy<MapManager>.instance.allLevelsFinish;
-                Blueprint bluePrint = null;
+                SaveDatas.Map.Xml.Blueprint bluePrint = null;
 
                 foreach( Level item in levels )
                 {
