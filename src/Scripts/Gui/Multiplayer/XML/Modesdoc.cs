@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
-using UnityEngine;
+using Calretro.Game.SaveDatas;
 
 namespace Calretro.Game.Gui.Multiplayer.ModeOptions.XML
 {
@@ -13,27 +12,17 @@ namespace Calretro.Game.Gui.Multiplayer.ModeOptions.XML
         [XmlElement("mode")]
         public List<Mode> modes = new List<Mode>();
 
-        private static string path
-        {
-            get { return Application.persistentDataPath + DATA_PATH; }
-        }
-
         public static void Save(Modesdoc doc)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var s = new FileStream(path, FileMode.Create))
-            {
-                new XmlSerializer(typeof(Modesdoc)).Serialize(s, doc);
-            }
+            var saver = new SaveCode<Modesdoc>(DATA_PATH);
+            saver.document = doc;
+            saver.Save();
         }
 
         public static Modesdoc Load()
         {
-            if (!File.Exists(path)) return new Modesdoc();
-            using (var s = new FileStream(path, FileMode.Open))
-            {
-                return new XmlSerializer(typeof(Modesdoc)).Deserialize(s) as Modesdoc;
-            }
+            var saver = new SaveCode<Modesdoc>(DATA_PATH);
+            return saver.Load() ? saver.document : new Modesdoc();
         }
 
         public Mode GetMode(MatchTypes type)
