@@ -12,6 +12,12 @@ using Calretro.Game.Gui.Units;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Languages;
+using Calretro.Game.Music;
+using Calretro.Game.SaveDatas.Achieve;
+using Calretro.Game.SaveDatas.Map;
+using Calretro.Game.SaveDatas.Shop;
+using Calretro.Game.Gui.Single;
+using Calretro.Game.SteamAchievements;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -59,6 +65,13 @@ namespace Calretro.Example
             Obj("InputControl", null, typeof(InputControl));
             var loader = Obj("FxLoaderView", null, typeof(FxLoaderView));
             Obj("show", loader.transform).SetActive(false);
+            var music = Obj("MusicManager", null, typeof(MusicManager)).GetComponent<MusicManager>();
+            music.units = new[] { new MusicManager.Unit { name = "level", fadeTime = 1f, type = MusicManager.Type.level,
+                music = AudioClip.Create("level", 44100, 1, 44100, false) } };
+            Obj("MapManager", null, typeof(MapManager));
+            Obj("ShopManager", null, typeof(ShopManager));
+            Obj("AchieveLocal", null, typeof(AchieveLocal));
+            Obj("SteamAchieveManager", null, typeof(SteamAchieveManager));
             Obj("AdvertAdmob", null, typeof(AdvertAdmob)).GetComponent<AdvertAdmob>().isDontShowInterstitial = false;
         }
 
@@ -88,8 +101,25 @@ namespace Calretro.Example
             picker.buttonRight.onClick.AddListener(picker.OnButtonZoneRight);
             var zone = Obj("Zone1", panel.transform, typeof(RectTransform)).AddComponent<Zone>();
             var buttons = Obj("buttons", zone.transform, typeof(RectTransform)).transform;
+            LevelDetailInfo previous = null;
             foreach (var level in new[] { "level_1", "level_2" })
-                ButtonWith(level.Replace("_", ""), buttons, level).onClick.AddListener(() => zone.OnButtonLevel(level));
+            {
+                var button = ButtonWith(level.Replace("_", ""), buttons, level);
+                button.onClick.AddListener(() => zone.OnButtonLevel(level));
+                button.interactable = previous == null;
+                var detail = button.gameObject.AddComponent<LevelDetailInfo>();
+                detail.levelName = level;
+                if (previous != null) previous.nextLevel = button;
+                Obj("completed", button.transform).SetActive(false);
+                var gun = Obj("coll_gun", button.transform);
+                gun.SetActive(false);
+                Obj("gun_off", gun.transform);
+                Obj("gun_on", gun.transform);
+                var prints = Obj("coll_prints", button.transform);
+                prints.SetActive(false);
+                Label("print_count", prints.transform, "");
+                previous = detail;
+            }
             Column(buttons);
             picker.zones = new[] { zone };
             Column(panel.transform);

@@ -41,8 +41,7 @@ namespace Calretro.Tests
             Engine.Frames(5);
             Type(KeyCode.Return);
             Assert.True(World.Find<Menu>("Canvas/Levels").IsOpen);
-            Assert.Equal("level2", Selected());
-            Type(KeyCode.UpArrow);
+            Assert.Equal("level1", Selected());
             Type(KeyCode.Return);
             Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "level_1"));
             Assert.True(Calretro.Game.Fx.FxLoaderView.instance.isShow);

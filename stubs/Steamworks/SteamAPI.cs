@@ -7,6 +7,7 @@ namespace Steamworks
     public static class SteamAPI
     {
         private static readonly Queue<Action> s_pending = new Queue<Action>();
+        internal static event Action s_forget;
 
         internal static void Enqueue<T>(T value) => s_pending.Enqueue(() => Callback<T>.Dispatch(value));
 
@@ -17,10 +18,11 @@ namespace Steamworks
                 s_pending.Dequeue()();
         }
 
-        /// <summary>Stand-in only (tests/host): forgets kept achievements and queued callbacks.</summary>
+        /// <summary>Stand-in only (tests/host): forgets kept achievements, registered and queued callbacks.</summary>
         public static void ResetStandIn()
         {
             s_pending.Clear();
+            s_forget?.Invoke();
             SteamUserStats.ResetState();
         }
     }
@@ -30,6 +32,7 @@ namespace Steamworks
         public delegate void DispatchDelegate(T param);
 
         private static readonly List<Callback<T>> s_registered = new List<Callback<T>>();
+        static Callback() { SteamAPI.s_forget += () => s_registered.Clear(); }
         private readonly DispatchDelegate m_Func;
 
         private Callback(DispatchDelegate func)
