@@ -36,7 +36,7 @@ namespace Calretro.Game.SteamAchievements
 
                 if (SingleDontDestroy<AchieveLocal>.instance != null) {
 
-                    if (!SingleDontDestroy<AchieveLocal>.instance.IsAchievementExist(ach.secondName))
+                    if (SingleDontDestroy<AchieveLocal>.instance.IsAchievementExist(ach.secondName))
                         SingleDontDestroy<SteamAchieveManager>.instance.StartCoroutine(SingleDontDestroy<SteamAchieveManager>.instance.OnWaitForAdd(name));
                     else if (ach.isAchieved)
                         SingleDontDestroy<AchieveLocal>.instance.SetAchieveAdded(ach.secondName);
@@ -55,6 +55,7 @@ namespace Calretro.Game.SteamAchievements
 			
             isAchieved = true;
             SteamUserStats.SetAchievement(id);
+            SteamUserStats.StoreStats();
         }
 
         public virtual void Reset()
