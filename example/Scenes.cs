@@ -18,6 +18,7 @@ using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Shop;
 using Calretro.Game.Gui.Single;
 using Calretro.Game.SteamAchievements;
+using Calretro.Game.UIDialog;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -133,6 +134,16 @@ namespace Calretro.Example
             fade.tag = "fade_start";
             fade.GetComponent<Animator>().SetStateTable("fade");
             fade.GetComponent<Animator>().AddTimedTransition("fade", 1f, "Fade_start");
+
+            // The HUD canvas with the dialog box, and the level's opening dialog.
+            var hud = Obj("HUD", null, typeof(RectTransform), typeof(Canvas)).transform;
+            var dialog = Obj("UIDialog", hud, typeof(RectTransform), typeof(UIDialog));
+            var box = Obj("dialogbox", dialog.transform, typeof(RectTransform), typeof(Animator));
+            box.GetComponent<Animator>().SetStateTable("Dialog_out", ("show", true, "Dialog_wait"), ("show", false, "Dialog_out"));
+            Obj("facebox", box.transform, typeof(RectTransform), typeof(Image));
+            Label("textbox", box.transform, "");
+            Obj("DialogStart", null, typeof(UIDialogActivator)).GetComponent<UIDialogActivator>().dialogs =
+                new[] { new DialogText { txtID = DialogIDs.empty } };
         }
 
         static void MenuMain()

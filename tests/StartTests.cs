@@ -22,6 +22,18 @@ namespace Calretro.Tests
         }
 
         [Fact]
+        public void ALevelsDialogTypesItsTextInTheSystemLanguageThenHides()
+        {
+            World.Fresh();
+            Application.systemLanguage = SystemLanguage.Polish;
+            Engine.LoadScene("level_1");
+            var box = World.Find<Text>("HUD/UIDialog/dialogbox/textbox");
+            Assert.True(Engine.RunUntil(() => box.text == "Gorące"));
+            Assert.True(Engine.RunUntil(() => box.text == "Gorące spluwy !"));
+            Assert.True(Engine.RunUntil(() => World.Find<Animator>("HUD/UIDialog/dialogbox").GetCurrentAnimatorStateInfo(0).IsName("Dialog_out")));
+        }
+
+        [Fact]
         public void ALabelWithoutTranslationKeepsItsText()
         {
             World.Fresh();
