@@ -140,10 +140,11 @@ namespace Calretro.Game.Units.Player
 			
 			guy.OnInstancKill(new HitMessage().SetHit(HitType.Deathtouch).SetSpeed(guy.Direction * -1));
 			
-			while(true)
+			while(guy.isDie)
 			{			
 				yield return true;
 			}
+			state.SetState(StIdle);
 		}
 	}
 }

@@ -142,8 +142,8 @@ namespace Calretro.Game.Guns
         public void TurnOff()
         {
             isActive = false;
-            gameObject.SetActive(false);
             PlaySound(SoundType.throwGun);
+            gameObject.SetActive(false);
             boxGun = null;
         }
 

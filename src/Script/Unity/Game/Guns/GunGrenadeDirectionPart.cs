@@ -28,6 +28,7 @@ namespace Calretro.Game.Guns
             }
             if (gun.target == null) {
                 Debug.Log(" --- gun grenade direction: brak targetu");
+                return;
             }
             Vector2 originFrom = transform.position;
             Vector2 targetTo = gun.target.position;

@@ -298,6 +298,12 @@ namespace Calretro.Game.Units.Player.Guns
             TakAnimMove();
         }
 
+        public void Start()
+        {
+            if (firstActiveGunIndex != GunsList.none && CurrentGun == null)
+                CurrentGun = GetGun(firstActiveGunIndex);
+        }
+
         public void ThrowActiveGun()
         {
             CurrentGun = null;
