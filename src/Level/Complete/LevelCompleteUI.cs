@@ -142,7 +142,6 @@ namespace Calretro.Game.Gui.MobileGUI.Level.Completed
 
 		protected IEnumerator<bool> StGotoNextLevel()
 		{
-			SingleDontDestroy<MapManager>.instance.FinishLevel();
 			OnFadeDone();
 			
 			do

@@ -150,6 +150,17 @@ namespace Calretro.Game.Units.Teleports
 			
 			while(true)
 			{
+				// bez CompletedUI: skok - następny level, powrót - menu
+				if(CompletedUI.instance == null && ((joy && joy.IsJumpPressDown) || (key && key.IsJumpPressDown)))
+				{
+					state.SetState(StExitAndLoadNextLevel);
+					break;
+				}
+				if(CompletedUI.instance == null && ((joy && joy.IsBackPressDown) || (key && key.IsBackPressDown)))
+				{
+					state.SetState(StExitAndLoadMenu);
+					break;
+				}
 				yield return true;
 			}
 		}
