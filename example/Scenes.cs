@@ -13,6 +13,7 @@ using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.MusicSound;
 using Calretro.Game.Languages;
 using Calretro.Game.Music;
+using Calretro.Game.SaveDatas;
 using Calretro.Game.SaveDatas.Achieve;
 using Calretro.Game.SaveDatas.Map;
 using Calretro.Game.SaveDatas.Shop;
@@ -70,6 +71,7 @@ namespace Calretro.Example
             music.units = new[] { new MusicManager.Unit { name = "level", fadeTime = 1f, type = MusicManager.Type.level,
                 music = AudioClip.Create("level", 44100, 1, 44100, false) } };
             Obj("MapManager", null, typeof(MapManager));
+            Obj("SaveDatasManager", null, typeof(SaveDatasManager));
             Obj("ShopManager", null, typeof(ShopManager));
             Obj("AchieveLocal", null, typeof(AchieveLocal));
             Obj("SteamAchieveManager", null, typeof(SteamAchieveManager));
@@ -159,6 +161,9 @@ namespace Calretro.Example
             var main = MenuPanel("MainMenu", canvas);
             var central = main.gameObject.AddComponent<CentralOptions>();
             var start = ButtonWith("ButtonStart", main.transform, "Start", "menu_start");
+            var resume = ButtonWith("ButtonContinue", main.transform, "Continue", "menu_continue");
+            resume.interactable = false;
+            resume.onClick.AddListener(resume.gameObject.AddComponent<UIContinueSavePoint>().OnContinue);
             var toOptions = ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
             ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
             ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
