@@ -110,9 +110,9 @@ namespace Calretro.Game.Camera
                     WriteStartShake(aShake);
                 else if (aShake.priority == _lastAShake.priority)
                 {
-                    if (aShake.rotate.amplitude > _lastAShake.amplitude)
+                    if (aShake.rotate.amplitude > _lastAShake.rotate.amplitude)
                         _amplitude = aShake.rotate.amplitude;
-                    if (aShake.rotate.frequency > _lastAShake.frequency)
+                    if (aShake.rotate.frequency > _lastAShake.rotate.frequency)
                         _speedTimeMove = aShake.rotate.frequency;
                     _currentTime = 0;
                     _time = aShake.time;

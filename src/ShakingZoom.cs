@@ -137,10 +137,10 @@ namespace Calretro.Game.Camera
                     WriteStartShake(aShake);
                 else if(aShake.priority == _lastAShake.priority)
                 {
-                    if (aShake.amplitude > _lastAShake.amplitude)
-                        _amplitude = aShake.amplitude;
-                    if (aShake.frequency > _lastAShake.frequency)
-                        _speedTimeMove = aShake.frequency;
+                    if (aShake.zoom.amplitude > _lastAShake.zoom.amplitude)
+                        _amplitude = aShake.zoom.amplitude;
+                    if (aShake.zoom.frequency > _lastAShake.zoom.frequency)
+                        _speedTimeMove = aShake.zoom.frequency;
                     _currentTime = 0;
                     _time = aShake.time;
                 }

@@ -132,11 +132,8 @@ namespace Calretro.Game.Units.Enemys
 		public override void DestroyMe()
 		{
 			PoolManager.Instance.StartCoroutine(DestroySmoke());
-			PoolManager.Instance.StartCoroutine(ShowDie(
-				new HitDie(diePrefabNormal, transform.position, Quaternion.identity, timeDie, new HitMessage().SetSpeed(Direction))
-			));
-			if (GetComponent<Collider2D>()) { GetComponent<Collider2D>().enabled = false; }
-			gameObject.SetActive(false);
+			hitMsg = new HitMessage().SetSpeed(Direction);
+			base.DestroyMe();
 		}
 
 		private void AddSmoke()

@@ -20,6 +20,7 @@ namespace Calretro.Game.Fx
 		private Vector2 offsetTargetPosition = Vector2.zero;
         private Transform tme;
         private Transform sprite;
+        private float currentRatio = 0.2f;
 
         public void OnDrawGizmos()
         {
@@ -52,7 +53,6 @@ namespace Calretro.Game.Fx
         {
             Vector2 dir = GetDirection(targetPosition + offsetTargetPosition);
 			Vector2 mv = Vector2.zero;
-			float currentRatio = 0.2f;
 
 			if (dir.magnitude <= 0.05f)
 				return;

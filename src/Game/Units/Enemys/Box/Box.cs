@@ -116,7 +116,7 @@ namespace Calretro.Game.Units.Enemys.Box
             elevatorVelocity = Vector2.zero;
         }
 
-        public void OnCollisionStay(Collision units)
+        public void OnCollisionStay2D(Collision2D units)
         {
             GameObject go = units.gameObject;
             UnitBase ub = go.GetComponent<UnitBase>();

@@ -180,6 +180,7 @@ namespace Calretro.Game.Unit
                 _lift.OnUnstepUnit(this);
 
             _lift = null;
+            isLockJump = false;
         }
 
 

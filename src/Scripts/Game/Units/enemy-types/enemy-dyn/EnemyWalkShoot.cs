@@ -63,6 +63,12 @@ namespace Calretro.Game.Units.Enemys
                 state.Update();
         }
 
+        public override void OnHit(Calretro.Game.Hit.HitMessage hitMsg)
+        {
+            base.OnHit(hitMsg);
+            if (hitMsg != null && hitMsg.ParentSender != null) { state.SetStorage("on hit", hitMsg); state.SetMarkerBool("on hit"); }
+        }
+
         /// <summary>
         /// Niszczy wszystkie zmienne znajdujące się w sektorze przechowywania i sektor markera
         /// </summary>

@@ -57,7 +57,7 @@ namespace Calretro.Game.Units.Enemys
         public override void DestroyMe()
         {
             PoolManager.Instance.StartCoroutine(LiveDestroyPref());
-            gameObject.SetActive(false);
+            base.DestroyMe();
         }
 
         protected IEnumerator Blink()

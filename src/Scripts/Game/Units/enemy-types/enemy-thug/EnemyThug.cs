@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 namespace Calretro.Game.Units.Enemys.Thug
 {
@@ -107,5 +108,25 @@ namespace Calretro.Game.Units.Enemys.Thug
         }
         #endregion
 
+        #region STATES
+        protected override void ChaseGuy()
+        {
+            base.ChaseGuy();
+            if (isGroundOrUnitInObstacleZone && isCanJump) JumpOverObstacle();
+        }
+
+        protected override void WaitLittle()
+        {
+            SetAnimationWaitLittle();
+        }
+
+        protected override IEnumerator<bool> StAttack()
+        {
+            SetAnimationAttack();
+            while (IsEnergy && isAttackContinues) yield return true;
+            SetAnimationWaitLittle();
+            state.SetState(StWalk);
+        }
+        #endregion
     }
 }

@@ -60,7 +60,7 @@ namespace Calretro.Game.Units.Enemys {
 				return null;
 			}
 		}
-		protected virtual Vector2 jumpVelocity {
+		public override Vector2 jumpVelocity {
 			get {
 				Vector2 fixJump = _jumpVelocity;
 				_jumpVelocity = Vector2.zero;
@@ -146,7 +146,7 @@ namespace Calretro.Game.Units.Enemys {
 				velocity = jv;
 			} else {
 				velocity = currentVelocity;
-				isJumped = false;
+				isJumped = currentVelocity.y > 0;
 			}
 		}
 		public virtual void TurnAround() {

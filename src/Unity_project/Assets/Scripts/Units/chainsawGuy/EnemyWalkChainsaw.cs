@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections.Generic;
+using Calretro.Game.State;
 
 namespace Calretro.Game.Units.Enemys {
 	public class EnemyWalkChainsaw: EnemyWalkAndAbove {
@@ -7,6 +9,7 @@ namespace Calretro.Game.Units.Enemys {
 		private GameObject _sawRight;
 		private float canWalkInAboveTime = 0;
 		private int canWalkInAboveId = 1;
+		protected States state;
 
 		//accessors
 
@@ -97,6 +100,12 @@ namespace Calretro.Game.Units.Enemys {
 		public override void Start() {
 			base.Start();
 			SawInactive();
+			state = new States(StWalk, true);
+		}
+		public virtual void Update() {
+			if (state) {
+				state.Update();
+			}
 		}
 
 		//methods
@@ -147,6 +156,44 @@ namespace Calretro.Game.Units.Enemys {
 				lastState = EnemyAnimStates.attack;
 			}
 			speedMove = 0;
+		}
+
+		//states
+
+		protected virtual void ChaseGuy() {
+			DirectToGuy();
+			SetAnimationWalk();
+		}
+		protected virtual void WaitLittle() {
+			SetAnimationIdle();
+		}
+		protected virtual IEnumerator<bool> StWalk() {
+			while (true) {
+				if (!IsEnergy) { state.SetState(Dead); break; }
+				if (IsGrounded && isGuyInObstacleZone) { state.SetState(StAttack); break; }
+				if (!IsGrounded) {
+					SetAnimationFall();
+				} else if (isGuyOnDetectionArea) {
+					ChaseGuy();
+				} else if (isGuyInAboveArea) {
+					WatchWhereMoveInAbove();
+					if (!isCanWalkInAbove) SetAnimationWalkInAbove();
+				} else if (isTimeToWaitLittle) {
+					WaitLittle();
+				} else {
+					TurnAroundFromObstacle();
+					SetAnimationWalk();
+				}
+				yield return true;
+			}
+		}
+		protected virtual IEnumerator<bool> StAttack() {
+			SetAnimationAttack();
+			while (IsEnergy && isGuyInObstacleZone) {
+				yield return true;
+			}
+			SawInactive();
+			state.SetState(StWalk);
 		}
 	}
 }

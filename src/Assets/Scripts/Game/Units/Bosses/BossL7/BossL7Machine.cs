@@ -452,7 +452,7 @@ namespace Calretro.Game.Units.Bosses.L7
 
 				yield return true;
 			}
-			while (offsetMove.x > 0.01f);
+			while (Mathf.Abs(offsetMove.x) > 0.01f);
 			offsetMove = Vector2.zero;
 
 			if (msgExhaustDestroy)

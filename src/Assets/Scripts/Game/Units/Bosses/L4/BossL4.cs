@@ -231,6 +231,7 @@ namespace Calretro.Game.Units.Bosses.L4
 
             SetCurrentTimeToAttack();
             normalAttackCount = 0;
+            state = new States(StFight, true);
         }
         #endregion
 
@@ -475,6 +476,35 @@ namespace Calretro.Game.Units.Bosses.L4
         public void SetCurrentTimeToAttack()
         {
             currentTimeToAttack = idleTime + Time.deltaTime;
+        }
+        #endregion
+
+        #region States
+        // idles, shoots, charges with the shield into the wall, is dizzy, turns; once below half energy it plays "Energy_down"
+        protected virtual IEnumerator<bool> StFight()
+        {
+            DirectShieldToGuy();
+            while (true)
+            {
+                if (!IsEnergy) { state.SetState(Dead); break; }
+                if (isWaitForEnergyDown) SetAnimEnergyDown();
+                else if (isTurnEnd) SetAnimationTurnEnd();
+                else if (isStillHitWall) { }
+                else if (isDizzy) SetAnimationDizzy();
+                else if (isStopRun) { for (var slow = StopRunSlowMove(); slow.MoveNext();) yield return true; }
+                else if (isCharge)
+                {
+                    SetAnimationRun();
+                    if (isGroundOrUnitInObstacleZone) SetAnimationHitWall();
+                    else if (isGuyOnDetectionArea && !isGuyFron) SetAnimationStopRun();
+                }
+                else if (prepareGun) { if (isLowEnergy) SetAnimationAttackPower(); else SetAnimationAttackNormal(); }
+                else if (isMeleeAttack) { }
+                else if (isGuyInMelee) { anim.ResetAnimationFull(); SetAnimationAttack(); }
+                else if (isTimeToAttack) { if (isLowEnergy) PreparePowerGun(); else PrepareGun(); }
+                else RandomSelectMoveIdleFromBack();
+                yield return true;
+            }
         }
         #endregion
     }

@@ -229,7 +229,7 @@ namespace Calretro.Game.Units.Bosses.L7
             {
                 offsetMove = offsetMove * BossL7Machine.STOP_MOVE_SLOW_RATIO;
                 yield return true;
-            } while (offsetMove.y > 0.01f);
+            } while (Mathf.Abs(offsetMove.y) > 0.01f);
             states.SetState(StWait);
         }
         #endregion

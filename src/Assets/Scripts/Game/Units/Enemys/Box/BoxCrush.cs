@@ -82,7 +82,7 @@ namespace Calretro.Game.Units.Enemys.Box
               if (firstStoped && ly != LayersManager.LAYER_INDEX_GROUND && ly != LayersManager.LAYER_INDEX_GROUND_NO_EDGE)
               {
                 Box b = tr.GetComponent<Box>();
-                if (!b.isNoCrush) { return tr.gameObject; }
+                if (b == null || !b.isNoCrush) { return tr.gameObject; }
               }
             }
 

@@ -30,7 +30,7 @@ namespace Calretro.Game.Units.Bosses.L7.Guns
                 foreach (var a in rightUnits)
                 {
                     a.gameObject.SetActive(value);
-                    a.enabled = !value;
+                    a.enabled = value;
                 }
             }
         }

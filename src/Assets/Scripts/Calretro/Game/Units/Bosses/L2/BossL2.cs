@@ -68,7 +68,7 @@ namespace Calretro.Game.Units.Bosses.L2
         private IEnumerator ShowOutDropRockActive()
         {
             wallAttack.outDropRockActive.SetActive(true);
-            yield return new WaitForSeconds(wallAttack.timeWhenHideDestroyDrill);
+            yield return new WaitForSeconds(wallAttack.timeOutDropRockActive);
             wallAttack.outDropRockActive.SetActive(false);
         }
 
