@@ -54,14 +54,19 @@ namespace Calretro.Example
                 foreach (var m in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Gui.Menu>()) Show(m, m.IsOpen ? "open" : "closed");
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) Show(t, t.text);
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) Show(t, t.text);
+                // the player: on ground or its clip state, position (whole units), guns in hand; the enemies left
+                foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>())
+                    Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={g.transform.position.x:0} y={g.transform.position.y:0} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
+                if (UnityEngine.Object.FindObjectOfType<Calretro.Game.Camera.CameraLookPlayer>() is Component cam)
+                    Show(cam, UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Enemys.Enemy>().Length.ToString(), "[level] enemies");
             }
         }
 
-        void Show(Component c, string text)
+        void Show(Component c, string text, string label = null)
         {
             if (texts.TryGetValue(c, out var old) && old == text) return;
             texts[c] = text;
-            Console.WriteLine((c is Calretro.Game.Gui.Menu ? "[menu] " : "[text] ") + c.name + ": " + text);
+            Console.WriteLine((label ?? (c is Calretro.Game.Gui.Menu ? "[menu] " : "[text] ") + c.name) + ": " + text);
         }
     }
 }

@@ -26,7 +26,7 @@ using UnityEngine.UI;
 
 namespace Calretro.Example
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
@@ -146,6 +146,7 @@ namespace Calretro.Example
             Label("textbox", box.transform, "");
             Obj("DialogStart", null, typeof(UIDialogActivator)).GetComponent<UIDialogActivator>().dialogs =
                 new[] { new DialogText { txtID = DialogIDs.empty } };
+            LevelContent(hud);
         }
 
         static void MenuMain()
