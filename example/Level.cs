@@ -2,6 +2,7 @@
 // a weapon crate, equipment pickups, the HUD and the camera. Prefabs lie under an inactive "prefabs" object, so
 // a copy made from one (Instantiate, PoolManager.Pull) starts active, as a copy of a prefab asset does.
 using System;
+using System.Linq;
 using Calretro.Game;
 using Calretro.Game.Anim;
 using Calretro.Game.Bullets;
@@ -39,9 +40,11 @@ namespace Calretro.Example
             Physics2D.IgnoreLayerCollision(LayerPlayer, LayerPlayer);
             Physics2D.IgnoreLayerCollision(LayerPlayer, LayerEnemy);
             Physics2D.IgnoreLayerCollision(LayerPlayer, LayerIgnorePlayer);
-            Obj("PoolManager", null, typeof(PoolManager));
+            var pool = Obj("PoolManager", null, typeof(PoolManager)).GetComponent<PoolManager>();
             prefabs = Obj("prefabs", null).transform;
             prefabs.gameObject.SetActive(false);
+            pool.prefabs = new[] { GunsList.uzi, GunsList.heavy, GunsList.shoot }.Select(t => FloorGun(t, Vector2.zero).gameObject).ToArray();
+            foreach (var thrown in pool.prefabs) thrown.transform.SetParent(prefabs, false);
 
             Block("ground", new Vector2(11, -0.5f), new Vector2(48, 1));
             Block("wall_left", new Vector2(-12.5f, 5), new Vector2(1, 10));

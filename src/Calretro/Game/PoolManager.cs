@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Calretro.Game
@@ -45,15 +46,18 @@ namespace Calretro.Game
             return go;
         }
 
+        [Tooltip("prefabs pulled by their tag (the thrown guns)")]
+        public GameObject[] prefabs = new GameObject[0];
+
         /// <summary>
-        /// Pull of the prefab with this tag (a prefab pulled or pushed before, or an object of the scene).
+        /// Pull of the prefab with this tag (one pushed before, or one of the prefabs).
         /// </summary>
         public GameObject Pull(string tag, Vector3 position, Quaternion rotation)
         {
-            foreach (var prefab in pool.Keys)
+            foreach (var prefab in new List<GameObject>(pool.Keys).Concat(prefabs))
                 if (prefab != null && prefab.tag == tag)
                     return Pull(prefab, position, rotation);
-            return Pull(GameObject.FindWithTag(tag), position, rotation);
+            return null;
         }
 
         public void Push(GameObject go)
