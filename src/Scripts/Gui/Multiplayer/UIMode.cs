@@ -89,6 +89,11 @@ namespace Calretro.Game.Gui.Multiplayer
         {
             while (true)
             {
+                if (SingleTemp<ModeOptions.UIModeOptions>.instance.isHideAnimState)
+                {
+                    if (joy.IsUp || InputControl.IsKeyUp(keys)) { states.SetState(StChangeUp); break; }
+                    if (joy.IsDown || InputControl.IsKeyDown(keys)) { states.SetState(StChangeDown); break; }
+                }
                 yield return true;
             }
         }

@@ -57,7 +57,7 @@ namespace Calretro.Game.Units.Player
 		float gravityScale, moveSpeed, jumpSpeed, jumpForce, lockMoveTime;
 		bool isJumpSustain, isJumpPress, isJumpHeld, isThrown, isShop, isShopExit, _isLockJump;
 		Vector2 _jumpVelocity;
-		int cashCount;
+		int cashCount, cashCarried;
 
 		public TwoManager mgGuns { get; private set; }
 		public GuyAnim mgAnims { get; private set; }
@@ -340,6 +340,9 @@ namespace Calretro.Game.Units.Player
 		{
 			base.Start();
 			state = new States(StStart, true);
+			// co-op: the cash brought from the level before, shown by the co-op HUD
+			if (mgMultiContainer != null && GUIManager.instance is GUI.CoOp.GameUI.UIPlayersManager)
+				cashCarried = ((GUI.CoOp.GameUI.UIPlayersManager)GUIManager.instance).cashCount;
 			cashCount = mgMultiContainer == null ? -1 : Cash;
 
 			if (GUIManager.instance != null)
@@ -416,7 +419,7 @@ namespace Calretro.Game.Units.Player
 
 		GUIMPlayer mpPlayer { get { return GUIMPManager.instance[mgMultiContainer.playerNumber]; } }
 
-		int Cash { get { return MapManager.instance != null ? MapManager.instance.currentCollectedCoins : 0; } }
+		int Cash { get { return (MapManager.instance != null ? MapManager.instance.currentCollectedCoins : 0) + cashCarried; } }
 
 		PropertyJump jumpProperty { get { return Properties.CurrentProperty.jump; } }
 

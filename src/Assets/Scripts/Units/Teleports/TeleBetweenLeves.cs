@@ -214,6 +214,14 @@ namespace Calretro.Game.Units.Teleports
 
 	public class TeleBetweenLevelsCoOp : TeleBetweenLevels
 	{
+		// the shared cash goes on to the next level, read there by the co-op HUD
+		protected override IEnumerator<bool> StExit()
+		{
+			ContainerMulitPlayer.instance.container = ((GUI.CoOp.GameUI.UIPlayersManager)Gui.GUIManager.instance).cashCount;
+			ContainerMulitPlayer.instance.nexSceneName = nextSceneName;
+			return base.StExit();
+		}
+
 		protected override IEnumerator<bool> StExitAndLoadNextLevel()
 		{
 			TeleBtwQuietCoOpStarter.OnDestroyStarter();

@@ -83,6 +83,7 @@ namespace Calretro.Game.Gui.CoOp
         public void MoveDatas(CoOpPlayerSelected copyFrom)
         {
             control = copyFrom.control;
+            indexSelected = copyFrom.indexSelected;
             CopyImg(copyFrom);
             state = new States(StSelected);
             copyFrom.CleanDatas();
