@@ -33,6 +33,7 @@ namespace Calretro.Example
             Engine.RegisterScene("menu_main", MenuMain);
             Engine.RegisterScene("level_1", Level);
             Engine.RegisterScene("level_2", Level);
+            RegisterMultiplayer();
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)
@@ -167,6 +168,7 @@ namespace Calretro.Example
             resume.onClick.AddListener(resume.gameObject.AddComponent<UIContinueSavePoint>().OnContinue);
             var toOptions = ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
             ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
+            MultiplayerButtons(main.transform, canvas, central, menus);
             ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
             Column(main.transform);
             var levels = Levels(canvas);
