@@ -106,6 +106,7 @@ namespace Calretro.Game.Gui.Multiplayer
 		{
 			currentMultiControl = null;
 			while(true) {
+				if(!panelMenu.GetBool("IsOpen")) { yield return true; continue; } // its menu is closed
 				currentMultiControl = SingleDontDestroy<InputControl>.instance.actionPressed;
 				if(currentMultiControl != null) {
 					states.SetState(StAdd);
