@@ -48,8 +48,9 @@ namespace Steamworks
 
         internal static void Dispatch(T value)
         {
+            // Steamworks.NET's dispatcher logs a callback's exception and goes on
             foreach (Callback<T> cb in s_registered.ToArray())
-                cb.m_Func(value);
+                try { cb.m_Func(value); } catch (Exception e) { UnityEngine.Engine.Report(e); }
         }
     }
 }
