@@ -15,7 +15,7 @@ namespace Calretro.Example
             Engine.LoadScene("menu_main");
             var watch = new Watcher();
             Console.WriteLine("Type keys (Unity KeyCode names: UpArrow DownArrow LeftArrow RightArrow Return Escape Space X Z ...),");
-            Console.WriteLine("'wait' for a second, 'pad:NAME' to plug a pad, 'pad:' to unplug it, 'quit' to stop.");
+            Console.WriteLine("'wait' for a second, 'pad:NAME' to plug a pad, 'pad:' to unplug it, KEY*N to hold a key N frames, 'quit' to stop.");
             watch.Run(50);
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -25,10 +25,12 @@ namespace Calretro.Example
                     if (token == "quit") return;
                     if (token == "wait") { watch.Run(50); continue; }
                     if (token.StartsWith("pad:")) { Input.SetJoystickNames(token.Length > 4 ? new[] { token.Substring(4) } : new string[0]); watch.Run(30); continue; }
-                    if (!Enum.TryParse(token, true, out KeyCode key)) { Console.WriteLine("? unknown key " + token); continue; }
-                    Console.WriteLine("> " + key);
+                    // KEY*N holds the key for N frames
+                    var held = token.Split('*');
+                    if (!Enum.TryParse(held[0], true, out KeyCode key)) { Console.WriteLine("? unknown key " + token); continue; }
+                    Console.WriteLine("> " + token);
                     Input.Press(key);
-                    watch.Run(3);
+                    watch.Run(held.Length > 1 && int.TryParse(held[1], out int n) ? n : 3);
                     Input.Release(key);
                     watch.Run(12);
                 }
