@@ -124,6 +124,8 @@ namespace UnityEngine
             foreach (var mb in Behaviours.ToArray())
             {
                 if (mb.started || mb.destroyed || !mb.isActiveAndEnabled) continue;
+                // an object destroyed in its Awake gets no Start
+                if (destroys.Any(d => d.Value < 0 && (d.Key == mb || d.Key == mb.go))) continue;
                 mb.started = true;
                 var r = Call(mb, "Start", null);
                 if (r is IEnumerator e && mb.isActiveAndEnabled) mb.StartCoroutine(e);
