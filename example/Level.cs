@@ -69,6 +69,7 @@ namespace Calretro.Example
             jet.smoke = Prefab("smoke", 0, typeof(SpriteRenderer), typeof(FxFollow));
             Hud(hud);
             LevelCamera();
+            CameraAndTriggers(hud);
         }
 
         static GameObject Prefab(string name, int layer, params Type[] components)

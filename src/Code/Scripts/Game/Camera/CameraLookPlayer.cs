@@ -203,7 +203,7 @@ namespace Calretro.Game.Camera
 					var targetPosition = calcDump + backupZPosition;
 					Vector3 tp = targetPosition + zone.DisplacementCamera (currentPosition) - currentPosition;
 					Vector3 vos = tp * 0.095f + vel * 0.01f;
-					vos = zone.Clamp (vos);
+					vos = zone.Clamp (CheckOrYouAreClamZone (vos));
 		
 					return vos;
 				}
