@@ -15,7 +15,7 @@ namespace Calretro.Example
             Engine.LoadScene("menu_main");
             var watch = new Watcher();
             Console.WriteLine("Type keys (Unity KeyCode names: UpArrow DownArrow LeftArrow RightArrow Return Escape Space X Z ...),");
-            Console.WriteLine("'wait' for a second, 'pad:NAME' to plug a pad, 'pad:' to unplug it, KEY*N to hold a key N frames, 'quit' to stop.");
+            Console.WriteLine("'wait' for a second, 'click:NAME' to click a button, 'pad:NAME' to plug a pad, 'pad:' to unplug it, KEY*N to hold a key N frames, 'quit' to stop.");
             watch.Run(50);
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -24,6 +24,7 @@ namespace Calretro.Example
                 {
                     if (token == "quit") return;
                     if (token == "wait") { watch.Run(50); continue; }
+                    if (token.StartsWith("click:")) { Click(token.Substring(6)); watch.Run(15); continue; }
                     if (token.StartsWith("pad:")) { Input.SetJoystickNames(token.Length > 4 ? new[] { token.Substring(4) } : new string[0]); watch.Run(30); continue; }
                     // KEY*N holds the key for N frames
                     var held = token.Split('*');
@@ -36,6 +37,15 @@ namespace Calretro.Example
                 }
             }
             watch.Run(100);
+        }
+
+        // a click or touch on the on-screen button of that name
+        static void Click(string name)
+        {
+            Console.WriteLine("> click " + name);
+            foreach (var b in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>())
+                if (b.name == name) { b.OnSubmit(null); return; }
+            Console.WriteLine("? no button " + name);
         }
     }
 

@@ -34,6 +34,7 @@ namespace Calretro.Example
             Engine.RegisterScene("level_1", Level);
             Engine.RegisterScene("level_2", Level);
             RegisterMultiplayer();
+            Engine.RegisterScene(StoreHouseScene, StoreHouse);
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)
@@ -77,6 +78,7 @@ namespace Calretro.Example
             Obj("AchieveLocal", null, typeof(AchieveLocal));
             Obj("SteamAchieveManager", null, typeof(SteamAchieveManager));
             Obj("AdvertAdmob", null, typeof(AdvertAdmob)).GetComponent<AdvertAdmob>().isDontShowInterstitial = false;
+            StoreHouseAds();
         }
 
         // Lays the children out top to bottom, as the menu's layout group does.
@@ -167,7 +169,7 @@ namespace Calretro.Example
             resume.interactable = false;
             resume.onClick.AddListener(resume.gameObject.AddComponent<UIContinueSavePoint>().OnContinue);
             var toOptions = ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
-            ButtonWith("ButtonStore", main.transform, "Store", "menu_store");
+            ButtonWith("ButtonStore", main.transform, "Store", "menu_store").onClick.AddListener(() => central.OnButtonStoreHouse(StoreHouseScene));
             MultiplayerButtons(main.transform, canvas, central, menus);
             ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
             Column(main.transform);

@@ -9,7 +9,10 @@ namespace GoogleMobileAds.Api
     {
         private bool loaded;
 
-        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+        public static RewardBasedVideoAd Instance { get; private set; } = new RewardBasedVideoAd();
+
+        // Stand-in only: a fresh world (UnityEngine.Engine.Reset) gets a fresh plugin, without the old world's handlers.
+        static RewardBasedVideoAd() { UnityEngine.Engine.ResetHooks += () => Instance = new RewardBasedVideoAd(); }
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;

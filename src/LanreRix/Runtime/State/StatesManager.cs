@@ -17,7 +17,6 @@ namespace Calretro.Game.State
 		{
 			this.isTimeScale = isTimeScale;
 			SetState(method);
-			if (immedeateStart) Update();
 		}
 
 		Dictionary<string, bool> markerBool = new Dictionary<string, bool>();

@@ -85,7 +85,7 @@ namespace Calretro.Game.Units.Player
 		#region Input
 
 		public bool IsControlFire { get { return !isControlLock && IsInput(pc => pc.IsShoot, vPad != null && vPad.isShoot); } }
-		public bool IsControlJump { get { return !isControlLock && IsInput(pc => pc.IsJump, vPad != null && vPad.isJump); } }
+		public bool IsControlJump { get { return (!isControlLock || isShop && !isDie) && IsInput(pc => pc.IsJump, vPad != null && vPad.isJump); } }
 		public bool IsControlThrow { get { return !isControlLock && IsInput(pc => pc.IsThrow, vPad != null && vPad.isThrow); } }
 		public bool IsControlUp { get { return IsInput(pc => pc.IsUp, vPad != null && vPad.isUp); } }
 		public bool IsControlDown { get { return IsInput(pc => pc.IsDown, vPad != null && vPad.isDown); } }
