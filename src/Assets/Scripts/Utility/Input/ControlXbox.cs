@@ -40,7 +40,7 @@ namespace Calretro.Game.ControlPad
 				instance.nameButtonLeft = ControlBase.GetButtonName(id, 4);
 				instance.nameButtonRight = ControlBase.GetButtonName(id, 5);
 				instance.nameButtonStart = ControlBase.GetButtonName(id, 7);
-				instance.nameButtonBack = ControlBase.GetButtonName(id, 8);
+				instance.nameButtonBack = ControlBase.GetButtonName(id, 6);
 
 				instance.nameTriggerLeft = ControlBase.GetAxis(id, 9);//9
 				instance.nameTriggerRight = ControlBase.GetAxis(id, 10);
@@ -90,7 +90,7 @@ namespace Calretro.Game.ControlPad
 				instance.nameButtonLeft = ControlBase.GetButtonName(id, 4);
 				instance.nameButtonRight = ControlBase.GetButtonName(id, 5);
 				instance.nameButtonStart = ControlBase.GetButtonName(id, 7);
-				instance.nameButtonBack = ControlBase.GetButtonName(id, 8);
+				instance.nameButtonBack = ControlBase.GetButtonName(id, 6);
 
 				instance.nameTriggerLeft = ControlBase.GetAxis(id, 9);//9
 				instance.nameTriggerRight = ControlBase.GetAxis(id, 10);
