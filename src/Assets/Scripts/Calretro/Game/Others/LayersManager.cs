@@ -66,7 +66,7 @@ namespace Calretro.Game
 
         public static readonly int LAYER_INDEX_CAM_ZONE = 26;
 
-        public static readonly string LAYER_NAME_DEFAULT = "Defult";
+        public static readonly string LAYER_NAME_DEFAULT = "Default";
 
         public static readonly string LAYER_NAME_GROUND = "Ground";
 

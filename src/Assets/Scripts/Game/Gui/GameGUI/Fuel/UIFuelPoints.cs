@@ -35,7 +35,7 @@ namespace Calretro.Game.Gui
             if (fuel.childCount < 10) return null;
             GameObject[] fuelPoints = new GameObject[10];
 
-            for (int i = 1, max = fuel.childCount; i <= max; i++)
+            for (int i = 1, max = Mathf.Min(fuel.childCount, fuelPoints.Length); i <= max; i++)
                 fuelPoints[i - 1] = fuel.Find("f" + i).gameObject;
 
             return new UIFuelPoints() { points = fuelPoints };

@@ -44,7 +44,7 @@ namespace Calretro.Game.Gui
             GameObject[] fuelPoints = new GameObject[15];
 
             Transform fuel_f;
-            for (int i = 1, max = fuel.childCount; i <= max; i++)
+            for (int i = 1, max = Mathf.Min(fuel.childCount, fuelPoints.Length); i <= max; i++)
             {
                 fuel_f = fuel.Find("f" + i);
 
