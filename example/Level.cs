@@ -70,6 +70,7 @@ namespace Calretro.Example
             Hud(hud);
             LevelCamera();
             CameraAndTriggers(hud);
+            LevelFlow(hud);
         }
 
         static GameObject Prefab(string name, int layer, params Type[] components)
@@ -163,6 +164,7 @@ namespace Calretro.Example
             go.GetComponent<Rigidbody2D>().freezeRotation = true;
             go.GetComponent<BoxCollider2D>().size = new Vector2(0.6f, 1f);
             go.GetComponent<GuyAnim>().animationName = "Anim/guy";
+            PlayerSounds(go);
             var guy = go.AddComponent<Guy>();
             guy.id = id;
             var t = go.transform;
@@ -303,7 +305,8 @@ namespace Calretro.Example
             enemy.diePrefabExplo = blast.gameObject;
         }
 
-        // The HUD's counters (cash, fuel, boots, grenades) and the fade that a dead player waits for.
+        // The HUD's counters (cash, fuel, boots, grenades) and its fade: the level's fade-in (the pause waits for
+        // "Fade_end"), the fade a dead player waits for and the finished level's fade to the results and out.
         static void Hud(Transform hud)
         {
             Label("_count", Obj("UI_Cash", hud, typeof(RectTransform)).transform, "");
@@ -317,8 +320,10 @@ namespace Calretro.Example
             grenades.GetComponent<Animator>().SetStateTable("Grenade_hidden", ("show", true, "Grenade_visible"), ("show", false, "Grenade_hidden"));
             Points(Obj("_granade", grenades.transform, typeof(RectTransform)).transform, "f", 10);
             var fade = Obj("FADE_start", hud, typeof(RectTransform), typeof(Animator)).GetComponent<Animator>();
-            fade.SetStateTable("Fade_idle", ("Guy_Die", true, "Fade_die"));
+            fade.SetStateTable("Fade_start", ("Guy_Die", true, "Fade_die"), ("Guy_Completed", true, "Fade_complete"), ("Guy_Completed", false, "Fade_complete_out"));
+            fade.AddTimedTransition("Fade_start", 1f, "Fade_end");
             fade.AddTimedTransition("Fade_die", 0.5f, "Fade_wait");
+            fade.AddTimedTransition("Fade_complete", 0.5f, "Fade_complete_wait");
             hud.gameObject.AddComponent<GUIManager>();
         }
 

@@ -71,6 +71,7 @@ namespace Calretro.Example
                     Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={g.transform.position.x:0} y={g.transform.position.y:0} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
                 if (UnityEngine.Object.FindObjectOfType<Calretro.Game.Camera.CameraLookPlayer>() is Component cam)
                     Show(cam, UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Enemys.Enemy>().Length.ToString(), "[level] enemies");
+                if (Calretro.Game.Gui.SingleScene.Pause.UIPauseLevel.instance != null) Show(Calretro.Game.Gui.SingleScene.Pause.UIPauseLevel.instance, Time.timeScale == 0f ? "on" : "off", "[level] pause");
             }
         }
 

@@ -72,6 +72,7 @@ namespace Calretro.Example
             var music = Obj("MusicManager", null, typeof(MusicManager)).GetComponent<MusicManager>();
             music.units = new[] { new MusicManager.Unit { name = "level", fadeTime = 1f, type = MusicManager.Type.level,
                 music = AudioClip.Create("level", 44100, 1, 44100, false) } };
+            MusicUnits(music);
             Obj("MapManager", null, typeof(MapManager));
             Obj("SaveDatasManager", null, typeof(SaveDatasManager));
             Obj("ShopManager", null, typeof(ShopManager));

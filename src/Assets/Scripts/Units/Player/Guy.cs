@@ -52,6 +52,7 @@ namespace Calretro.Game.Units.Player
 		Grenade grenade;
 		Knife knife;
 		Shoe shoe;
+		GuySoundsFx sounds;
 		ClimbHold climbLeft, climbRight, climb;
 		Coroutine blinking;
 		float gravityScale, moveSpeed, jumpSpeed, jumpForce, lockMoveTime;
@@ -320,6 +321,7 @@ namespace Calretro.Game.Units.Player
 			grenade = GetComponentInChildren<Grenade>();
 			knife = GetComponentInChildren<Knife>();
 			shoe = GetComponentInChildren<Shoe>();
+			sounds = GetComponent<GuySoundsFx>();
 
 			Transform climbs = tme.Find("climb");
 			if (climbs != null)
@@ -439,6 +441,12 @@ namespace Calretro.Game.Units.Player
 			if (x != 0f)
 				Direction = Vector3.right * x;
 			moveSpeed = x * Properties.CurrentProperty.speedMove;
+		}
+
+		void PlayFx(GuySoundsFx.SoundType type, GuySoundsFx.SoundType withGun)
+		{
+			if (sounds != null)
+				sounds.PlayFx(mgGuns.anyActiveCount > 0 ? withGun : type);
 		}
 
 		void StartJump(float force, bool isSustain)
@@ -610,6 +618,7 @@ namespace Calretro.Game.Units.Player
 		IEnumerator<bool> StJump()
 		{
 			float time = Time.time + jumpProperty.maxTime;
+			PlayFx(GuySoundsFx.SoundType.jump, GuySoundsFx.SoundType.jumpWithGun);
 			isJumped = true;
 			IsStillJump = true;
 			velocity = new Vector2(body.velocity.x, jumpForce);
@@ -642,6 +651,7 @@ namespace Calretro.Game.Units.Player
 				Move();
 				if (IsGrounded)
 				{
+					PlayFx(GuySoundsFx.SoundType.fall, GuySoundsFx.SoundType.fallWithGun);
 					state.SetState(StIdle);
 					break;
 				}

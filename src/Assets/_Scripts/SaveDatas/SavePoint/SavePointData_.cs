@@ -211,8 +211,8 @@ namespace Calretro.Game.SaveDatas.SavePoint
             resultPointSave.levelName = FxLoaderView.currentLevelName;
             resultPointSave.grenadeCurrentThrow = grenadeCurrentThrow;
             resultPointSave.currentCoinsCollected = MapManager.instance.currentCollectedCoins;
-            resultPointSave.currentWeaponsCollected = MapManager.instance.currentCollectedWeapons;
-            resultPointSave.currentBlueprintCollected = MapManager.instance.currentCollectedBlueprints;
+            resultPointSave.currentWeaponsCollected = new List<string>(MapManager.instance.currentCollectedWeapons);
+            resultPointSave.currentBlueprintCollected = new List<BlueprintCollect>(MapManager.instance.currentCollectedBlueprints);
 
             resultPointSave.guyData = findGuyDatas;
             resultPointSave.StartCoroutine(resultPointSave.SaveBg(bgs, saveToFile));
@@ -282,8 +282,8 @@ namespace Calretro.Game.SaveDatas.SavePoint
             if (map != null)
             {
                 map.currentCollectedCoins = currentCoinsCollected;
-                map.currentCollectedWeapons = currentWeaponsCollected;
-                map.currentCollectedBlueprints = currentBlueprintCollected;
+                map.currentCollectedWeapons = new List<string>(currentWeaponsCollected);
+                map.currentCollectedBlueprints = new List<BlueprintCollect>(currentBlueprintCollected);
             }
         }
 

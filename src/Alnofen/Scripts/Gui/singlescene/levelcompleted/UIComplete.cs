@@ -59,6 +59,7 @@ namespace Calretro.Game.Gui.SingleScene.LevelCompleted
         protected virtual IStateMethod StShowResult()
         {
             if (VControl.instance != null) VControl.instance.OnHideOn();
+            yield return true; // the exit's FinishLevel runs on the same animator state: read what it recorded
             ShowResult();
             while (true)
             {
