@@ -80,12 +80,13 @@ namespace Calretro.Example
             return go;
         }
 
-        static void Block(string name, Vector2 center, Vector2 size)
+        public static Transform Block(string name, Vector2 center, Vector2 size)
         {
             var go = Obj(name, null, typeof(BoxCollider2D));
             go.layer = LayerGround;
             go.transform.position = center;
             go.GetComponent<BoxCollider2D>().size = size;
+            return go.transform;
         }
 
         // A gun lying on the floor; its tag is the one of the gun in hand, by which a thrown gun is pulled.
@@ -281,7 +282,7 @@ namespace Calretro.Example
         }
 
         // The kamikaze walker: runs at the player it sees and blows up next to it.
-        static void Walker(Vector2 position)
+        static EnemyWalkIdiot Walker(Vector2 position)
         {
             var go = Obj("enemy_walk", null, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(AnimSprite), typeof(EnemyWalkIdiot));
             go.layer = LayerEnemy;
@@ -303,6 +304,7 @@ namespace Calretro.Example
             blast.liveTime = 0.1f;
             blast.layers = new[] { "Player" };
             enemy.diePrefabExplo = blast.gameObject;
+            return enemy;
         }
 
         // The HUD's counters (cash, fuel, boots, grenades) and its fade: the level's fade-in (the pause waits for

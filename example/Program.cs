@@ -17,6 +17,7 @@ namespace Calretro.Example
             Console.WriteLine("Type keys (Unity KeyCode names: UpArrow DownArrow LeftArrow RightArrow Return Escape Space X Z ...),");
             Console.WriteLine("'wait' for a second, 'click:NAME' to click a button, 'pad:NAME' to plug a pad, 'pad:' to unplug it, KEY*N to hold a key N frames, 'quit' to stop.");
             watch.Run(50);
+            if (args.Length > 0) { Engine.LoadScene(args[0]); watch.Run(10); } // e.g. level_foes
             string line;
             while ((line = Console.ReadLine()) != null)
             {

@@ -35,6 +35,7 @@ namespace Calretro.Example
             Engine.RegisterScene("level_2", Level);
             RegisterMultiplayer();
             Engine.RegisterScene(StoreHouseScene, StoreHouse);
+            Engine.RegisterScene("level_foes", LevelFoes);
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)

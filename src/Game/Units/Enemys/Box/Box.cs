@@ -321,7 +321,7 @@ namespace Calretro.Game.Units.Enemys.Box
             var ls = new List<Transform>();
             foreach (Transform child in transform)
             {
-                if (child.name == Enemy.FX_BOX
+                if (child.name == Enemy.FX_BOX || child.name == FX_BOX_FELL || child.name == FX_BOX_STAND
                     || !child.GetComponent<SpriteRenderer>().enabled) { continue; }
 
                 ls.Add(child);
