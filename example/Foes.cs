@@ -29,13 +29,13 @@ namespace Calretro.Example
         const int LayerUnits = 9;
         static Transform ground;
 
-        // From the player to the right: a box fallen on the way, a spring, a two-gun shooter, a thug behind a crate, a
-        // turret on a post, a mine.
+        // Left of the player a box falls and a spring waits; to his right a two-gun shooter, a thug behind a crate, a
+        // turret on a post and a mine.
         static void LevelFoes()
         {
             Arena();
-            Box<BoxUnit>("box", new Vector2(4, 8f));
-            Box<BoxSpring>("spring", new Vector2(8, 0.5f)).springSpeed = new Vector2(0, 12);
+            Box<BoxUnit>("box", new Vector2(-4, 8f));
+            Box<BoxSpring>("spring", new Vector2(-7, 0.5f)).springSpeed = new Vector2(0, 12);
             Shooter(new Vector2(14, 0.6f), true);
             Block("crate", new Vector2(19, 0.25f), new Vector2(1, 0.5f));
             Thug(new Vector2(22, 0.6f));

@@ -251,7 +251,7 @@ namespace Calretro.Tests
             Assert.True(minX > 2.5f && maxX < 7.5f && minY > 2f && maxY < 6f);
         }
 
-        // Runs until the unit plays the clip; the clips it played on the way are kept.
+        // Runs until the unit plays the clip.
         static bool Plays(Component unit, string clip, int frames = 1000)
         {
             return Engine.RunUntil(() => Clip(unit) == clip, frames);
