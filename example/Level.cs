@@ -103,15 +103,14 @@ namespace Calretro.Example
             return gun;
         }
 
-        static string GunTag(GunsList type)
-        {
-            return type == GunsList.uzi ? GunData.TAG_UZI : type == GunsList.heavy ? GunData.TAG_HEAVY : GunData.TAG_SHOOT;
-        }
+        static readonly (GunsList type, string name, string tag)[] gunIds = {
+            (GunsList.uzi, GunData.GUN_NAME_UZI, GunData.TAG_UZI), (GunsList.heavy, GunData.GUN_NAME_HEAVY, GunData.TAG_HEAVY),
+            (GunsList.shoot, GunData.GUN_NAME_SHOOT, GunData.TAG_SHOOT), (GunsList.SH_laser, GunData.GUN_NAME_SH_LASER, GunData.TAG_SH_LASER),
+            (GunsList.GB_mini, GunData.GUN_NAME_GBMINI, GunData.TAG_GBMINI), (GunsList.GB_turret, GunData.GUN_NAME_GBTURRET, GunData.TAG_GBTURRET) };
 
-        static string GunName(GunsList type)
-        {
-            return type == GunsList.uzi ? GunData.GUN_NAME_UZI : type == GunsList.heavy ? GunData.GUN_NAME_HEAVY : GunData.GUN_NAME_SHOOT;
-        }
+        static string GunTag(GunsList type) { return gunIds.First(g => g.type == type).tag; }
+
+        static string GunName(GunsList type) { return gunIds.First(g => g.type == type).name; }
 
         // A gift box (weapon crate, jetpack box) opened when the player walks into its trigger.
         static T Box<T>(string name, string sprite, Vector2 position) where T : BoxGift
@@ -178,8 +177,11 @@ namespace Calretro.Example
                 Sprite(manager);
                 manager.GetComponent<GunsManager>().gunThrowDirectionAndSpeed = new Vector2(1, 1);
                 foreach (var type in handGuns) HandGun(type, manager.transform, bullet);
+                HandGun(GunsList.SH_laser, manager.transform, bullet, true);
             }
-            Sprite(Obj("big_guns", guns, typeof(AnimMoveSprite), typeof(SuperGunManager)));
+            var big = Obj("big_guns", guns, typeof(AnimMoveSprite), typeof(SuperGunManager));
+            Sprite(big);
+            BigGuns(big.transform, bullet);
 
             var helmets = Obj("helmets", t, typeof(HelmetsManager)).GetComponent<HelmetsManager>();
             var thrown = Prefab("helmet_throw", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(BoxCollider2D));
@@ -201,7 +203,9 @@ namespace Calretro.Example
             Obj("i_jetpack", jet.transform, typeof(SpriteRenderer));
 
             Views(Obj("resurrector", t, typeof(Resurrector)).transform);
-            Views(Obj("suicide", t, typeof(NiceSuicide)).transform);
+            var suicide = Obj("suicide", t, typeof(NiceSuicide));
+            Views(suicide.transform);
+            suicide.GetComponent<NiceSuicide>().unitToShow = Blast("explosion_suicide", 2f, "Units", "Enemy");
 
             var grenade = Obj("grenade", t, typeof(Grenade));
             Child("left", grenade.transform, -0.4f, 0.3f);
@@ -262,23 +266,28 @@ namespace Calretro.Example
             return go;
         }
 
-        // A gun in a hand (off until taken): a direction part for each side, each with its picture and points.
-        static void HandGun(GunsList type, Transform manager, GameObject bullet)
+        // A gun in a hand (off until taken): a direction part for each side, each with its picture and points. A laser
+        // gun hits along its beam with the power of its bullet prefab, the beam drawn by its pictures' "laser" sprite.
+        static Gun HandGun(GunsList type, Transform manager, GameObject bullet, bool laser = false)
         {
-            var go = Obj(GunName(type), manager, typeof(AudioSource), typeof(Gun));
+            var go = Obj(GunName(type), manager, typeof(AudioSource), laser ? typeof(GunLaser) : typeof(Gun));
             go.tag = GunTag(type);
             go.SetActive(false);
             var gun = go.GetComponent<Gun>();
             gun.bullet = bullet;
-            gun.repeatTime = type == GunsList.uzi ? 0.12f : type == GunsList.heavy ? 0.25f : 0.5f;
+            gun.repeatTime = type == GunsList.uzi ? 0.12f : type == GunsList.heavy ? 0.25f : laser ? 0.1f : 0.5f;
+            if (laser) foreach (var fx in new[] { "fxStart", "fxStop", "fxEnd" }) Obj(fx, go.transform);
+            if (laser) ((GunLaser)gun).distanceRay = 8f;
             foreach (var side in new[] { Gun.SIDE_LEFT, Gun.SIDE_RIGH })
             {
                 float x = side == Gun.SIDE_LEFT ? -1f : 1f;
-                var part = Obj(side, go.transform, typeof(GunDirectionPart)).transform;
-                Obj(GunDirectionPart.GUN_SPRITE, part, typeof(SpriteRenderer), typeof(GunSprite));
+                var part = Obj(side, go.transform, laser ? typeof(GunLaserDirectionPart) : typeof(GunDirectionPart)).transform;
+                var sprite = Obj(GunDirectionPart.GUN_SPRITE, part, typeof(SpriteRenderer), typeof(GunSprite));
+                if (laser) sprite.GetComponent<GunSprite>().laser = Obj("laser", sprite.transform, typeof(SpriteRenderer)).transform;
                 Child(GunDirectionPart.GUN_FIRE_POINT, part, 0.6f * x, 0).transform.localRotation = Quaternion.Euler(0, 0, x < 0 ? 180f : 0f);
                 Child(GunDirectionPart.GUN_SHELL_OUT, part, 0.1f * x, 0.1f);
             }
+            return gun;
         }
 
         // The kamikaze walker: runs at the player it sees and blows up next to it.

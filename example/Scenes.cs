@@ -36,6 +36,7 @@ namespace Calretro.Example
             RegisterMultiplayer();
             Engine.RegisterScene(StoreHouseScene, StoreHouse);
             Engine.RegisterScene("level_foes", LevelFoes);
+            Engine.RegisterScene("level_guns", LevelGuns);
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)

@@ -37,6 +37,18 @@ namespace Calretro.Game.Guns
         }
 
         /// <summary>
+        /// A laser's shot (GunLaser.DirectionPartShot) is its beam, not a bullet
+        /// </summary>
+        public override void Shoot(GameObject bullet, GameObject shell, bool randomShoot, bool isRotate, Gun gun)
+        {
+            if (gun is GunLaser) {
+                Shoot((GunLaser)gun);
+            } else {
+                base.Shoot(bullet, shell, randomShoot, isRotate, gun);
+            }
+        }
+
+        /// <summary>
         /// Draws the beam as far as it hurts
         /// </summary>
         public override void OnDrawLaser(GunLaser gunLaser)
