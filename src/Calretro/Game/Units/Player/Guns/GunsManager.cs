@@ -114,7 +114,7 @@ namespace Calretro.Game.Units.Player.Guns
 
         public void OnRandomWeapon(BoxWeapon boxGun, Gun excludeGun)
         {
-            var l = new System.Collections.Generic.LinkedList<int>(System.Linq.Enumerable.Where(ShopManager.instance.activeWeapons, g => GetGun((GunsList)g) != null));
+            var l = new System.Collections.Generic.LinkedList<int>(System.Linq.Enumerable.Where(ShopManager.instance.activeWeapons, g => g != (int)GunsList.GB_mini && g != (int)GunsList.GB_turret));
             if (l.Count < 2)
             {
                 CurrentGun = GetGun((GunsList)(l.First.Value));
