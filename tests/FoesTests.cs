@@ -17,16 +17,7 @@ namespace Calretro.Tests
     {
         public void Dispose() { Assert.Empty(Engine.Errors); }
 
-        static Guy Arena(float x = 0)
-        {
-            World.Menu();
-            Engine.RegisterScene("arena", () => Scenes.Arena(x));
-            Engine.LoadScene("arena");
-            Engine.Frames(2);
-            return UnityEngine.Object.FindObjectOfType<Guy>();
-        }
 
-        static T Add<T>(Func<T> make) { T t = default(T); Engine.Build(() => t = make()); return t; }
 
         static void Hit(Component unit, int power, HitType type = HitType.None, GameObject shooter = null)
         {
@@ -44,8 +35,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheChainsawWalkerChasesAndSawsThePlayerThenDiesUnderHits()
         {
-            var guy = Arena();
-            var saw = Add(() => Scenes.Chainsaw(new Vector2(6, 0.6f)));
+            var guy = World.Arena();
+            var saw = World.Add(() => Scenes.Chainsaw(new Vector2(6, 0.6f)));
             Assert.True(Engine.RunUntil(() => guy.isDie, 300));
             Assert.Equal("attack", Clip(saw));
             Assert.True(saw.transform.position.x < 2f);
@@ -56,7 +47,7 @@ namespace Calretro.Tests
             Assert.False(saw.gameObject.activeSelf);
             Assert.Equal(saw.transform.position, Shown("remains").transform.position);
 
-            guy = Arena(9); // seen, the player gets on a platform: it keeps under him, slowly
+            guy = World.Arena(9); // seen, the player gets on a platform: it keeps under him, slowly
             Engine.Build(() => { Scenes.Block("platform", new Vector2(8, 2.5f), new Vector2(4, 0.5f)); saw = Scenes.Chainsaw(new Vector2(5, 0.6f)); });
             Engine.Frames(15);
             guy.transform.position = new Vector3(8, 3.4f, 0);
@@ -67,7 +58,7 @@ namespace Calretro.Tests
         [Fact]
         public void TheThugJumpsTheCrateWhileChasingAndSawsThePlayer()
         {
-            var guy = Arena();
+            var guy = World.Arena();
             EnemyThug thug = null;
             Engine.Build(() => { Scenes.Block("crate", new Vector2(4, 0.25f), new Vector2(1, 0.5f)); thug = Scenes.Thug(new Vector2(7, 0.6f)); });
             Assert.True(Engine.RunUntil(() => thug.transform.position.y > 1f, 200));
@@ -79,14 +70,14 @@ namespace Calretro.Tests
         [Fact]
         public void TheShooterFiresAtThePlayerItSeesAndTurnsToWhoShootsIt()
         {
-            var guy = Arena();
-            var shooter = Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
+            var guy = World.Arena();
+            var shooter = World.Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
             Assert.True(Engine.RunUntil(() => guy.isDie, 200));
             Assert.Contains(Clip(shooter), new[] { "shoot", "waitForShoot" });
             Assert.Equal(6f, shooter.transform.position.x, 0);
 
-            guy = Arena();
-            shooter = Add(() => Scenes.Shooter(new Vector2(12, 0.6f)));
+            guy = World.Arena();
+            shooter = World.Add(() => Scenes.Shooter(new Vector2(12, 0.6f)));
             shooter.direction = Calretro.Game.Unit.UnitBase.SideDirect.right;
             Engine.Frames(10);
             Hit(shooter, 1, HitType.None, guy.gameObject);
@@ -103,8 +94,8 @@ namespace Calretro.Tests
                 () => Scenes.Turret<EnemyShootRotate>("turret", new Vector2(6, 3f)),
                 () => Scenes.Thrower(new Vector2(6, 0.4f)) })
             {
-                var guy = Arena();
-                Add(make);
+                var guy = World.Arena();
+                World.Add(make);
                 Assert.True(Engine.RunUntil(() => guy.isDie, 300));
             }
         }
@@ -112,8 +103,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheRocketmanFliesAtThePlayerAndBlowsUp()
         {
-            var guy = Arena();
-            var rocket = Add(() => Scenes.Rocketman(new Vector2(8, 1f)));
+            var guy = World.Arena();
+            var rocket = World.Add(() => Scenes.Rocketman(new Vector2(8, 1f)));
             Assert.True(Engine.RunUntil(() => guy.isDie, 200));
             Assert.False(rocket.gameObject.activeSelf);
             Assert.True(rocket.transform.position.x < 3f);
@@ -123,8 +114,8 @@ namespace Calretro.Tests
         [Fact]
         public void HazardsHurtOnTouchAndWhenTheySeeThePlayer()
         {
-            var guy = Arena();
-            var box = Add(() => Scenes.LiveBox(new Vector2(3, 0.5f)));
+            var guy = World.Arena();
+            var box = World.Add(() => Scenes.LiveBox(new Vector2(3, 0.5f)));
             Input.Press(KeyCode.RightArrow);
             Assert.True(Engine.RunUntil(() => guy.isDie, 100));
             Input.Release(KeyCode.RightArrow);
@@ -133,21 +124,21 @@ namespace Calretro.Tests
             Assert.False(box.gameObject.activeSelf);
             Assert.NotNull(Shown("box_parts"));
 
-            guy = Arena();
-            Add(() => Scenes.Spikes(new Vector2(2, 0.2f)));
+            guy = World.Arena();
+            World.Add(() => Scenes.Spikes(new Vector2(2, 0.2f)));
             guy.transform.position = new Vector3(2, 0.6f, 0);
             Assert.True(Engine.RunUntil(() => guy.isDie, 10));
 
-            guy = Arena();
-            var watcher = Add(() => Scenes.Watcher(new Vector2(6, 4f)));
+            guy = World.Arena();
+            var watcher = World.Add(() => Scenes.Watcher(new Vector2(6, 4f)));
             Engine.Frames(10);
             Assert.Equal("idle", Clip(watcher));
             guy.transform.position = new Vector3(6, 0.6f, 0);
             Assert.True(Engine.RunUntil(() => guy.isDie, 20));
             Assert.Equal("attack", Clip(watcher));
 
-            guy = Arena();
-            var mine = Add(() => Scenes.Mine(new Vector2(4, 0.15f)));
+            guy = World.Arena();
+            var mine = World.Add(() => Scenes.Mine(new Vector2(4, 0.15f)));
             Engine.Frames(10);
             Assert.True(mine.gameObject.activeSelf);
             guy.transform.position = new Vector3(2.5f, 0.6f, 0);
@@ -158,16 +149,16 @@ namespace Calretro.Tests
         [Fact]
         public void ABoxFallsOnThePlayerAndBreaksABoxOnABoxFallsWhenTheLowerBreaks()
         {
-            var guy = Arena();
-            var box = Add(() => Scenes.Box<Box>("box", new Vector2(0, 6)));
+            var guy = World.Arena();
+            var box = World.Add(() => Scenes.Box<Box>("box", new Vector2(0, 6)));
             Assert.True(Engine.RunUntil(() => guy.isDie, 200));
             Engine.Frames(2);
             Assert.False(box.gameObject.activeSelf);
             Assert.NotNull(Shown("box_parts"));
 
-            Arena(-5);
-            var lower = Add(() => Scenes.Box<Box>("lower", new Vector2(3, 2)));
-            var upper = Add(() => Scenes.Box<Box>("upper", new Vector2(3, 5)));
+            World.Arena(-5);
+            var lower = World.Add(() => Scenes.Box<Box>("lower", new Vector2(3, 2)));
+            var upper = World.Add(() => Scenes.Box<Box>("upper", new Vector2(3, 5)));
             Assert.True(Engine.RunUntil(() => On(lower, Box.FX_BOX_FELL), 50));
             Engine.RunSeconds(2);
             Assert.Equal(0.5f, lower.transform.position.y, 1);
@@ -180,9 +171,9 @@ namespace Calretro.Tests
         [Fact]
         public void BoxCrushCrushesTheWalkerAndThePlayerUnderItAndStopsOnTheGround()
         {
-            var guy = Arena(-5);
-            var walker = Add(() => Scenes.Kamikaze(new Vector2(5, 0.6f)));
-            var crush = Add(() => Scenes.Box<BoxCrush>("crush", new Vector2(5, 6)));
+            var guy = World.Arena(-5);
+            var walker = World.Add(() => Scenes.Kamikaze(new Vector2(5, 0.6f)));
+            var crush = World.Add(() => Scenes.Box<BoxCrush>("crush", new Vector2(5, 6)));
             Assert.True(Engine.RunUntil(() => !walker.gameObject.activeSelf, 200));
             Assert.NotNull(Shown("remains_crushed"));
             Assert.True(Engine.RunUntil(() => crush.transform.position.y < 0.6f, 200));
@@ -193,8 +184,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheCrusherCrushesThePlayerAgainstTheFloorNotInTheAir()
         {
-            var guy = Arena(5);
-            var crusher = Add(() => Scenes.Crusher(new Vector2(5, 4)));
+            var guy = World.Arena(5);
+            var crusher = World.Add(() => Scenes.Crusher(new Vector2(5, 4)));
             Assert.True(Engine.RunUntil(() => { crusher.transform.position += Vector3.down * 0.05f; return guy.isDie || crusher.transform.position.y < 1.6f; }, 100));
             Assert.True(guy.isDie);
         }
@@ -202,8 +193,8 @@ namespace Calretro.Tests
         [Fact]
         public void SteppingOnTheStoneLetsOutItsWalkerThenTheStoneBreaks()
         {
-            var guy = Arena();
-            var stone = Add(() => Scenes.StepStone(new Vector2(3, 0.5f)));
+            var guy = World.Arena();
+            var stone = World.Add(() => Scenes.StepStone(new Vector2(3, 0.5f)));
             Engine.Frames(10);
             Assert.Null(Shown("enemy_walk"));
             guy.transform.position = new Vector3(3, 1.6f, 0);
@@ -215,9 +206,9 @@ namespace Calretro.Tests
         [Fact]
         public void TheSpringThrowsThePlayerAndAWalkerUp()
         {
-            var guy = Arena(-8);
+            var guy = World.Arena(-8);
             Engine.Build(() => { Scenes.Box<BoxSpring>("spring", new Vector2(3, 0.5f)).springSpeed = new Vector2(0, 12); Scenes.Box<BoxSpring>("spring", new Vector2(20, 0.5f)).springSpeed = new Vector2(0, 12); });
-            var walker = Add(() => Scenes.Kamikaze(new Vector2(20, 1.6f)));
+            var walker = World.Add(() => Scenes.Kamikaze(new Vector2(20, 1.6f)));
             Engine.Frames(10);
             guy.transform.position = new Vector3(3, 1.6f, 0);
             Assert.True(Engine.RunUntil(() => guy.transform.position.y > 3f && walker.transform.position.y > 3f, 100));
@@ -226,9 +217,9 @@ namespace Calretro.Tests
         [Fact]
         public void TheBeltCarriesThePlayerAndABox()
         {
-            var guy = Arena(8);
-            Add(() => Scenes.Belt(new Vector2(10, 0.25f), 0.05f));
-            var box = Add(() => Scenes.Box<Box>("box", new Vector2(11, 3)));
+            var guy = World.Arena(8);
+            World.Add(() => Scenes.Belt(new Vector2(10, 0.25f), 0.05f));
+            var box = World.Add(() => Scenes.Box<Box>("box", new Vector2(11, 3)));
             guy.transform.position = new Vector3(8, 1.1f, 0);
             Engine.RunSeconds(0.6f);
             Assert.True(guy.transform.position.x > 9f);
@@ -238,8 +229,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheFloaterWandersInItsArea()
         {
-            Arena();
-            var floater = Add(() => Scenes.Floater(new Vector2(5, 4)));
+            World.Arena();
+            var floater = World.Add(() => Scenes.Floater(new Vector2(5, 4)));
             float minX = 5, maxX = 5, minY = 4, maxY = 4;
             for (int i = 0; i < 300; i++)
             {
@@ -260,12 +251,12 @@ namespace Calretro.Tests
         [Fact]
         public void BossL4ShootsChargesIntoTheWallIsDizzyTiresAtHalfEnergyAndDies()
         {
-            var guy = Arena(5);
-            var boss = Add(() => Scenes.L4Boss(new Vector2(10, 1.1f)));
+            var guy = World.Arena(5);
+            var boss = World.Add(() => Scenes.L4Boss(new Vector2(10, 1.1f)));
             Assert.True(Engine.RunUntil(() => guy.isDie, 400));
 
-            guy = Arena(-1); // seen from behind the arena's left wall, out of reach
-            boss = Add(() => Scenes.L4Boss(new Vector2(10, 1.1f)));
+            guy = World.Arena(-1); // seen from behind the arena's left wall, out of reach
+            boss = World.Add(() => Scenes.L4Boss(new Vector2(10, 1.1f)));
             Assert.True(Plays(boss, "Attack_Normal"));
             Assert.True(Plays(boss, "Run"));
             Assert.True(Plays(boss, "HitWall"));
@@ -293,8 +284,8 @@ namespace Calretro.Tests
         [Fact]
         public void BossL2StartsWhenThePlayerComesInDrillsTheWallGoesMadAndBlowsUp()
         {
-            var guy = Arena();
-            var boss = Add(() => Scenes.L2Boss(30));
+            var guy = World.Arena();
+            var boss = World.Add(() => Scenes.L2Boss(30));
             Engine.RunSeconds(1);
             Assert.Equal(30f, boss.transform.position.x);
             guy.transform.position = new Vector3(9, 0.6f, 0);
@@ -318,15 +309,15 @@ namespace Calretro.Tests
         [Fact]
         public void BossL7WakesWhenTheGeneratorBreaksRisesAttacksComesDownForItsHoldersAndBlowsUp()
         {
-            var guy = Arena(20);
-            var machine = Add(() => Scenes.L7Boss(20));
+            var guy = World.Arena(20);
+            var machine = World.Add(() => Scenes.L7Boss(20));
             Engine.RunSeconds(1);
             Assert.Equal(3f, machine.transform.position.y);
             Hit(GameObject.Find("generator").transform, 2);
             Assert.True(Engine.RunUntil(() => guy.isDie, 120)); // its engine's beam burns the player under it as it rises
 
-            guy = Arena(-8); // out of reach
-            machine = Add(() => Scenes.L7Boss(20));
+            guy = World.Arena(-8); // out of reach
+            machine = World.Add(() => Scenes.L7Boss(20));
             var m = machine.transform;
             Func<string, string, bool> at = (path, state) => m.Find(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
             Func<bool> atBottom = () => at("down", "downpart_open") && m.position.y < 2.1f;
@@ -353,8 +344,8 @@ namespace Calretro.Tests
         [Fact]
         public void HitsFlashTakeEnergyByTheirPowerAndTheRemainsFollowTheKindOfHit()
         {
-            Arena(-8);
-            var saws = new[] { 10f, 14f, 18f }.Select(x => Add(() => Scenes.Chainsaw(new Vector2(x, 0.6f)))).ToArray();
+            World.Arena(-8);
+            var saws = new[] { 10f, 14f, 18f }.Select(x => World.Add(() => Scenes.Chainsaw(new Vector2(x, 0.6f)))).ToArray();
             var flash = saws[0].transform.Find("sprite").GetComponent<Renderer>().material;
             Engine.Frames(2);
             Hit(saws[0], 1);
@@ -366,7 +357,7 @@ namespace Calretro.Tests
             Engine.Frames(2);
             Assert.All(saws, s => Assert.False(s.gameObject.activeSelf));
             foreach (var name in new[] { "remains", "remains_crushed", "remains_burnt" }) Assert.NotNull(Shown(name));
-            var shooter = Add(() => Scenes.Shooter(new Vector2(30, 0.6f)));
+            var shooter = World.Add(() => Scenes.Shooter(new Vector2(30, 0.6f)));
             shooter.indestructible = true;
             Engine.Frames(2);
             Hit(shooter, 100);
@@ -377,9 +368,9 @@ namespace Calretro.Tests
         [Fact]
         public void GroundBetweenHidesThePlayerFromTheShooter()
         {
-            var guy = Arena();
-            Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
-            var wall = Add(() => Scenes.Block("wall", new Vector2(3, 1), new Vector2(0.5f, 2)));
+            var guy = World.Arena();
+            World.Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
+            var wall = World.Add(() => Scenes.Block("wall", new Vector2(3, 1), new Vector2(0.5f, 2)));
             Engine.RunSeconds(3);
             Assert.False(guy.isDie);
             wall.gameObject.SetActive(false);
@@ -389,7 +380,7 @@ namespace Calretro.Tests
         [Fact]
         public void ACrushingBoxBreaksAPlainBoxButStandsOnANoCrushBox()
         {
-            Arena(-8);
+            World.Arena(-8);
             Box plain = null, noCrush = null;
             BoxCrush first = null, second = null;
             Engine.Build(() =>

@@ -19,14 +19,6 @@ namespace Calretro.Tests
     {
         public void Dispose() { Assert.Empty(Engine.Errors); }
 
-        static Guy Arena(float x = 0)
-        {
-            World.Menu();
-            Engine.RegisterScene("arena", () => Scenes.Arena(x));
-            Engine.LoadScene("arena");
-            Engine.Frames(2);
-            return UnityEngine.Object.FindObjectOfType<Guy>();
-        }
 
         static Guy Level()
         {
@@ -36,14 +28,13 @@ namespace Calretro.Tests
             return UnityEngine.Object.FindObjectOfType<Guy>();
         }
 
-        static T Add<T>(Func<T> make) { T t = default(T); Engine.Build(() => t = make()); return t; }
 
         static BoxUnit Box(float x) { return Scenes.Box<BoxUnit>("box", new Vector2(x, 0.5f)); }
 
         // the guy takes the floor gun of that kind put under him and turns right
         static void Take(Guy guy, GunsList type)
         {
-            var gun = Add(() => Scenes.FloorGun(type, guy.transform.position));
+            var gun = World.Add(() => Scenes.FloorGun(type, guy.transform.position));
             Assert.True(Engine.RunUntil(() => !gun.gameObject.activeSelf, 100));
             Hold(KeyCode.RightArrow, 0.02f);
         }
@@ -75,8 +66,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheBigGunTakesBothHandsFiresFlingingShellsAndIsThrown()
         {
-            var guy = Arena();
-            var walker = Add(() => Scenes.Kamikaze(new Vector2(10, 0.6f)));
+            var guy = World.Arena();
+            var walker = World.Add(() => Scenes.Kamikaze(new Vector2(10, 0.6f)));
             Take(guy, GunsList.GB_mini);
             Assert.Equal("G_BIG_mini", guy.mgGuns.ActiveGunNameBig);
             Assert.Equal(1, guy.mgGuns.anyActiveCount);
@@ -99,7 +90,7 @@ namespace Calretro.Tests
         [Fact]
         public void AHandGunThrowsTheBigGunAndTheBigGunBothHandGuns()
         {
-            var guy = Arena();
+            var guy = World.Arena();
             Take(guy, GunsList.uzi);
             Take(guy, GunsList.heavy);
             Take(guy, GunsList.GB_turret);
@@ -114,7 +105,7 @@ namespace Calretro.Tests
         [Fact]
         public void TheBigTurretsShellGoesThroughEveryBoxOnItsWayAndStopsAtTheWall()
         {
-            var guy = Arena();
+            var guy = World.Arena();
             BoxUnit[] boxes = null;
             Engine.Build(() => { boxes = new[] { Box(3), Box(5), Box(9) }; Scenes.Block("wall", new Vector2(7, 1), new Vector2(1, 2)); });
             Take(guy, GunsList.GB_turret);
@@ -128,8 +119,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheLaserKillsAlongItsBeamAndHidesItWhenFireIsLetGo()
         {
-            var guy = Arena();
-            var walker = Add(() => Scenes.Kamikaze(new Vector2(7, 0.6f)));
+            var guy = World.Arena();
+            var walker = World.Add(() => Scenes.Kamikaze(new Vector2(7, 0.6f)));
             Take(guy, GunsList.SH_laser);
             Assert.Equal("SH_laser_gun", guy.mgGuns.ActiveGunNameA);
             var beam = guy.transform.Find("guns/guns 1/SH_laser_gun/right/sprite_gun/laser");
@@ -149,8 +140,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheLaserStopsAtTheGround()
         {
-            var guy = Arena();
-            var box = Add(() => { Scenes.Block("wall", new Vector2(4, 1), new Vector2(1, 2)); return Box(6); });
+            var guy = World.Arena();
+            var box = World.Add(() => { Scenes.Block("wall", new Vector2(4, 1), new Vector2(1, 2)); return Box(6); });
             Take(guy, GunsList.SH_laser);
             Input.Press(KeyCode.X);
             Engine.RunSeconds(1);
@@ -164,7 +155,7 @@ namespace Calretro.Tests
         [Fact]
         public void TheL4GrenadeLauncherLobsItsBombOntoItsTarget()
         {
-            var guy = Arena(4);
+            var guy = World.Arena(4);
             BossL4 boss = null;
             Engine.Build(() => Scenes.Launcher((boss = Scenes.L4Boss(new Vector2(12, 1.1f))).transform.Find("guns")));
             boss.enabled = false; // its guns manager alone, told what to shoot at
@@ -216,8 +207,8 @@ namespace Calretro.Tests
         [Fact]
         public void TheTurretsRocketBlowsUpOnThePlayerAndTheBlastBreaksTheBoxBeside()
         {
-            var guy = Arena();
-            var box = Add(() => { Scenes.RocketTurret(new Vector2(8, 0.4f)); return Box(-1.2f); });
+            var guy = World.Arena();
+            var box = World.Add(() => { Scenes.RocketTurret(new Vector2(8, 0.4f)); return Box(-1.2f); });
             Assert.True(Engine.RunUntil(() => guy.isDie, 300));
             var blast = Shown("rocket_blast");
             Assert.True(Mathf.Abs(blast.transform.position.x - guy.transform.position.x) < 1f);
@@ -228,9 +219,9 @@ namespace Calretro.Tests
         [Fact]
         public void ARocketIsHarmlessForASecondThenTurnsToThePlayer()
         {
-            var guy = Arena();
+            var guy = World.Arena();
             Engine.Frames(2);
-            var rocket = PoolManager.Instance.Pull(Add(() => Scenes.Rocket()), new Vector3(-2, 0.3f, 0), Quaternion.identity);
+            var rocket = PoolManager.Instance.Pull(World.Add(() => Scenes.Rocket()), new Vector3(-2, 0.3f, 0), Quaternion.identity);
             rocket.GetComponent<BulletBase>().Direction = Vector3.right;
             Engine.RunSeconds(0.8f);
             Assert.True(rocket.transform.position.x > 1f); // through him
@@ -242,8 +233,8 @@ namespace Calretro.Tests
         [Fact]
         public void APuddleSplashesOnceWhereAUnitComesIn()
         {
-            var guy = Arena();
-            Add(() => Scenes.Puddle(3));
+            var guy = World.Arena();
+            World.Add(() => Scenes.Puddle(3));
             Engine.Frames(2);
             Assert.Null(Shown("splash"));
             Put(guy, 3f);
@@ -258,8 +249,8 @@ namespace Calretro.Tests
         [Fact]
         public void ABulletLeavingAtTheScreensEdgeComesBackFromTheOther()
         {
-            var guy = Arena(36);
-            var box = Add(() => { Scenes.ScreenWrap(-9, 39); return Box(-6); });
+            var guy = World.Arena(36);
+            var box = World.Add(() => { Scenes.ScreenWrap(-9, 39); return Box(-6); });
             Take(guy, GunsList.uzi);
             Input.Press(KeyCode.X);
             Assert.True(Engine.RunUntil(() => Shown("bullet") != null && Shown("bullet").transform.position.x < 0, 60));
@@ -270,8 +261,8 @@ namespace Calretro.Tests
         [Fact]
         public void DownHeldStillLoadsTheSuicideThatBlowsThePlayerUp()
         {
-            var guy = Arena();
-            var box = Add(() => Box(1.5f));
+            var guy = World.Arena();
+            var box = World.Add(() => Box(1.5f));
             var views = guy.transform.Find("suicide/views");
             Input.Press(KeyCode.DownArrow);
             Engine.RunSeconds(0.2f);
@@ -289,7 +280,7 @@ namespace Calretro.Tests
         [Fact]
         public void TheSuicideNeedsDownHeldLongAndTheGuyStill()
         {
-            var guy = Arena();
+            var guy = World.Arena();
             Hold(KeyCode.DownArrow, 1f);
             Engine.RunSeconds(2);
             Assert.False(guy.isDie);

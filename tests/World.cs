@@ -34,6 +34,19 @@ namespace Calretro.Tests
             Engine.Frames(2);
         }
 
+        /// <summary>An arena (ground, walls, pool and the player) as the test's scene.</summary>
+        public static Calretro.Game.Units.Player.Guy Arena(float x = 0)
+        {
+            Menu();
+            Engine.RegisterScene("arena", () => Scenes.Arena(x));
+            Engine.LoadScene("arena");
+            Engine.Frames(2);
+            return Object.FindObjectOfType<Calretro.Game.Units.Player.Guy>();
+        }
+
+        /// <summary>Something built into the running scene, as a prefab instantiated there.</summary>
+        public static T Add<T>(System.Func<T> make) { T t = default(T); Engine.Build(() => t = make()); return t; }
+
         public static T Find<T>(string path) where T : Component
         {
             return GameObject.Find(path).GetComponent<T>();
