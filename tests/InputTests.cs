@@ -56,9 +56,9 @@ namespace Calretro.Tests
                 SingleTemp<MenuManager>.instance.ShowMenu(World.Find<Menu>("Canvas/Controls"));
                 Engine.Frames(5);
                 EventSystem.current.SetSelectedGameObject(GameObject.Find("Canvas/Controls/Key1/Input_UP"));
-                MenuTests.Type(KeyCode.Return);
-                MenuTests.Type(KeyCode.Z);
-                MenuTests.Type(KeyCode.Escape);
+                World.Type(KeyCode.Return);
+                World.Type(KeyCode.Z);
+                World.Type(KeyCode.Escape);
                 World.Restart();
                 Assert.Equal(KeyCode.Z, InputControl.instance.keyboardFirst.KeyUp);
                 Assert.Equal(KeyCode.UpArrow, InputControl.instance.keyboardFirst.KeyJump);

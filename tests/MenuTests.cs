@@ -9,27 +9,19 @@ namespace Calretro.Tests
     {
         static string Selected() { return EventSystem.current.currentSelectedGameObject.name; }
 
-        public static void Type(KeyCode key)
-        {
-            Input.Press(key);
-            Engine.Frames(3);
-            Input.Release(key);
-            Engine.Frames(10);
-        }
-
         [Fact]
         public void KeysMoveTheSelectionOpenAMenuAndGoBack()
         {
             World.Menu();
             Engine.Frames(5);
             Assert.Equal("ButtonStart", Selected());
-            Type(KeyCode.DownArrow);
+            World.Type(KeyCode.DownArrow);
             Assert.Equal("ButtonOptions", Selected());
-            Type(KeyCode.Return);
+            World.Type(KeyCode.Return);
             Assert.True(World.Find<Menu>("Canvas/Options").IsOpen);
             Assert.False(World.Find<Menu>("Canvas/MainMenu").IsOpen);
             Assert.Equal("ButtonBack", Selected());
-            Type(KeyCode.Escape);
+            World.Type(KeyCode.Escape);
             Assert.True(World.Find<Menu>("Canvas/MainMenu").IsOpen);
             Assert.Equal("ButtonOptions", Selected());
         }
@@ -39,10 +31,10 @@ namespace Calretro.Tests
         {
             World.Menu();
             Engine.Frames(5);
-            Type(KeyCode.Return);
+            World.Type(KeyCode.Return);
             Assert.True(World.Find<Menu>("Canvas/Levels").IsOpen);
             Assert.Equal("level1", Selected());
-            Type(KeyCode.Return);
+            World.Type(KeyCode.Return);
             Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "level_1"));
             Assert.True(Calretro.Game.Fx.FxLoaderView.instance.isShow);
             Engine.RunSeconds(3);

@@ -9,7 +9,7 @@ using Calretro.Game.Units.Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Calretro.Tests.MenuTests;
+using static Calretro.Tests.World;
 
 namespace Calretro.Tests
 {

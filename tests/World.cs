@@ -47,6 +47,15 @@ namespace Calretro.Tests
         /// <summary>Something built into the running scene, as a prefab instantiated there.</summary>
         public static T Add<T>(System.Func<T> make) { T t = default(T); Engine.Build(() => t = make()); return t; }
 
+        /// <summary>A key typed: held a few frames, then let go.</summary>
+        public static void Type(KeyCode key)
+        {
+            Input.Press(key);
+            Engine.Frames(3);
+            Input.Release(key);
+            Engine.Frames(10);
+        }
+
         public static T Find<T>(string path) where T : Component
         {
             return GameObject.Find(path).GetComponent<T>();
