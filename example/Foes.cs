@@ -48,12 +48,7 @@ namespace Calretro.Example
         // Ground from -10 to 40 between two walls, the player at x, the pool: what every arena stands on.
         public static Guy Arena(float x = 0)
         {
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerPlayer);
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerEnemy);
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerIgnorePlayer);
-            Obj("PoolManager", null, typeof(PoolManager));
-            prefabs = Obj("prefabs", null).transform;
-            prefabs.gameObject.SetActive(false);
+            Stage();
             ground = Block("ground", new Vector2(15, -0.5f), new Vector2(52, 1));
             Block("wall_left", new Vector2(-10.5f, 6), new Vector2(1, 12));
             Block("wall_right", new Vector2(40.5f, 6), new Vector2(1, 12));

@@ -33,9 +33,9 @@ namespace Calretro.Example
         static readonly GunsList[] handGuns = { GunsList.uzi, GunsList.heavy, GunsList.shoot };
         static Transform prefabs;
 
-        // x: -12 wall, -9 jetpack, -7 grenades, -5 boots, -3 helmet, -1.5 shotgun, 0 start, 2 uzi, 4 coin, 6 crate,
-        // 14 walker, 24..28 ledge (3 high) with a heavy gun on top, 34 wall.
-        static void LevelContent(Transform hud)
+        // What every stage holds: the layers the player doesn't collide with, the pool with the thrown guns, and the
+        // inactive "prefabs" object.
+        static void Stage()
         {
             Physics2D.IgnoreLayerCollision(LayerPlayer, LayerPlayer);
             Physics2D.IgnoreLayerCollision(LayerPlayer, LayerEnemy);
@@ -43,8 +43,15 @@ namespace Calretro.Example
             var pool = Obj("PoolManager", null, typeof(PoolManager)).GetComponent<PoolManager>();
             prefabs = Obj("prefabs", null).transform;
             prefabs.gameObject.SetActive(false);
-            pool.prefabs = new[] { GunsList.uzi, GunsList.heavy, GunsList.shoot }.Select(t => FloorGun(t, Vector2.zero).gameObject).ToArray();
+            pool.prefabs = handGuns.Select(t => FloorGun(t, Vector2.zero).gameObject).ToArray();
             foreach (var thrown in pool.prefabs) thrown.transform.SetParent(prefabs, false);
+        }
+
+        // x: -12 wall, -9 jetpack, -7 grenades, -5 boots, -3 helmet, -1.5 shotgun, 0 start, 2 uzi, 4 coin, 6 crate,
+        // 14 walker, 24..28 ledge (3 high) with a heavy gun on top, 34 wall.
+        static void LevelContent(Transform hud)
+        {
+            Stage();
 
             Block("ground", new Vector2(11, -0.5f), new Vector2(48, 1));
             Block("wall_left", new Vector2(-12.5f, 5), new Vector2(1, 10));

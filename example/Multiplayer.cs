@@ -197,15 +197,8 @@ namespace Calretro.Example
         // its points and the player prefab of each character (its id is the character's).
         static void MultiLevel(bool coOp, params float[] points)
         {
-            var fade = Obj("fade_start", null, typeof(Animator));
-            fade.tag = "fade_start";
-            fade.GetComponent<Animator>().SetStateTable("fade");
-            fade.GetComponent<Animator>().AddTimedTransition("fade", 1f, "Fade_start");
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerPlayer);
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerIgnorePlayer);
-            Obj("PoolManager", null, typeof(PoolManager));
-            prefabs = Obj("prefabs", null).transform;
-            prefabs.gameObject.SetActive(false);
+            FadeStart();
+            Stage();
             Block("ground", new Vector2(0, -0.5f), new Vector2(30, 1));
             Block("wall_left", new Vector2(-15.5f, 5), new Vector2(1, 10));
             Block("wall_right", new Vector2(15.5f, 5), new Vector2(1, 10));

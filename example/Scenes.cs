@@ -135,13 +135,18 @@ namespace Calretro.Example
             return menu;
         }
 
-        // A level: its "fade_start" Animator reaches "Fade_start" when the level's fade-in has played.
-        static void Level()
+        // A level's "fade_start" Animator reaches "Fade_start" when the level's fade-in has played.
+        static void FadeStart()
         {
             var fade = Obj("fade_start", null, typeof(Animator));
             fade.tag = "fade_start";
             fade.GetComponent<Animator>().SetStateTable("fade");
             fade.GetComponent<Animator>().AddTimedTransition("fade", 1f, "Fade_start");
+        }
+
+        static void Level()
+        {
+            FadeStart();
 
             // The HUD canvas with the dialog box, and the level's opening dialog.
             var hud = Obj("HUD", null, typeof(RectTransform), typeof(Canvas)).transform;

@@ -45,17 +45,8 @@ namespace Calretro.Example
 
         static void StoreHouse()
         {
-            var fade = Obj("fade_start", null, typeof(Animator));
-            fade.tag = "fade_start";
-            fade.GetComponent<Animator>().SetStateTable("fade");
-            fade.GetComponent<Animator>().AddTimedTransition("fade", 1f, "Fade_start");
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerPlayer);
-            Physics2D.IgnoreLayerCollision(LayerPlayer, LayerIgnorePlayer);
-            var pool = Obj("PoolManager", null, typeof(PoolManager)).GetComponent<PoolManager>();
-            prefabs = Obj("prefabs", null).transform;
-            prefabs.gameObject.SetActive(false);
-            pool.prefabs = handGuns.Select(t => FloorGun(t, Vector2.zero).gameObject).ToArray();
-            foreach (var thrown in pool.prefabs) thrown.transform.SetParent(prefabs, false);
+            FadeStart();
+            Stage();
 
             Block("ground", new Vector2(4, -0.5f), new Vector2(22, 1));
             Block("wall_left", new Vector2(-6.5f, 5), new Vector2(1, 10));
