@@ -22,6 +22,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Calretro.Tests.World;
+
 namespace Calretro.Tests
 {
     public class FlowTests : System.IDisposable
@@ -40,12 +42,6 @@ namespace Calretro.Tests
             Scenes.touchGui = touch;
             World.Menu();
             return Play();
-        }
-
-        static void Put(Guy guy, float x, float y = 0.6f)
-        {
-            guy.transform.position = new Vector3(x, y, 0);
-            Engine.Frames(3);
         }
 
         static void Tap(params KeyCode[] keys)

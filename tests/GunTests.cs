@@ -13,6 +13,8 @@ using UnityEngine;
 using Xunit;
 using BoxUnit = Calretro.Game.Units.Enemys.Box.Box;
 
+using static Calretro.Tests.World;
+
 namespace Calretro.Tests
 {
     public class GunTests : IDisposable
@@ -37,12 +39,6 @@ namespace Calretro.Tests
             var gun = World.Add(() => Scenes.FloorGun(type, guy.transform.position));
             Assert.True(Engine.RunUntil(() => !gun.gameObject.activeSelf, 100));
             Hold(KeyCode.RightArrow, 0.02f);
-        }
-
-        static void Put(Guy guy, float x, float y = 0.6f)
-        {
-            guy.transform.position = new Vector3(x, y, 0);
-            Engine.Frames(3);
         }
 
         static void Hold(KeyCode key, float seconds)

@@ -11,6 +11,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Calretro.Tests.World;
+
 namespace Calretro.Tests
 {
     public class PlayerTests : System.IDisposable
@@ -24,27 +26,6 @@ namespace Calretro.Tests
             Engine.LoadScene("level_1");
             Engine.RunSeconds(1);
             return Object.FindObjectOfType<Guy>();
-        }
-
-        static void Put(Guy guy, float x, float y = 0.6f)
-        {
-            guy.transform.position = new Vector3(x, y, 0);
-            Engine.Frames(3);
-        }
-
-        static void Tap(KeyCode key)
-        {
-            Input.Press(key);
-            Engine.Frames(3);
-            Input.Release(key);
-            Engine.Frames(3);
-        }
-
-        static void Hold(KeyCode key, float seconds)
-        {
-            Input.Press(key);
-            Engine.RunSeconds(seconds);
-            Input.Release(key);
         }
 
         static int Shown(string path)

@@ -12,6 +12,8 @@ using UnityEngine.UI;
 using Xunit;
 using Achieve = Calretro.Game.SteamAchievements.SteamAchieveManager.AchieveNames;
 
+using static Calretro.Tests.World;
+
 namespace Calretro.Tests
 {
     public class ShopTests : System.IDisposable
@@ -32,20 +34,6 @@ namespace Calretro.Tests
             World.Find<Button>("ButtonStore").OnSubmit(null);
             Assert.True(Engine.RunUntil(() => Application.loadedLevelName == Scenes.StoreHouseScene, 300));
             Engine.RunSeconds(1);
-        }
-
-        static void Put(Guy guy, float x)
-        {
-            guy.transform.position = new Vector3(x, 0.6f, 0);
-            Engine.Frames(3);
-        }
-
-        static void Tap(KeyCode key)
-        {
-            Input.Press(key);
-            Engine.Frames(3);
-            Input.Release(key);
-            Engine.Frames(3);
         }
 
         static Guy OpenShop(Guy guy)

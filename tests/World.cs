@@ -56,6 +56,30 @@ namespace Calretro.Tests
             Engine.Frames(10);
         }
 
+        /// <summary>The player put at a place, and a few frames run.</summary>
+        public static void Put(Calretro.Game.Units.Player.Guy guy, float x, float y = 0.6f)
+        {
+            guy.transform.position = new Vector3(x, y, 0);
+            Engine.Frames(3);
+        }
+
+        /// <summary>A key tapped: a few frames held, a few let go.</summary>
+        public static void Tap(KeyCode key)
+        {
+            Input.Press(key);
+            Engine.Frames(3);
+            Input.Release(key);
+            Engine.Frames(3);
+        }
+
+        /// <summary>A key held for a while.</summary>
+        public static void Hold(KeyCode key, float seconds)
+        {
+            Input.Press(key);
+            Engine.RunSeconds(seconds);
+            Input.Release(key);
+        }
+
         public static T Find<T>(string path) where T : Component
         {
             return GameObject.Find(path).GetComponent<T>();
