@@ -1,6 +1,7 @@
 // The scenes' content, as the game's scene files would hold it: objects with the game's own components and
 // the values set on them in the editor. The Animators get the state tables of their controllers.
 using System;
+using System.Linq;
 using Calretro.Game.Adverts;
 using Calretro.Game.ControlPad;
 using Calretro.Game.Fx;
@@ -60,6 +61,22 @@ namespace Calretro.Example
             var b = Obj(name, parent, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
             Label("Text", b.transform, text, languageId);
             return b;
+        }
+
+        // A sprite asset with no picture.
+        static UnityEngine.Sprite Blank(string name)
+        {
+            var sprite = UnityEngine.Sprite.Create(null, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
+        // An EventTrigger's entry, as set in the Inspector.
+        static EventTrigger.Entry On(EventTriggerType id, UnityEngine.Events.UnityAction<BaseEventData> call)
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddListener(call);
+            return entry;
         }
 
         // The persistent managers the first scene holds; each keeps itself across scenes.
@@ -181,6 +198,11 @@ namespace Calretro.Example
             MultiplayerButtons(main.transform, canvas, central, menus);
             ButtonWith("ButtonExit", main.transform, "Exit", "menu_exit").onClick.AddListener(central.OnButtonExit);
             Column(main.transform);
+            // The title above the buttons: a picture for each language the game's texts are in (blank placeholders).
+            var title = Obj("Title", main.transform, typeof(RectTransform), typeof(Image));
+            title.transform.localPosition = new Vector3(0, 150, 0);
+            title.AddComponent<LanguageImgUI>().units = new[] { SystemLanguage.English, SystemLanguage.Polish }
+                .Select(lang => new LanguageImgUI.LangImg { lang = lang, img = Blank("title_" + lang) }).ToArray();
             var levels = Levels(canvas);
             start.onClick.AddListener(() => central.OnButtonStartCampain(levels));
             menus.currentMenu = main;
@@ -194,11 +216,19 @@ namespace Calretro.Example
             Label("FullscreenLabel", options.transform, "Fullscreen", "menu_fullscreen");
             var full = ButtonWith("ButtonFullscreen", options.transform, "?");
             full.onClick.AddListener(full.gameObject.AddComponent<UIFullscreen>().ChangeFullScreen);
-            var res = Obj("Resolution", options.transform, typeof(RectTransform));
+            // The resolution row: while selected, left/right change it (its navigation is up/down only); submit sets it.
+            var res = Obj("Resolution", options.transform, typeof(RectTransform), typeof(Selectable));
+            res.GetComponent<Selectable>().navigation = new Navigation { mode = Navigation.Mode.Vertical };
             Label("Text", res.transform, "?");
             Obj("left", res.transform, typeof(RectTransform), typeof(Image));
             Obj("right", res.transform, typeof(RectTransform), typeof(Image));
-            res.AddComponent<UIUnitLabelRes>();
+            var resLabel = res.AddComponent<UIUnitLabelRes>();
+            var resSet = res.AddComponent<UIUnitSetRes>();
+            resSet.labelResolution = resLabel;
+            var resEvents = res.AddComponent<EventTrigger>().triggers;
+            resEvents.Add(On(EventTriggerType.Select, e => resSet.CanChangeResolution()));
+            resEvents.Add(On(EventTriggerType.Deselect, e => resSet.StopChane()));
+            resEvents.Add(On(EventTriggerType.Submit, e => resLabel.ConfirmSelected()));
             var music = Obj("MusicVolume", options.transform, typeof(RectTransform), typeof(Slider), typeof(UIMusic));
             music.GetComponent<Slider>().onValueChanged.AddListener(v => music.GetComponent<UIMusic>().OnChangeVolume());
             var sound = Obj("SoundVolume", options.transform, typeof(RectTransform), typeof(Slider), typeof(UISound));
