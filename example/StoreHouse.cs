@@ -1,7 +1,9 @@
 // The store house: the main menu's "Store" loads it. The player, a reward-ad terminal whose reward is a coin for the
 // shop, the shop counter with its screen (weapons, furnishings, schematics), a bin for unwanted guns, the bought
-// furnishings on show, the achievement checks of a visit and a corner to find, and the achievement pop-up.
-// x: -6 wall, -5.5 corner, -2 ad terminal, 0 start, 1 rewarded coin, 2.5 shop counter, 8 bin, 14 wall.
+// furnishings on show, the achievement checks of a visit and a corner to find, the achievement pop-up, an uzi to take
+// (and throw into the bin), a lever that gives the heavy gun back, and the way out to the menu.
+// x: -6 wall, -5.5 corner, -2 ad terminal, 0 start, 1 rewarded coin, 2.5 shop counter, 5 uzi, 8 bin, 10.5 lever,
+// 13 exit, 14 wall.
 using System.Collections.Generic;
 using System.Linq;
 using Calretro.Game;
@@ -62,6 +64,11 @@ namespace Calretro.Example
             var bin = Obj("bin", null, typeof(ShopRemoveGunDetected)).GetComponent<ShopRemoveGunDetected>();
             bin.transform.position = new Vector2(8, 0.5f);
             bin.sizeArea = new Vector2(1.5f, 1.5f);
+            FloorGun(GunsList.uzi, new Vector2(5, 0.15f));
+            // Up at the lever turns on the heavy gun's return: it leaves the bought guns.
+            var giveBack = Off("give_back_heavy", 10.5f, 0.5f, typeof(ShopRemoveGun));
+            giveBack.GetComponent<ShopRemoveGun>().gun = GunsList.heavy;
+            Trigger<FxTriggerGuy>("lever", 10.5f, Turn(giveBack, true)).activeWhenPressUp = true;
             var shown = Obj("furnishings", null, typeof(FxFurnishingShow)).transform;
             Obj("trophy", shown, typeof(SpriteRenderer)).SetActive(false);
 
@@ -91,6 +98,13 @@ namespace Calretro.Example
             popup.gameObject.AddComponent<AchieveUI>();
             Shop(hud);
             LevelCamera();
+
+            // The way out: the HUD fades and the menu is loaded.
+            var exit = Obj("exit", null, typeof(TeleBetweenLevelsQuiet)).GetComponent<TeleBetweenLevelsQuiet>();
+            exit.transform.position = new Vector2(13, 1);
+            exit.area = new Vector2(1, 2);
+            exit.fadeGuyDirect = Calretro.Game.Unit.UnitBase.SideDirect.right;
+            exit.fade = hud.Find("FADE_start").GetComponent<Animator>();
         }
 
         // The counter the player walks up to, and the shop's screen on the HUD.
