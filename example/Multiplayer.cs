@@ -16,6 +16,7 @@ using Calretro.Game.Respawn;
 using Calretro.Game.Units.Boxs;
 using Calretro.Game.Units.CollectGift;
 using Calretro.Game.Units.Player;
+using Calretro.Game.Units.Player.Grenades;
 using Calretro.Game.Units.Player.Helmet;
 using Calretro.Game.Units.Player.Resurrect;
 using Calretro.Game.Units.Teleports;
@@ -225,6 +226,9 @@ namespace Calretro.Example
         static void VersusLevel(MatchTypes type)
         {
             MultiLevel(false, -12, -6, 6, 12);
+            // the grenade's blast reaches the players too, as the knife does
+            foreach (var grenade in prefabs.GetComponentsInChildren<Grenade>(true))
+                grenade.bullet.GetComponent<FxExplosion>().layers = new[] { "Units", "Enemy", "Player" };
             Obj("UnlockKnifeAndGrenade", null, typeof(UnlockKnifeAndGrenade)).GetComponent<UnlockKnifeAndGrenade>().type = type;
             var hud = Obj("GUIMP", null, typeof(RectTransform), typeof(Canvas)).transform;
             for (int p = 1; p <= 4; p++)
