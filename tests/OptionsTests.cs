@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,6 +26,33 @@ namespace Calretro.Tests
             Engine.RunSeconds(2);
             Assert.Equal(1, QualitySettings.vSyncCount);
             Assert.Equal("ON", World.Find<Text>("Canvas/Options/ButtonVSync/Text").text);
+        }
+
+        // Keys only: the row is selected from the options' Back, left/right change it while it is selected, submit sets
+        // the screen; once the selection moves on, left/right no longer change it.
+        [Fact]
+        public void TheResolutionRowChangesWithLeftAndRightWhileSelectedAndReturnSetsTheScreen()
+        {
+            Screen.SetResolution(1920, 1080, true);
+            World.Menu();
+            Engine.RunSeconds(1.2f);
+            var text = World.Find<Text>("Canvas/Options/Resolution/Text");
+            Assert.Equal("1920x1080", text.text);
+            foreach (var key in new[] { KeyCode.DownArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.DownArrow }) World.Type(key);
+            Assert.Equal("Resolution", EventSystem.current.currentSelectedGameObject.name);
+            World.Type(KeyCode.LeftArrow);
+            World.Type(KeyCode.LeftArrow);
+            Assert.Equal("1280x720", text.text);
+            World.Type(KeyCode.RightArrow);
+            Assert.Equal("1600x900", text.text);
+            Assert.Equal(1920, Screen.currentResolution.width);
+            World.Type(KeyCode.Return);
+            Assert.Equal(1600, Screen.currentResolution.width);
+            Assert.Equal(900, Screen.currentResolution.height);
+
+            World.Type(KeyCode.DownArrow);
+            World.Type(KeyCode.LeftArrow);
+            Assert.Equal("1600x900", text.text);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using Calretro.Game.ControlPad;
 using Calretro.Game.ControlPad.Pads;
 using Calretro.Game.Fx;
-using Calretro.Game.Gui.Units;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -61,7 +60,7 @@ namespace Calretro.Tests
         }
 
         [Fact]
-        public void FullscreenAndResolutionOptionsChangeTheScreen()
+        public void FullscreenOptionChangesTheScreen()
         {
             World.Menu();
             Screen.fullScreen = true;
@@ -70,12 +69,6 @@ namespace Calretro.Tests
             Assert.False(Screen.fullScreen);
             Engine.RunSeconds(1.2f);
             Assert.Equal("OFF", World.Find<Text>("Canvas/Options/ButtonFullscreen/Text").text);
-
-            var res = World.Find<UIUnitLabelRes>("Canvas/Options/Resolution");
-            res.ChangeLeft();
-            res.ConfirmSelected();
-            Assert.Equal(1600, Screen.currentResolution.width);
-            Assert.Equal("1600x900", World.Find<Text>("Canvas/Options/Resolution/Text").text);
         }
 
         [Fact]
