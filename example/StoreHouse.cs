@@ -1,7 +1,7 @@
 // The store house: the main menu's "Store" loads it. The player, a reward-ad terminal whose reward is a coin for the
 // shop, the shop counter with its screen (weapons, furnishings, schematics), a bin for unwanted guns, the bought
 // furnishings on show, the achievement checks of a visit and a corner to find, the achievement pop-up, an uzi to take
-// (and throw into the bin), a lever that gives the heavy gun back, and the way out to the menu.
+// (and throw into the bin), a lever that returns the heavy gun to the shop (off the bought guns), and the way out to the menu.
 // x: -6 wall, -5.5 corner, -2 ad terminal, 0 start, 1 rewarded coin, 2.5 shop counter, 5 uzi, 8 bin, 10.5 lever,
 // 13 exit, 14 wall.
 using System.Collections.Generic;
