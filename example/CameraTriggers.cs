@@ -1,6 +1,6 @@
 // The level's camera rig, zones and triggers: the camera's shake child and the parallax backgrounds, key hints
 // that show the bound keys, a marker and a shadow that follow the player, the HUD's help button and the touch pad;
-// right of the level a room (reached by a teleport) with its box camera limit, a camera stop zone, a scripted pan,
+// right of the level a room (reached by the checkpoint door) with its box camera limit, a camera stop zone, a scripted pan,
 // a quake, triggers, followers and animated decor.
 using System.Linq;
 using Calretro.Game.Camera;
@@ -8,6 +8,7 @@ using Calretro.Game.Fx;
 using Calretro.Game.GUI;
 using Calretro.Game.Inputs;
 using Calretro.Game.Inputs.VControl;
+using Calretro.Game.Music;
 using Calretro.Game.Triggs;
 using Calretro.Game.Units.Enemys;
 using Calretro.Game.ZoneLimit;
@@ -21,8 +22,9 @@ namespace Calretro.Example
     {
         const int LayerCamZone = 26;
 
-        // room x: 39.5 wall, 42 arrival, 45 plate, 47..51 camera stop, 53 lever, 58 camera pan, 60/61 barrels (y 4),
-        // 63 quake plate, 66 sticky floor, 69 door to the menu, 72.5 wall; camera limit box 42..70 x 1..7.
+        // room x: 39.5 wall, 42 arrival, 45 plate, 47..51 camera stop, 53 lever, 58 camera pan, 60/61 barrels (at a
+        // shot's height), 63 quake plate, 66 sticky floor, 69 door to the menu, 72 door on (Flow.cs), 72.5 wall;
+        // camera limit box 42..70 x 1..7.
         static void CameraAndTriggers(Transform hud)
         {
             for (int i = 0; i < 32; i++) if (i != LayerCamZone) Physics2D.IgnoreLayerCollision(LayerCamZone, i);
@@ -140,7 +142,7 @@ namespace Calretro.Example
             pan.cameraMovePosition = new Vector2(0, 4);
             pan.collideSize = new Vector2(4, 3);
 
-            // the plate and the lever light a lamp each; with both lamps on the fireworks go off
+            // the plate and the lever light a lamp each; with both lamps on the fireworks go off to a fanfare
             var lamp1 = Off("lamp_1", 45, 3, typeof(SpriteRenderer));
             var lamp2 = Off("lamp_2", 53, 3, typeof(SpriteRenderer));
             var plate = Trigger<FxTriggerAction>("plate", 45, Turn(lamp1, true));
@@ -154,6 +156,10 @@ namespace Calretro.Example
             Obj("spark_2", fireworks.transform, typeof(SpriteRenderer));
             fireworks.AddComponent<FxChildActivator>().units = new[] {
                 new FxChildActivator.Unit { unitName = "spark_1", time = 0.2f }, new FxChildActivator.Unit { unitName = "spark_2", time = 0.5f } };
+            var fanfare = Obj("fanfare", fireworks.transform).AddComponent<MusicStarter>();
+            fanfare.isPlayMusicLevelName = false;
+            fanfare.musicName = "fanfare";
+            fanfare.timeToPlay = 3;
             var all = Obj("lamps", null).AddComponent<FxActiveWhenAllActive>();
             all.lookUnits = new[] { lamp1, lamp2 };
             all.toActive.unit = fireworks;
@@ -203,10 +209,10 @@ namespace Calretro.Example
             area.size = new Vector3(3, 0.4f, 1);
         }
 
-        // A barrel hanging in the room: one shot breaks it.
+        // A barrel in the room: one shot breaks it.
         static GameObject Barrel(float x)
         {
-            var go = Child("barrel", null, x, 4, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(EnemySimpleBox));
+            var go = Child("barrel", null, x, 0.8f, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(EnemySimpleBox));
             go.layer = LayerEnemy;
             go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
             go.GetComponent<EnemySimpleBox>().energy = 1;

@@ -48,8 +48,8 @@ namespace Calretro.Example
                 new GuySoundsFx.AudioUnitGuy { clip = Clip("fall_gun", 0.2f), type = GuySoundsFx.SoundType.fallWithGun } };
         }
 
-        // x: 9.5 the checkpoint door into the last room (73..100, right of the camera room): arrival 76, coin 78,
-        // a new gun 79, blueprint 80, exit 82.
+        // x: 31.5 the checkpoint door into the camera room (arrival 42), 72 its door into the last room (73..100,
+        // right of the camera room): arrival 76, coin 78, a new gun 79, blueprint 80, exit 82.
         static void LevelFlow(Transform hud)
         {
             bool first = Application.loadedLevelName == "level_1";
@@ -62,12 +62,8 @@ namespace Calretro.Example
             Child("1", room.transform, 2, 2);
             Child("2", room.transform, 16, 2);
 
-            var door = Obj("checkpoint", null, typeof(TeleBetweenPoints)).GetComponent<TeleBetweenPoints>();
-            door.transform.position = new Vector2(9.5f, 1f);
-            door.trigger = new TeleBetweenPoints.Trigger { size = new Vector2(1, 2) };
-            door.toPoint = Child("checkpoint_to", null, 76, 0.6f).transform;
-            door.cameraPoint = Child("checkpoint_camera", null, 78, 2).transform;
-            door.zone = room.name;
+            Door("checkpoint", 31.5f, 42, "room");
+            Door("checkpoint_2", 72, 76, room.name);
 
             var coin = Obj("coin_2", null, typeof(SpriteRenderer), typeof(CoinGift)).GetComponent<CoinGift>();
             coin.transform.position = new Vector2(78, 0.5f);
@@ -100,6 +96,17 @@ namespace Calretro.Example
             var music = Obj("music", null).AddComponent<MusicStarter>();
             music.isPlayMusicLevelName = false;
             music.musicName = "level";
+        }
+
+        // A door that takes the players to toX, the camera 2 further into the zone, and saves a checkpoint there.
+        static void Door(string name, float x, float toX, string zone)
+        {
+            var door = Obj(name, null, typeof(TeleBetweenPoints)).GetComponent<TeleBetweenPoints>();
+            door.transform.position = new Vector2(x, 1f);
+            door.trigger = new TeleBetweenPoints.Trigger { size = new Vector2(1, 2) };
+            door.toPoint = Child(name + "_to", null, toX, 0.6f).transform;
+            door.cameraPoint = Child(name + "_camera", null, toX + 2, 2).transform;
+            door.zone = zone;
         }
 
         // What the level brought: coins, a new gun, blueprint parts; shown when the panel's animator waits on them.

@@ -48,7 +48,7 @@ namespace Calretro.Example
         }
 
         // x: -12 wall, -9 jetpack, -7 grenades, -5 boots, -3 helmet, -1.5 shotgun, 0 start, 2 uzi, 4 coin, 6 crate,
-        // 14 walker, 24..28 ledge (3 high) with a heavy gun on top, 34 wall.
+        // 14 walker, 24..28 ledge (3 high) with a heavy gun on top, 31.5 the checkpoint door (Flow.cs), 34 wall.
         static void LevelContent(Transform hud)
         {
             Stage();
@@ -182,13 +182,14 @@ namespace Calretro.Example
             {
                 var manager = Obj(hand, guns, typeof(AnimMoveSprite), typeof(GunsManager));
                 Sprite(manager);
-                manager.GetComponent<GunsManager>().gunThrowDirectionAndSpeed = new Vector2(1, 1);
                 foreach (var type in handGuns) HandGun(type, manager.transform, bullet);
                 HandGun(GunsList.SH_laser, manager.transform, bullet, true);
             }
             var big = Obj("big_guns", guns, typeof(AnimMoveSprite), typeof(SuperGunManager));
             Sprite(big);
             BigGuns(big.transform, bullet);
+            // a gun is thrown up and back, the big guns as the hand guns
+            foreach (var manager in guns.GetComponentsInChildren<GunsManager>()) manager.gunThrowDirectionAndSpeed = new Vector2(1, 1);
 
             var helmets = Obj("helmets", t, typeof(HelmetsManager)).GetComponent<HelmetsManager>();
             var thrown = Prefab("helmet_throw", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(BoxCollider2D));
