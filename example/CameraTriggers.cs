@@ -22,7 +22,7 @@ namespace Calretro.Example
     {
         const int LayerCamZone = 26;
 
-        // room x: 39.5 wall, 42 arrival, 45 plate, 47..51 camera stop, 53 lever, 58 camera pan, 60/61 barrels (at a
+        // room x: 39.5 wall, 43 arrival, 45 plate, 47..51 camera stop, 53 lever, 58 camera pan, 60/61 barrels (at a
         // shot's height), 63 quake plate, 66 sticky floor, 69 door to the menu, 72 door on (Flow.cs), 72.5 wall;
         // camera limit box 42..70 x 1..7.
         static void CameraAndTriggers(Transform hud)
@@ -175,7 +175,7 @@ namespace Calretro.Example
             fly.speed = 2;
             fly.moveType = FxFollowThePlayer.MoveType.line;
             Trigger<TriggerTargets>("barrels", 60.5f, Turn(gate, false), Turn(bird, true)).targets = barrels;
-            Trigger<FxTriggerTarget>("scorch_check", 60, Turn(Off("scorch", 60, 3.5f, typeof(SpriteRenderer)), true)).target = barrels[0];
+            Trigger<FxTriggerTarget>("scorch_check", 60, Turn(Off("scorch", 60, 0.8f, typeof(SpriteRenderer)), true)).target = barrels[0];
 
             // the quake plate shakes the camera each time the player steps on it
             var quake = Off("quake", 63, 0).AddComponent<ActivShake>();

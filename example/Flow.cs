@@ -48,7 +48,7 @@ namespace Calretro.Example
                 new GuySoundsFx.AudioUnitGuy { clip = Clip("fall_gun", 0.2f), type = GuySoundsFx.SoundType.fallWithGun } };
         }
 
-        // x: 31.5 the checkpoint door into the camera room (arrival 42), 72 its door into the last room (73..100,
+        // x: 31.5 the checkpoint door into the camera room (arrival 43), 72 its door into the last room (73..100,
         // right of the camera room): arrival 76, coin 78, a new gun 79, blueprint 80, exit 82.
         static void LevelFlow(Transform hud)
         {
@@ -62,8 +62,8 @@ namespace Calretro.Example
             Child("1", room.transform, 2, 2);
             Child("2", room.transform, 16, 2);
 
-            Door("checkpoint", 31.5f, 42, "room");
-            Door("checkpoint_2", 72, 76, room.name);
+            Door("checkpoint", 31.5f, 43, 43, "room");
+            Door("checkpoint_2", 72, 76, 78, room.name);
 
             var coin = Obj("coin_2", null, typeof(SpriteRenderer), typeof(CoinGift)).GetComponent<CoinGift>();
             coin.transform.position = new Vector2(78, 0.5f);
@@ -98,14 +98,14 @@ namespace Calretro.Example
             music.musicName = "level";
         }
 
-        // A door that takes the players to toX, the camera 2 further into the zone, and saves a checkpoint there.
-        static void Door(string name, float x, float toX, string zone)
+        // A door that takes the players to toX and the camera to cameraX in the zone, and saves a checkpoint there.
+        static void Door(string name, float x, float toX, float cameraX, string zone)
         {
             var door = Obj(name, null, typeof(TeleBetweenPoints)).GetComponent<TeleBetweenPoints>();
             door.transform.position = new Vector2(x, 1f);
             door.trigger = new TeleBetweenPoints.Trigger { size = new Vector2(1, 2) };
             door.toPoint = Child(name + "_to", null, toX, 0.6f).transform;
-            door.cameraPoint = Child(name + "_camera", null, toX + 2, 2).transform;
+            door.cameraPoint = Child(name + "_camera", null, cameraX, 2).transform;
             door.zone = zone;
         }
 

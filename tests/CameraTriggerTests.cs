@@ -80,7 +80,7 @@ namespace Calretro.Tests
         [Fact]
         public void TheQuakePlateShakesMovesTurnsAndZoomsTheCameraForItsTime()
         {
-            var guy = Room(60);
+            var guy = Room(59);
             var rig = Go("Main Camera/Cam In").transform;
             Put(guy, 63, 0.6f, 0.2f);
             Assert.NotEqual(Vector3.zero, rig.localPosition);
@@ -187,7 +187,7 @@ namespace Calretro.Tests
             var rig = Go("Main Camera/Cam In").transform;
             Put(guy, 63, 0.6f, 0.2f);
             Assert.Equal(Vector3.zero, rig.localPosition);
-            Put(guy, 60, 0.6f, 3);
+            Put(guy, 59, 0.6f, 3);
             Assert.False(On("quake"));
             Put(guy, 63, 0.6f, 0.2f);
             Assert.NotEqual(Vector3.zero, rig.localPosition);

@@ -59,11 +59,14 @@ namespace Calretro.Tests
 
         static MusicUnit Music(string name) { return Object.FindObjectsOfType<MusicUnit>().FirstOrDefault(m => m.unitName == name); }
 
-        // Through the checkpoint door to room 2, its coin, new gun and blueprint, into the exit.
+        // Through the checkpoint door into the camera room, its door on to room 2, room 2's coin, new gun and
+        // blueprint, into the exit.
         static Guy Finish(Guy guy)
         {
             Put(guy, 4f);
-            Put(guy, 9.5f);
+            Put(guy, 31.5f);
+            Engine.Frames(5);
+            Put(guy, 71.7f);
             Engine.Frames(5);
             Put(guy, 78f);
             Put(guy, 79f);
@@ -198,10 +201,10 @@ namespace Calretro.Tests
             var guy = Level();
             var bg = GameObject.Find("bg_far").transform;
             Put(guy, 4f);
-            Put(guy, 9.5f);
+            Put(guy, 31.5f);
             Engine.RunSeconds(1.5f);
-            Assert.Equal(76f, guy.transform.position.x, 0);
-            Assert.Equal(78f, CameraLookPlayer.instance.transform.position.x, 0);
+            Assert.Equal(43f, guy.transform.position.x, 0);
+            Assert.Equal(43f, CameraLookPlayer.instance.transform.position.x, 0);
             var save = SavePoint.Load();
             Assert.Equal("level_1", save.levelName);
             Assert.Equal(5, save.coinsCollected);
@@ -214,12 +217,12 @@ namespace Calretro.Tests
             Assert.True(Engine.RunUntil(() => guy == null, 300));
             Engine.RunSeconds(1.2f);
             guy = Object.FindObjectOfType<Guy>();
-            Assert.Equal(76f, guy.transform.position.x, 0);
+            Assert.Equal(43f, guy.transform.position.x, 0);
             Assert.Equal(5, MapManager.instance.currentCollectedCoins);
             Assert.Equal("5", Text("HUD/UI_Cash/_count"));
             Assert.Empty(MapManager.instance.currentCollectedBlueprints);
             Assert.NotNull(GameObject.Find("blueprint"));
-            Assert.Equal(78f, CameraLookPlayer.instance.transform.position.x, 0);
+            Assert.Equal(43f, CameraLookPlayer.instance.transform.position.x, 0);
             Assert.True(bgx > 30f);
             Assert.Equal(bgx, GameObject.Find("bg_far").transform.position.x, 1);
         }
@@ -273,7 +276,7 @@ namespace Calretro.Tests
         {
             var guy = Level();
             Put(guy, 4f);
-            Put(guy, 9.5f);
+            Put(guy, 31.5f);
             Engine.RunSeconds(1.5f);
             World.Restart();
             Assert.True(World.Find<Button>("Canvas/MainMenu/ButtonContinue").interactable);
@@ -281,10 +284,10 @@ namespace Calretro.Tests
             Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "level_1", 100));
             Engine.RunSeconds(1.2f);
             guy = Object.FindObjectOfType<Guy>();
-            Assert.Equal(76f, guy.transform.position.x, 0);
+            Assert.Equal(43f, guy.transform.position.x, 0);
             Assert.Equal(5, MapManager.instance.currentCollectedCoins);
             Assert.Empty(MapManager.instance.currentCollectedWeapons);
-            Assert.Equal(78f, CameraLookPlayer.instance.transform.position.x, 0);
+            Assert.Equal(43f, CameraLookPlayer.instance.transform.position.x, 0);
         }
 
         [Fact]

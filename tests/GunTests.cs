@@ -80,7 +80,7 @@ namespace Calretro.Tests
             Hold(KeyCode.C, 0.05f);
             Assert.Equal(0, guy.mgGuns.anyActiveCount);
             Assert.True(guy.Properties.IsNothing);
-            Assert.NotNull(Thrown(GunsList.GB_mini));
+            Assert.True(Thrown(GunsList.GB_mini).GetComponent<Rigidbody2D>().velocity.x < 0); // back, as a hand gun
         }
 
         [Fact]
