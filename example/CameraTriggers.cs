@@ -1,7 +1,7 @@
 // The level's camera rig, zones and triggers: the camera's shake child and the parallax backgrounds, key hints
 // that show the bound keys, a marker and a shadow that follow the player, the HUD's help button and the touch pad;
-// right of the level a room (reached by the checkpoint door) with its box camera limit, a camera stop zone, a scripted pan,
-// a quake, triggers, followers and animated decor.
+// right of the level a room (reached by the checkpoint door) with its box camera limit, a camera stop zone, a
+// scripted pan, a quake, triggers, followers and animated decor.
 using System.Linq;
 using Calretro.Game.Camera;
 using Calretro.Game.Fx;
@@ -23,8 +23,8 @@ namespace Calretro.Example
         const int LayerCamZone = 26;
 
         // room x: 39.5 wall, 43 arrival, 45 plate, 47..51 camera stop, 53 lever, 58 camera pan, 60/61 barrels (at a
-        // shot's height), 63 quake plate, 66 sticky floor, 69 door to the menu, 72 door on (Flow.cs), 72.5 wall;
-        // camera limit box 42..70 x 1..7.
+        // shot's height, shot before walking on), 63 quake plate, 66 sticky floor, 69 door to the menu, 72 door on
+        // (Flow.cs), 72.5 wall; camera limit box 42..70 x 1..7.
         static void CameraAndTriggers(Transform hud)
         {
             for (int i = 0; i < 32; i++) if (i != LayerCamZone) Physics2D.IgnoreLayerCollision(LayerCamZone, i);
@@ -209,7 +209,7 @@ namespace Calretro.Example
             area.size = new Vector3(3, 0.4f, 1);
         }
 
-        // A barrel in the room: one shot breaks it.
+        // A barrel standing in the player's way: one shot breaks it, walking into it kills.
         static GameObject Barrel(float x)
         {
             var go = Child("barrel", null, x, 0.8f, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(EnemySimpleBox));
