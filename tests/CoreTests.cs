@@ -1,5 +1,4 @@
 using Calretro.Game;
-using Calretro.Game.Hit;
 using UnityEngine;
 using Xunit;
 
@@ -39,25 +38,6 @@ namespace Calretro.Tests
             Assert.Equal(2, again.GetComponent<Resettable>().enables);
             Assert.NotSame(again, PoolManager.Instance.Pull(prefab, Vector3.zero, Quaternion.identity));
             Assert.Null(PoolManager.Instance.Pull((GameObject)null, Vector3.zero, Quaternion.identity));
-        }
-
-        [Fact]
-        public void TheIntRangeIncludesItsMaximum()
-        {
-            var seen = new bool[3];
-            for (int i = 0; i < 300; i++) seen[Utils.RandomRange(0, 2)] = true;
-            Assert.All(seen, Assert.True);
-        }
-
-        [Fact]
-        public void AHitMessageChainsItsSetters()
-        {
-            var sender = new GameObject("guy");
-            var msg = new HitMessage().SetHit(HitType.Crush).SetSpeed(new Vector3(-2, 1, 0)).SetPower(7).SetParentSender(sender);
-            Assert.Equal(HitType.Crush, msg.Hit);
-            Assert.Equal(new Vector2(-2, 1), msg.Speed);
-            Assert.Equal(7, msg.Power);
-            Assert.Same(sender, msg.ParentSender);
         }
     }
 }

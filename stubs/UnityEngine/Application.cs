@@ -3,6 +3,7 @@
 // next to the program; saved data goes under persistentDataPath, which the host may point elsewhere.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 
@@ -22,10 +23,24 @@ namespace UnityEngine
         static string persistent;
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        /// <summary>Unity takes it from the machine; the host may set it.</summary>
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+        /// <summary>The player's platform; the host may set it (the mobile build).</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+        static SystemLanguage? language;
+        /// <summary>Unity takes it from the machine: here its UI culture (LANG); English for the invariant one. The host may set it.</summary>
+        public static SystemLanguage systemLanguage
+        {
+            get { return language ?? (language = Language(CultureInfo.CurrentUICulture)).Value; }
+            set { language = value; }
+        }
+        // The culture's language by its English name (Polish, German...); Serbian, Croatian and Bosnian are one in Unity.
+        static SystemLanguage Language(CultureInfo culture)
+        {
+            if (culture.Equals(CultureInfo.InvariantCulture)) return SystemLanguage.English;
+            string name = new CultureInfo(culture.TwoLetterISOLanguageName).EnglishName.Split(' ')[0];
+            if (name == "Serbian" || name == "Croatian" || name == "Bosnian") return SystemLanguage.SerboCroatian;
+            return Enum.TryParse(name, out SystemLanguage l) ? l : SystemLanguage.Unknown;
+        }
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Assets"); } }
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
         public static string persistentDataPath
