@@ -126,11 +126,11 @@ namespace Calretro.Example
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
                     Show(t, t.text, t.name == "Text" && t.transform.parent != null ? "[text] " + t.transform.parent.name : null);
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) Show(t, t.text);
-                foreach (var s in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Slider>()) Show(s, s.value.ToString("0.00"), "[slider] " + s.name);
+                foreach (var s in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Slider>()) Show(s, Number(s.value), "[slider] " + s.name);
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()) Show(t, t.isOn ? "on" : "off", "[toggle] " + t.name);
                 // the player: on ground or its clip state, position (whole units), guns in hand; the enemies left
                 foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>())
-                    Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={g.transform.position.x:0} y={g.transform.position.y:0} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
+                    Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={Mathf.RoundToInt(g.transform.position.x)} y={Mathf.RoundToInt(g.transform.position.y)} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
                 if (Calretro.Game.Camera.CameraLookPlayer.instance is Calretro.Game.Camera.CameraLookPlayer cam)
                 {
                     Show(cam, UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Enemys.Enemy>().Length.ToString(), "[level] enemies");
@@ -160,7 +160,7 @@ namespace Calretro.Example
             {
                 tracks[unit] = unit.unitName;
                 float volume = unit.GetComponent<AudioSource>().volume;
-                if (unit.isPlaying && volume == Calretro.Game.Inputs.MusicSound.Preferency.instance.volumeMusic) Show(unit, "plays, volume " + volume.ToString("0.00"), "[music] " + unit.unitName);
+                if (unit.isPlaying && volume == Calretro.Game.Inputs.MusicSound.Preferency.instance.volumeMusic) Show(unit, "plays, volume " + Number(volume), "[music] " + unit.unitName);
                 else if (unit.pause) Show(unit, "paused", "[music] " + unit.unitName);
             }
             foreach (var gone in tracks.Keys.Where(u => u == null).ToArray()) { Console.WriteLine("[music] " + tracks[gone] + ": stopped"); tracks.Remove(gone); }
@@ -169,7 +169,7 @@ namespace Calretro.Example
             {
                 var sounds = UnityEngine.Object.FindObjectsOfType<Calretro.Game.Sound.SoundVolume>().Select(s => s.GetComponent<AudioSource>())
                     .Concat(UnityEngine.Object.FindObjectsOfType<Calretro.Game.Sound.SoundMultiAudio>().Select(s => s.GetComponent<AudioSource>()));
-                var pitch = string.Join(" ", sounds.Select(s => s.pitch.ToString("0.##")).Distinct());
+                var pitch = string.Join(" ", sounds.Select(s => Number(s.pitch)).Distinct());
                 if (pitch != "" && UnityEngine.Object.FindObjectOfType<Calretro.Game.Gui.GUIManager>() is Component hud) Show(hud, pitch, "[sound] pitch");
             }
             paused = pause;
@@ -185,6 +185,8 @@ namespace Calretro.Example
             if (ad != null && ad != interstitial) ad.OnAdOpening += (s, e) => Console.WriteLine("[ad] interstitial shown");
             interstitial = ad;
         }
+
+        static string Number(float value) { return value.ToString("0.0#", System.Globalization.CultureInfo.InvariantCulture); }
 
         // A field the game's script keeps to itself (as Unity's inspector shows it in debug mode).
         static T Field<T>(object o, string name)
