@@ -113,7 +113,7 @@ namespace Calretro.Example
             for (int i = 0; i < frames && !Application.isQuitting; i++)
             {
                 Engine.Frame();
-                if (Application.loadedLevelName != scene) 
+                if (Application.loadedLevelName != scene)
                 {
                     scene = Application.loadedLevelName;
                     foreach (var gone in texts.Keys.Where(c => c == null).ToArray()) texts.Remove(gone);

@@ -37,7 +37,7 @@ namespace UnityEngine
         static SystemLanguage Language(CultureInfo culture)
         {
             if (culture.Equals(CultureInfo.InvariantCulture)) return SystemLanguage.English;
-            string name = new CultureInfo(culture.TwoLetterISOLanguageName).EnglishName.Split(' ')[0];
+            string name = culture.EnglishName.Split(' ')[0];
             if (name == "Serbian" || name == "Croatian" || name == "Bosnian") return SystemLanguage.SerboCroatian;
             return Enum.TryParse(name, out SystemLanguage l) ? l : SystemLanguage.Unknown;
         }
