@@ -186,7 +186,7 @@ namespace Calretro.Example
             interstitial = ad;
         }
 
-        static string Number(float value) { return value.ToString("0.0#", System.Globalization.CultureInfo.InvariantCulture); }
+        static string Number(float value) { return value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture); }
 
         // A field the game's script keeps to itself (as Unity's inspector shows it in debug mode).
         static T Field<T>(object o, string name)
