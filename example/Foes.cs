@@ -19,6 +19,7 @@ using Calretro.Game.Units.Enemys;
 using Calretro.Game.Units.Enemys.Box;
 using Calretro.Game.Units.Enemys.Thug;
 using Calretro.Game.Units.Player;
+using Calretro.Game.Units.Player.Guns;
 using UnityEngine;
 using BoxUnit = Calretro.Game.Units.Enemys.Box.Box;
 
@@ -29,29 +30,43 @@ namespace Calretro.Example
         const int LayerUnits = 9;
         static Transform ground;
 
-        // Left of the player a box falls and a spring waits; to his right a two-gun shooter, a thug behind a crate, a
-        // turret on a post and a mine.
+        // Walking right the player meets each kind in turn, with a gun to take at 2: a shooter, a thug (a crate behind
+        // it), a chainsaw walker, a thrower, a mine, a live box, a rocketman, a stepping stone with a walker in it, a
+        // crushing box on a box, a belt under a floating blade, a spring up to a ledge facing a watcher and a turret on a
+        // beam, spikes under the ledge and, at the end, a crusher that comes down on who stands under it.
         static void LevelFoes()
         {
-            Arena();
-            Box<BoxUnit>("box", new Vector2(-4, 8f));
-            Box<BoxSpring>("spring", new Vector2(-7, 0.5f)).springSpeed = new Vector2(0, 12);
-            Shooter(new Vector2(14, 0.6f), true);
-            Block("crate", new Vector2(19, 0.25f), new Vector2(1, 0.5f));
-            Thug(new Vector2(22, 0.6f));
-            Block("post", new Vector2(27, 1), new Vector2(1, 2));
-            Turret<EnemyShootRotate>("turret", new Vector2(27, 2.4f));
-            Mine(new Vector2(32, 0.15f));
+            Arena(0, 165);
+            FloorGun(GunsList.uzi, new Vector2(2, 0.15f));
+            Shooter(new Vector2(16, 0.6f), true);
+            Thug(new Vector2(30, 0.6f));
+            Chainsaw(new Vector2(46, 0.6f));
+            Thrower(new Vector2(60, 0.4f));
+            Mine(new Vector2(70, 0.15f));
+            LiveBox(new Vector2(80, 0.5f));
+            Rocketman(new Vector2(90, 1f));
+            StepStone(new Vector2(100, 0.5f));
+            Box<BoxUnit>("box", new Vector2(110, 0.5f));
+            Box<BoxCrush>("crush_box", new Vector2(110, 1.5f));
+            Belt(new Vector2(121, 0.25f), 0.05f);
+            Floater(new Vector2(121, 4.5f));
+            Box<BoxSpring>("spring", new Vector2(130, 0.5f)).springSpeed = new Vector2(0, 12);
+            Block("ledge", new Vector2(134, 1.5f), new Vector2(4, 3));
+            Spikes(new Vector2(137, 0.2f));
+            Watcher(new Vector2(143, 3.6f));
+            Block("beam", new Vector2(148, 2.75f), new Vector2(1, 0.5f));
+            Turret<EnemyShootRotate>("turret", new Vector2(148, 3.4f));
+            Crusher(new Vector2(156, 4));
             LevelCamera();
         }
 
-        // Ground from -10 to 40 between two walls, the player at x, the pool: what every arena stands on.
-        public static Guy Arena(float x = 0)
+        // Ground from -10 to right between two walls, the player at x, the pool: what every arena stands on.
+        public static Guy Arena(float x = 0, float right = 40)
         {
             Stage();
-            ground = Block("ground", new Vector2(15, -0.5f), new Vector2(52, 1));
+            ground = Block("ground", new Vector2((right - 10) / 2, -0.5f), new Vector2(right + 12, 1));
             Block("wall_left", new Vector2(-10.5f, 6), new Vector2(1, 12));
-            Block("wall_right", new Vector2(40.5f, 6), new Vector2(1, 12));
+            Block("wall_right", new Vector2(right + 0.5f, 6), new Vector2(1, 12));
             return Player("Guy", new Vector2(x, 0.6f));
         }
 
@@ -328,17 +343,28 @@ namespace Calretro.Example
             return stone;
         }
 
-        // A crusher on its way down: what it meets on the ground between it and the floor is crushed.
+        // A crusher hung on its arm: when the player comes under it, the arm (the prefab's animation) brings it down to the
+        // floor; what it meets on the ground between it and the floor is crushed.
         public static BoxCrushStatic Crusher(Vector2 position)
         {
-            var go = Obj("crusher", null, typeof(BoxCollider2D));
+            var arm = Child("crusher_arm", null, position.x, position.y);
+            var go = Obj("crusher", arm.transform, typeof(BoxCollider2D));
             go.layer = LayerGround;
-            go.transform.position = position;
             go.GetComponent<BoxCollider2D>().size = new Vector2(2, 1);
             var crusher = go.AddComponent<BoxCrushStatic>();
             crusher.indestructible = true;
             crusher.colliArea = new BoxCrushStatic.AreaCollision { offset = new Vector2(0, -0.6f), size = new Vector2(2, 0.3f) };
-            crusher.secondCrashTarget = new[] { new BoxCrushStatic.CrashZone { unit = ground } };
+            crusher.secondCrashTarget = new[] { new BoxCrushStatic.CrashZone { unit = ground, targetsHit = new BoxCrushStatic.TargetHit[0] } };
+            var move = arm.AddComponent<FxFollowToPos>();
+            move.enabled = false;
+            move.isLocalTarget = true;
+            move.targetPosition = new Vector2(0, 0.5f - position.y);
+            move.speed = 3;
+            move.moveType = FxFollowThePlayer.MoveType.line;
+            var under = arm.AddComponent<FxTriggerGuy>();
+            under.areaStart = new Vector2(-1, -position.y);
+            under.areaEnd = new Vector2(1, 2 - position.y);
+            under.actives = new[] { new FxTriggerBase.ActionObject { component = FxTriggerBase.ComponentType.Script, action = FxTriggerBase.ActionType.turnOn, target = arm } };
             return crusher;
         }
 

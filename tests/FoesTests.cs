@@ -186,7 +186,7 @@ namespace Calretro.Tests
         {
             var guy = World.Arena(5);
             var crusher = World.Add(() => Scenes.Crusher(new Vector2(5, 4)));
-            Assert.True(Engine.RunUntil(() => { crusher.transform.position += Vector3.down * 0.05f; return guy.isDie || crusher.transform.position.y < 1.6f; }, 100));
+            Assert.True(Engine.RunUntil(() => guy.isDie || crusher.transform.position.y < 1.6f, 100)); // it comes down on the player under it
             Assert.True(guy.isDie);
         }
 
