@@ -17,7 +17,7 @@ namespace Calretro.Example
         const int LayerScreenOffset = 20;
 
         // The player picks the big minigun at 3 or the laser at -3; a puddle at 8, a walker at 16, a rocket turret on
-        // a post at 30; bullets leaving at 39 come back at -9.
+        // the ground at 30, its rockets at a standing player's height; bullets leaving at 39 come back at -9.
         static void LevelGuns()
         {
             Arena();
@@ -25,8 +25,7 @@ namespace Calretro.Example
             FloorGun(GunsList.SH_laser, new Vector2(-3, 0.15f));
             Puddle(8);
             Kamikaze(new Vector2(16, 0.6f));
-            Block("post", new Vector2(30, 1), new Vector2(1, 2));
-            RocketTurret(new Vector2(30, 2.4f));
+            RocketTurret(new Vector2(30, 0.4f));
             ScreenWrap(-9, 39);
             LevelCamera();
         }
