@@ -1,5 +1,5 @@
 // The enemies, boxes and bosses as their prefabs hold them, each a method the test arenas call, and the scene
-// "level_foes" (`dotnet run --project example -- level_foes`) that shows some of them against the player.
+// "level_foes" (`dotnet run --project example -- level_foes`) that puts every enemy and box kind in a player's way.
 using System;
 using Calretro.Game;
 using Calretro.Game.Anim;
@@ -30,10 +30,11 @@ namespace Calretro.Example
         const int LayerUnits = 9;
         static Transform ground;
 
-        // Walking right the player meets each kind in turn, with a gun to take at 2: a shooter, a thug (a crate behind
-        // it), a chainsaw walker, a thrower, a mine, a live box, a rocketman, a stepping stone with a walker in it, a
-        // crushing box on a box, a belt under a floating blade, a spring up to a ledge facing a watcher and a turret on a
-        // beam, spikes under the ledge and, at the end, a crusher that comes down on who stands under it.
+        // Walking right from 0 the player takes a gun at 2 and meets each kind in turn: a shooter (16), a thug (30), a
+        // chainsaw walker (46), a thrower (60), a mine (70), a live box (80), a rocketman (90), a stepping stone with a
+        // walker in it (100), a crushing box on a box (110), a belt under a floating blade (118-124), a spring (130) up to
+        // a ledge (132-136) facing a watcher and a turret on a beam, spikes at the ledge's foot and, at 156, a crusher that
+        // comes down on who stands under it.
         static void LevelFoes()
         {
             Arena(0, 165);
