@@ -58,7 +58,7 @@ namespace Calretro.Example
             Block("beam", new Vector2(148, 2.75f), new Vector2(1, 0.5f));
             Turret<EnemyShootRotate>("turret", new Vector2(148, 3.4f));
             Crusher(new Vector2(156, 4));
-            LevelCamera();
+            LevelCamera(158);
         }
 
         // Ground from -10 to right between two walls, the player at x, the pool: what every arena stands on.

@@ -351,13 +351,13 @@ namespace Calretro.Example
             for (int i = 1; i <= count; i++) Obj(prefix + i, parent, typeof(RectTransform), typeof(Image)).SetActive(false);
         }
 
-        // The camera follows the player along the level's line limit.
-        static void LevelCamera()
+        // The camera follows the player along the level's line limit, up to its right end.
+        static void LevelCamera(float right = 30)
         {
             var zones = Obj("zones", null, typeof(ZoneLimitation));
             var line = Obj("limit", zones.transform, typeof(LimitUnit));
             Child("1", line.transform, -8, 2);
-            Child("2", line.transform, 30, 2);
+            Child("2", line.transform, right, 2);
             var cam = Obj("Main Camera", null, typeof(UnityEngine.Camera));
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 2, -10);
