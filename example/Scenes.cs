@@ -37,6 +37,7 @@ namespace Calretro.Example
             Engine.RegisterScene(StoreHouseScene, StoreHouse);
             Engine.RegisterScene("level_foes", LevelFoes);
             Engine.RegisterScene("level_guns", LevelGuns);
+            RegisterBosses();
         }
 
         public static GameObject Obj(string name, Transform parent, params Type[] components)
