@@ -10,6 +10,7 @@ namespace Calretro.Example
         static void RegisterBosses()
         {
             Engine.RegisterScene("level_boss_l2", LevelBossL2);
+            Engine.RegisterScene("level_boss_l4", LevelBossL4);
         }
 
         // The drill tank waits in the arena's right wall; walking right past the gate starts it.
@@ -18,6 +19,17 @@ namespace Calretro.Example
             Arena();
             FloorGun(GunsList.uzi, new Vector2(2, 0.15f));
             L2Boss(40);
+            LevelCamera();
+        }
+
+        // The player starts on a high ledge with a gun; dropping into the pit between the boss's walls starts the fight.
+        static void LevelBossL4()
+        {
+            var guy = Arena();
+            Block("ledge", new Vector2(-3.75f, 3), new Vector2(12.5f, 6));
+            guy.transform.position = new Vector2(-2, 6.6f);
+            FloorGun(GunsList.GB_mini, new Vector2(1, 6.15f));
+            L4Boss(new Vector2(12, 1.1f));
             LevelCamera();
         }
     }

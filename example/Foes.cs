@@ -216,18 +216,7 @@ namespace Calretro.Example
         {
             var thrower = Turret<EnemyShootThrow>("thrower", position);
             thrower.gameObject.AddComponent<AnimSprite>().animationName = "Anim/enemy_throw";
-            thrower.bullet = Shared("bomb", () =>
-            {
-                var go = Prefab("bomb", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(BulletBase), typeof(FxExplosion));
-                go.GetComponent<CircleCollider2D>().radius = 0.15f;
-                go.GetComponent<Rigidbody2D>().gravityScale = 1f;
-                var blast = go.GetComponent<FxExplosion>();
-                blast.radius = 1.5f;
-                blast.updateTime = 1f;
-                blast.liveTime = 1.1f;
-                blast.layers = new[] { "Player" };
-                return go;
-            });
+            thrower.bullet = Bomb();
             return thrower;
         }
 
@@ -377,6 +366,23 @@ namespace Calretro.Example
             return move;
         }
 
+        // The bomb the thrower and the L4 boss's launcher throw: it blows up a second later.
+        static GameObject Bomb()
+        {
+            return Shared("bomb", () =>
+            {
+                var go = Prefab("bomb", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(BulletBase), typeof(FxExplosion));
+                go.GetComponent<CircleCollider2D>().radius = 0.15f;
+                go.GetComponent<Rigidbody2D>().gravityScale = 1f;
+                var blast = go.GetComponent<FxExplosion>();
+                blast.radius = 1.5f;
+                blast.updateTime = 1f;
+                blast.liveTime = 1.1f;
+                blast.layers = new[] { "Player" };
+                return go;
+            });
+        }
+
         // A gun a boss holds: a side part of kind P for left and right, each with its picture, shoot point and shell point.
         static T BossGun<T, P>(string name, Transform parent, GameObject bullet, float x = 0, float y = 0, float angle = 0) where T : Gun where P : GunDirectionPart
         {
@@ -412,8 +418,9 @@ namespace Calretro.Example
             boss.timeIdlStay = 1.5f;
             Saws(boss.transform);
             var guns = Obj("guns", boss.transform, typeof(Bossl4GunsManager)).transform;
-            foreach (var name in new[] { "Attack_Normal", "Attack_Power", "gun dizzy" })
+            foreach (var name in new[] { "Attack_Normal", "gun dizzy" })
                 BossGun<Gun, GunDirectionPart>(name, guns, EnemyBullet(), 0, name == "gun dizzy" ? 0.8f : 0).gameObject.SetActive(name == "gun dizzy");
+            BossGun<Gun, GunGrenadeDirectionPart>("Attack_Power", guns, Bomb()).gameObject.SetActive(false);
             var shield = Obj("shield", boss.transform, typeof(Bossl4Shield)).transform;
             foreach (var x in new[] { -0.9f, 0.9f })
             {
