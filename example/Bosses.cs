@@ -11,6 +11,7 @@ namespace Calretro.Example
         {
             Engine.RegisterScene("level_boss_l2", LevelBossL2);
             Engine.RegisterScene("level_boss_l4", LevelBossL4);
+            Engine.RegisterScene("level_boss_l7", LevelBossL7);
         }
 
         // The drill tank waits in the arena's right wall; walking right past the gate starts it.
@@ -22,7 +23,8 @@ namespace Calretro.Example
             LevelCamera();
         }
 
-        // The player starts on a high ledge with a gun; dropping into the pit between the boss's walls starts the fight.
+        // The player starts on a high ledge by the boss's pit with a minigun: from there he sees it shoot and charge from
+        // wall to wall, and drops in behind it.
         static void LevelBossL4()
         {
             var guy = Arena();
@@ -30,6 +32,19 @@ namespace Calretro.Example
             guy.transform.position = new Vector2(-2, 6.6f);
             FloorGun(GunsList.GB_mini, new Vector2(1, 6.15f));
             L4Boss(new Vector2(12, 1.1f));
+            LevelCamera();
+        }
+
+        // The machine hangs over the arena and its generator stands between it and the player; on each side three steps
+        // lead up to the height of its turrets and exhaust, the top one wide to the wall.
+        static void LevelBossL7()
+        {
+            Arena();
+            FloorGun(GunsList.uzi, new Vector2(2, 0.15f));
+            foreach (var side in new[] { -1, 1 })
+                for (int i = 1; i <= 3; i++)
+                    Block("stair" + i, new Vector2(15 + side * (i < 3 ? 16 + 2 * i : 24), 0.75f * i), new Vector2(i < 3 ? 2 : 6, 1.5f * i));
+            L7Boss(15);
             LevelCamera();
         }
     }
