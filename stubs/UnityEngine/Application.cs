@@ -33,12 +33,11 @@ namespace UnityEngine
             get { return language ?? (language = Language(CultureInfo.CurrentUICulture)).Value; }
             set { language = value; }
         }
-        // The culture's language by its English name (Polish, German...); Serbian, Croatian and Bosnian are one in Unity.
+        // The culture's language by its English name (Polish, German...).
         static SystemLanguage Language(CultureInfo culture)
         {
             if (culture.Equals(CultureInfo.InvariantCulture)) return SystemLanguage.English;
             string name = culture.EnglishName.Split(' ')[0];
-            if (name == "Serbian" || name == "Croatian" || name == "Bosnian") return SystemLanguage.SerboCroatian;
             return Enum.TryParse(name, out SystemLanguage l) ? l : SystemLanguage.Unknown;
         }
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Assets"); } }
