@@ -95,7 +95,7 @@ namespace Calretro.Example
     // Runs frames and prints what changed on screen, a line a thing, read from the game's own objects.
     public class Watcher
     {
-        string scene = "", selected = "";
+        string scene = "", selected = "", screen = "";
         readonly Dictionary<Component, string> texts = new Dictionary<Component, string>();
         readonly Dictionary<Calretro.Game.Music.Units.MusicUnit, string> tracks = new Dictionary<Calretro.Game.Music.Units.MusicUnit, string>();
         GoogleMobileAds.Api.InterstitialAd interstitial;
@@ -119,6 +119,8 @@ namespace Calretro.Example
                     foreach (var gone in texts.Keys.Where(c => c == null).ToArray()) texts.Remove(gone);
                     Console.WriteLine("[scene] " + scene);
                 }
+                var size = $"{Screen.width}x{Screen.height}{(Screen.fullScreen ? " fullscreen" : "")}";
+                if (size != screen) { screen = size; Console.WriteLine("[screen] " + screen); }
                 var sel = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
                 if ((sel != null ? sel.name : "") != selected) { selected = sel != null ? sel.name : ""; Console.WriteLine("[selected] " + selected); }
                 foreach (var m in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Gui.Menu>()) Show(m, m.IsOpen ? "open" : "closed");
