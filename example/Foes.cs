@@ -50,7 +50,7 @@ namespace Calretro.Example
             Box<BoxUnit>("box", new Vector2(110, 0.5f));
             Box<BoxCrush>("crush_box", new Vector2(110, 1.5f));
             Belt(new Vector2(121, 0.25f), 0.05f);
-            Floater(new Vector2(121, 4.5f));
+            Floater(new Vector2(121, 3.5f));
             Box<BoxSpring>("spring", new Vector2(130, 0.5f)).springSpeed = new Vector2(0, 12);
             Block("ledge", new Vector2(134, 1.5f), new Vector2(4, 3));
             Spikes(new Vector2(137, 0.2f));
@@ -274,12 +274,12 @@ namespace Calretro.Example
             return spikes;
         }
 
-        // A live wire box: hurts on touch, breaks under bullets.
+        // A live wire box: a solid body in its hazard's area, a little wider, so it hurts on touch; breaks under bullets.
         public static EnemySimpleBox LiveBox(Vector2 position)
         {
-            var box = Hazard<EnemySimpleBox>("live_box", null, position.x, position.y, new Vector2(1, 1), HitType.Fire);
-            box.gameObject.layer = LayerUnits;
-            box.GetComponent<BoxCollider2D>().isTrigger = false;
+            var box = Hazard<EnemySimpleBox>("live_box", null, position.x, position.y, new Vector2(1.4f, 1.4f), HitType.Fire);
+            box.gameObject.layer = LayerEnemy;
+            Child("body", box.transform, 0, 0, typeof(BoxCollider2D)).layer = LayerUnits;
             box.energy = 2;
             box.diePrefabNormal = Remains("box_parts");
             return box;
@@ -440,7 +440,7 @@ namespace Calretro.Example
             boss.obstacleZone = new EnemyTargets.ObstacleZone(new Vector2(0.6f, 1.5f), new Vector2(-1.2f, 0));
             boss.range = 12f;
             boss.eyesExcludeGround = false;
-            boss.meleeZone = new BossL4.MeleeZone { position = new Vector2(-1.2f, 0), size = new Vector2(1f, 1.5f) };
+            boss.meleeZone = new BossL4.MeleeZone { position = new Vector2(1f, 0), size = new Vector2(1f, 1.5f) };
             boss.timeIdleStayMin = 0.5f;
             boss.timeIdlStay = 1.5f;
             Saws(boss.transform);

@@ -30,7 +30,7 @@ namespace Calretro.Example
     public static partial class Scenes
     {
         const int LayerGround = 8, LayerPlayer = 10, LayerItems = 11, LayerEnemy = 13, LayerIgnorePlayer = 17;
-        static readonly GunsList[] handGuns = { GunsList.uzi, GunsList.heavy, GunsList.shoot };
+        static readonly GunsList[] handGuns = { GunsList.uzi, GunsList.heavy, GunsList.shoot, GunsList.mini, GunsList.plasma, GunsList.SH_laser };
         static Transform prefabs;
 
         // What every stage holds: the layers the player doesn't collide with, the pool with the thrown guns, and the
@@ -112,7 +112,8 @@ namespace Calretro.Example
 
         static readonly (GunsList type, string name, string tag)[] gunIds = {
             (GunsList.uzi, GunData.GUN_NAME_UZI, GunData.TAG_UZI), (GunsList.heavy, GunData.GUN_NAME_HEAVY, GunData.TAG_HEAVY),
-            (GunsList.shoot, GunData.GUN_NAME_SHOOT, GunData.TAG_SHOOT), (GunsList.SH_laser, GunData.GUN_NAME_SH_LASER, GunData.TAG_SH_LASER),
+            (GunsList.shoot, GunData.GUN_NAME_SHOOT, GunData.TAG_SHOOT), (GunsList.mini, GunData.GUN_NAME_MINIGUN, GunData.TAG_MINIGUN),
+            (GunsList.plasma, GunData.GUN_NAME_PLASMA, GunData.TAG_PLASMA), (GunsList.SH_laser, GunData.GUN_NAME_SH_LASER, GunData.TAG_SH_LASER),
             (GunsList.GB_mini, GunData.GUN_NAME_GBMINI, GunData.TAG_GBMINI), (GunsList.GB_turret, GunData.GUN_NAME_GBTURRET, GunData.TAG_GBTURRET) };
 
         static string GunTag(GunsList type) { return gunIds.First(g => g.type == type).tag; }
@@ -182,8 +183,7 @@ namespace Calretro.Example
             {
                 var manager = Obj(hand, guns, typeof(AnimMoveSprite), typeof(GunsManager));
                 Sprite(manager);
-                foreach (var type in handGuns) HandGun(type, manager.transform, bullet);
-                HandGun(GunsList.SH_laser, manager.transform, bullet, true);
+                foreach (var type in handGuns) HandGun(type, manager.transform, bullet, type == GunsList.SH_laser);
             }
             var big = Obj("big_guns", guns, typeof(AnimMoveSprite), typeof(SuperGunManager));
             Sprite(big);
@@ -283,7 +283,7 @@ namespace Calretro.Example
             go.SetActive(false);
             var gun = go.GetComponent<Gun>();
             gun.bullet = bullet;
-            gun.repeatTime = type == GunsList.uzi ? 0.12f : type == GunsList.heavy ? 0.25f : laser ? 0.1f : 0.5f;
+            gun.repeatTime = type == GunsList.uzi || type == GunsList.mini ? 0.12f : type == GunsList.heavy ? 0.25f : laser ? 0.1f : 0.5f;
             if (laser) foreach (var fx in new[] { "fxStart", "fxStop", "fxEnd" }) Obj(fx, go.transform);
             if (laser) ((GunLaser)gun).distanceRay = 8f;
             foreach (var side in new[] { Gun.SIDE_LEFT, Gun.SIDE_RIGH })

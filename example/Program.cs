@@ -133,6 +133,8 @@ namespace Calretro.Example
                 // the player: on ground or its clip state, position (whole units), guns in hand; the enemies left
                 foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>())
                     Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={Mathf.RoundToInt(g.transform.position.x)} y={Mathf.RoundToInt(g.transform.position.y)} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
+                foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>()) // the guns by name
+                    Show(g.mgGuns, string.Join(" ", new[] { g.mgGuns.ActiveGunNameA, g.mgGuns.ActiveGunNameB, g.mgGuns.ActiveGunNameBig }.Where(n => n != null)), "[player] " + g.name + " holds");
                 if (Calretro.Game.Camera.CameraLookPlayer.instance is Calretro.Game.Camera.CameraLookPlayer cam)
                 {
                     Show(cam, UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Enemys.Enemy>().Length.ToString(), "[level] enemies");
@@ -151,7 +153,8 @@ namespace Calretro.Example
                 Ads();
                 foreach (var boss in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is Calretro.Game.Units.Bosses.L2.BossL2
                     || b is Calretro.Game.Units.Bosses.L4.BossL4 || b is Calretro.Game.Units.Bosses.L7.BossL7Machine))
-                    Show(boss, "energy " + boss.GetComponentsInChildren<Calretro.Game.Units.Enemys.Enemy>(true).Sum(e => Field<int>(e, "currentEnergy")), "[boss] " + boss.name);
+                    Show(boss, "energy " + boss.GetComponentsInChildren<Calretro.Game.Units.Enemys.Enemy>(true).Sum(e => Field<int>(e, "currentEnergy"))
+                        + (boss.GetComponentInChildren<Calretro.Game.Anim.AnimSprite>() is Calretro.Game.Anim.AnimSprite clip ? ", " + clip.CurrentClipName : ""), "[boss] " + boss.name);
             }
         }
 

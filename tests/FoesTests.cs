@@ -124,6 +124,11 @@ namespace Calretro.Tests
             Assert.False(box.gameObject.activeSelf);
             Assert.NotNull(Shown("box_parts"));
 
+            guy = World.Arena(); // standing on the box: its area reaches beyond its body
+            World.Add(() => Scenes.LiveBox(new Vector2(3, 0.5f)));
+            guy.transform.position = new Vector3(3, 1.6f, 0);
+            Assert.True(Engine.RunUntil(() => guy.isDie, 30));
+
             guy = World.Arena();
             World.Add(() => Scenes.Spikes(new Vector2(2, 0.2f)));
             guy.transform.position = new Vector3(2, 0.6f, 0);
@@ -279,6 +284,16 @@ namespace Calretro.Tests
         {
             var t = root.transform.Find(path);
             return t != null && t.gameObject.activeInHierarchy;
+        }
+
+        [Fact]
+        public void BossL4SawsThePlayerBesideItOnTheSideItFaces()
+        {
+            var guy = World.Arena(10.6f);
+            var boss = World.Add(() => Scenes.L4Boss(new Vector2(12, 1.1f)));
+            Assert.True(Plays(boss, "attack", 100));
+            Assert.True(Engine.RunUntil(() => guy.isDie, 100));
+            Assert.Null(Shown("enemy_bullet"));
         }
 
         [Fact]

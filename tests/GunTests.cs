@@ -181,6 +181,15 @@ namespace Calretro.Tests
             ShopManager.instance.RemoveGun(GunsList.heavy);
             Put(guy, 6f);
             Assert.Equal("uzi_gun", guy.mgGuns.ActiveGunNameA);
+
+            guy = Level(); // a gun bought in the store
+            ShopManager.instance.RemoveGun(GunsList.heavy);
+            ShopManager.instance.RemoveGun(GunsList.uzi);
+            ShopManager.instance.OnAddGun(GunsList.mini);
+            Put(guy, 6f);
+            Assert.Equal("minigun_gun", guy.mgGuns.ActiveGunNameA);
+            Hold(KeyCode.X, 0.1f);
+            Assert.NotNull(Shown("bullet"));
         }
 
         [Fact]
