@@ -396,18 +396,7 @@ namespace Calretro.Example
         // The bomb the thrower and the L4 boss's launcher throw: it blows up a second later.
         static GameObject Bomb()
         {
-            return Shared("bomb", () =>
-            {
-                var go = Prefab("bomb", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(BulletBase), typeof(FxExplosion));
-                go.GetComponent<CircleCollider2D>().radius = 0.15f;
-                go.GetComponent<Rigidbody2D>().gravityScale = 1f;
-                var blast = go.GetComponent<FxExplosion>();
-                blast.radius = 1.5f;
-                blast.updateTime = 1f;
-                blast.liveTime = 1.1f;
-                blast.layers = new[] { "Player" };
-                return go;
-            });
+            return Shared("bomb", () => Shell("bomb", 1f, 1, "Player"));
         }
 
         // A gun a boss holds: a side part of kind P for left and right, each with its picture, shoot point and shell point.

@@ -262,15 +262,21 @@ namespace Calretro.Example
         // A grenade: thrown by its body, it blows up a second later.
         static GameObject GrenadeShell()
         {
-            var go = Prefab("grenade_shell", LayerIgnorePlayer, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(BulletBase), typeof(FxExplosion));
+            return Shell("grenade_shell", 2f, 5, "Units", "Enemy");
+        }
+
+        // A thrown shell (the player's grenade, the foes' bomb) that blows up a second later on what it hits.
+        static GameObject Shell(string name, float gravity, int power, params string[] layers)
+        {
+            var go = Prefab(name, LayerIgnorePlayer, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(BulletBase), typeof(FxExplosion));
             go.GetComponent<CircleCollider2D>().radius = 0.15f;
-            go.GetComponent<Rigidbody2D>().gravityScale = 2f;
+            go.GetComponent<Rigidbody2D>().gravityScale = gravity;
             var blast = go.GetComponent<FxExplosion>();
-            blast.power = 5;
+            blast.power = power;
             blast.radius = 1.5f;
             blast.updateTime = 1f;
             blast.liveTime = 1.1f;
-            blast.layers = new[] { "Units", "Enemy" };
+            blast.layers = layers;
             return go;
         }
 

@@ -132,9 +132,10 @@ namespace Calretro.Example
                 foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()) Show(t, t.isOn ? "on" : "off", "[toggle] " + t.name);
                 // the player: on ground or its clip state, position (whole units), guns in hand; the enemies left
                 foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>())
+                {
                     Show(g, g.isDie ? "dead" : $"{(g.IsGrounded && !g.IsClimb ? "on ground" : g.mgAnims.CurrentState.ToString())} x={Mathf.RoundToInt(g.transform.position.x)} y={Mathf.RoundToInt(g.transform.position.y)} guns={g.mgGuns.anyActiveCount}", "[player] " + g.name);
-                foreach (var g in UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Player.Guy>()) // the guns by name
                     Show(g.mgGuns, string.Join(" ", new[] { g.mgGuns.ActiveGunNameA, g.mgGuns.ActiveGunNameB, g.mgGuns.ActiveGunNameBig }.Where(n => n != null)), "[player] " + g.name + " holds");
+                }
                 if (Calretro.Game.Camera.CameraLookPlayer.instance is Calretro.Game.Camera.CameraLookPlayer cam)
                 {
                     Show(cam, UnityEngine.Object.FindObjectsOfType<Calretro.Game.Units.Enemys.Enemy>().Length.ToString(), "[level] enemies");
