@@ -1,5 +1,7 @@
 using Calretro.Game.SaveDatas;
+using Calretro.Game.Camera;
 using Calretro.Game.SaveDatas.Map;
+using Calretro.Game.SaveDatas.SavePoint;
 using Calretro.Game.SaveDatas.Shop;
 using System.IO;
 using UnityEngine;
@@ -41,6 +43,19 @@ namespace Calretro.Tests
             File.WriteAllText(Application.persistentDataPath + "/Data/test.xml", "<map><broken");
             Assert.False(saver.Load());
             Assert.NotNull(saver.document);
+        }
+
+        [Fact]
+        public void ACheckpointAsksAboutABackgroundBeforeAndAfterItIsSaved()
+        {
+            World.Menu();
+            Engine.LoadScene("level_1");
+            Engine.RunSeconds(1.2f);
+            World.Put(Object.FindObjectOfType<Calretro.Game.Units.Player.Guy>(), 31.5f);
+            var bg = World.Find<BgMove>("bg_far");
+            Assert.False(SavePointData.instance.IsLockGgForWrite(bg));
+            Engine.RunSeconds(1.5f);
+            Assert.True(SavePointData.instance.IsLockGgForWrite(bg));
         }
     }
 }

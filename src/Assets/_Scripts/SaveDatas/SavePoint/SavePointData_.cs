@@ -256,7 +256,7 @@ namespace Calretro.Game.SaveDatas.SavePoint
         /// </summary>
         public bool IsLockGgForWrite(BgMove bg)
         {
-            if (FxLoaderView.currentLevelName != levelName)
+            if (FxLoaderView.currentLevelName != levelName || allBgMove == null)
                 return false;
 
             foreach (BgMove.Datas dts in allBgMove)
