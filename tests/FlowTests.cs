@@ -310,5 +310,49 @@ namespace Calretro.Tests
             Assert.True(Engine.RunUntil(() => Music("fanfare") == null, 400));
             Assert.True(Engine.RunUntil(() => level.isPlaying, 200));
         }
+
+        [Fact]
+        public void ALevelTrackPausedForATimedTrackStopsWhenTheLevelMusicEnds()
+        {
+            Level();
+            MusicManager.instance.OnMusicPlay("fanfare", 5f);
+            Assert.True(Engine.RunUntil(() => Music("fanfare") != null, 300));
+            var level = Music("level");
+            Assert.True(level.pause);
+            MusicManager.instance.OnLevelMusicEnd();
+            Assert.True(Engine.RunUntil(() => level == null, 300));
+        }
+
+        [Fact]
+        public void ATimedTrackReplacedByAnotherKeepsTheLevelTrackPaused()
+        {
+            Level();
+            var music = MusicManager.instance;
+            music.units = music.units.Concat(new[] { new MusicManager.Unit { name = "drums", fadeTime = 0.5f,
+                type = MusicManager.Type.timeToPlay, music = AudioClip.Create("drums", 44100 * 4, 1, 44100, false) } }).ToArray();
+            music.OnMusicPlay("fanfare", 5f);
+            Assert.True(Engine.RunUntil(() => Music("fanfare") != null && Music("fanfare").isPlaying, 600));
+            var level = Music("level");
+            music.OnMusicPlay("drums", 5f);
+            Assert.True(Engine.RunUntil(() => Music("fanfare") == null, 300));
+            Engine.RunSeconds(1);
+            Assert.True(level.pause);
+            Assert.True(Engine.RunUntil(() => Music("drums") == null, 600));
+            Assert.True(Engine.RunUntil(() => level.isPlaying, 200));
+        }
+
+        [Fact]
+        public void TheInterstitialComesBackAfterMinToMaxResults()
+        {
+            World.Menu();
+            var count = typeof(AdvertAdmob).GetField("countToShow", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int i = 0; i < 10; i++)
+            {
+                count.SetValue(AdvertAdmob.instance, 1);
+                AdvertAdmob.instance.ShowInterstitial();
+                Assert.InRange((int)count.GetValue(AdvertAdmob.instance), AdvertAdmob.instance.showCountMin, AdvertAdmob.instance.showCountMax);
+                Engine.Frames(2);
+            }
+        }
     }
 }

@@ -105,8 +105,12 @@ namespace Calretro.Game.Music
 		}
 
 
-		public void OnTimePlayEnd()
+		public void OnTimePlayEnd(MusicUnitTimeToPlay unit)
 		{
+			if(unit != this.currentMusicTimeToPlay)
+			{
+				return;
+			}
 			if(this.currentMusicToPlayerDie != null && this.currentMusicToPlayerDie.pause == true)
 			{
 				this.currentMusicToPlayerDie.pause = false;
@@ -128,12 +132,12 @@ namespace Calretro.Game.Music
 			if(this.currentMusicLevel != null && this.currentMusicLevel.pause == false)
 			{
 				this.currentMusicLevel.pause = true;
-				yield return new WaitUntil(() => this.currentMusicLevel.pause);
+				yield return new WaitUntil(() => this.currentMusicLevel == null || this.currentMusicLevel.pause);
 			}
 			if(this.currentMusicToPlayerDie != null && this.currentMusicToPlayerDie.pause == false)
 			{
 				this.currentMusicToPlayerDie.pause = true;
-				yield return new WaitUntil(() => this.currentMusicToPlayerDie.pause);
+				yield return new WaitUntil(() => this.currentMusicToPlayerDie == null || this.currentMusicToPlayerDie.pause);
 			}
 			this.currentMusicTimeToPlay = MusicUnitTimeToPlay.Build(unit, time);
 			yield break;

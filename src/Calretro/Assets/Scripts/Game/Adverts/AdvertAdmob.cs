@@ -46,7 +46,7 @@ namespace Calretro.Game.Adverts
 
         private int randomCountShow
         {
-            get { return showCountMin + Mathf.RoundToInt(UnityEngine.Random.value * showCountMax); }
+            get { return showCountMin + Mathf.RoundToInt(UnityEngine.Random.value * (showCountMax - showCountMin)); }
         }
 
         public void Start()

@@ -215,6 +215,11 @@ namespace Calretro.Game.Music.Units
 			do
 			{
 				yield return true;
+				if(this.state.GetMarkerBoolAndClean(MusicUnit.STATE_MSG_END_MUSIC) == true)
+				{
+					this.state.SetState(StEnd);
+					yield break;
+				}
 			}
 			while(this.state.GetMarkerBoolAndClean(MusicUnit.STATE_MSG_PAUSE_OFF) == false);
 			this.state.SetState(StPauseOff);

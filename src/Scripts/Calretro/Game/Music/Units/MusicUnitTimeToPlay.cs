@@ -65,7 +65,7 @@ namespace Calretro.Game.Music.Units
         {
             if (MusicManager.instance != null)
             {
-                MusicManager.instance.OnTimePlayEnd();
+                MusicManager.instance.OnTimePlayEnd(this);
             }
             this.audioSource.Stop();
             Object.Destroy(base.gameObject);
