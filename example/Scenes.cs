@@ -64,10 +64,10 @@ namespace Calretro.Example
             return b;
         }
 
-        // A sprite asset with no picture.
+        // A sprite asset with a blank 1x1 picture.
         static UnityEngine.Sprite Blank(string name)
         {
-            var sprite = UnityEngine.Sprite.Create(null, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
             sprite.name = name;
             return sprite;
         }
@@ -193,7 +193,7 @@ namespace Calretro.Example
             var start = ButtonWith("ButtonStart", main.transform, "Start", "menu_start");
             var resume = ButtonWith("ButtonContinue", main.transform, "Continue", "menu_continue");
             resume.interactable = false;
-            resume.onClick.AddListener(resume.gameObject.AddComponent<UIContinueSavePoint>().OnContinue);
+            resume.onClick.AddListener(resume.gameObject.AddComponent<ContinueSavePoint>().OnContinue);
             var toOptions = ButtonWith("ButtonOptions", main.transform, "Options", "menu_options");
             ButtonWith("ButtonStore", main.transform, "Store", "menu_store").onClick.AddListener(() => central.OnButtonStoreHouse(StoreHouseScene));
             MultiplayerButtons(main.transform, canvas, central, menus);

@@ -2,7 +2,7 @@ using Calretro.Game.Singleton;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class UIContinueSavePoint : MonoBehaviour 
+public class ContinueSavePoint : MonoBehaviour 
 {
 	public void Start()
 	{
