@@ -56,7 +56,7 @@ namespace Calretro.Example
         // d-pad as the pad classes name them), or a touch on the on-screen graphic of that name; null if unknown.
         static Tuple<Action, Action> Hold(string input)
         {
-            var axis = Regex.Match(input, @"^Joy(\d)(X|Y|Axis(\d+))=(-?[\d.]+)$");
+            var axis = Regex.Match(input, @"^Joy(\d)(X|Y|Axis(\d{1,9}))=(-?\d*\.?\d+)$");
             if (axis.Success)
             {
                 int id = int.Parse(axis.Groups[1].Value);

@@ -72,6 +72,23 @@ namespace Calretro.Tests
         }
 
         [Fact]
+        public void AnIllFormedAxisValueIsReportedAsAnUnknownInput()
+        {
+            World.Fresh();
+            var output = new System.IO.StringWriter();
+            var stdout = System.Console.Out;
+            var stdin = System.Console.In;
+            System.Console.SetOut(output);
+            System.Console.SetIn(new System.IO.StringReader("Joy1X=. Joy1X=1.2.3 Joy1Axis99999999999=1 Joy1X=-0.5 quit\n"));
+            try { Calretro.Example.Program.Main(new string[0]); }
+            finally { System.Console.SetOut(stdout); System.Console.SetIn(stdin); }
+            Assert.Contains("? unknown input Joy1X=.", output.ToString());
+            Assert.Contains("? unknown input Joy1X=1.2.3", output.ToString());
+            Assert.Contains("? unknown input Joy1Axis99999999999=1", output.ToString());
+            Assert.Contains("> Joy1X=-0.5", output.ToString());
+        }
+
+        [Fact]
         public void TheLoaderShowsUntilTheNewLevelHasFadedIn()
         {
             World.Menu();
