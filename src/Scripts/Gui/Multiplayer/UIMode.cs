@@ -46,7 +46,7 @@ namespace Calretro.Game.Gui.Multiplayer
             mode = new LinkedList<UIModeLevels>(
                 Utils.ToList<UIModeLevels>(transform)
                 .Where(t => Regex.IsMatch(t.name, @"m_[0-9]{1,}"))
-                .OrderBy(t => t.name));
+                .OrderBy(t => int.Parse(Regex.Match(t.name, @"m_([0-9]{1,})").Groups[1].Value)));
 
             arrowUp = transform.Find("arrow_up").gameObject;
             arrowDown = transform.Find("arrow_down").gameObject;

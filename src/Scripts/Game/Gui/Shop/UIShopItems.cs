@@ -252,7 +252,8 @@ namespace Calretro.Game.Gui.Shop
         System.Collections.IEnumerator ShowFirstUnit()
         {
             yield return new WaitForSeconds( 2f );
-            currentUnit.ResetItems();
+            if( currentUnit != null )
+                currentUnit.ResetItems();
             HideShowArrow();
         }
 

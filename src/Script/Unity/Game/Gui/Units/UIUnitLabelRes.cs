@@ -53,7 +53,7 @@ namespace Calretro.Game.Gui.Units
 
         public void ChangeLeft()
         {
-            var nextRes = currentResolution.Previous;
+            var nextRes = currentResolution?.Previous;
             if (nextRes != null) {
                 currentResolution = nextRes;
                 Txt = currentResolution.Value;
@@ -63,7 +63,7 @@ namespace Calretro.Game.Gui.Units
 
         public void ChangeRight()
         {
-            var nextRes = currentResolution.Next;
+            var nextRes = currentResolution?.Next;
             if (nextRes != null) {
                 currentResolution = nextRes;
                 Txt = currentResolution.Value;
@@ -73,7 +73,8 @@ namespace Calretro.Game.Gui.Units
 
         public void ConfirmSelected()
         {         
-            Screen.SetResolution(currentResolution.Value.width, currentResolution.Value.height, Screen.fullScreen);  
+            if (currentResolution != null)
+                Screen.SetResolution(currentResolution.Value.width, currentResolution.Value.height, Screen.fullScreen);  
         }
 
         IEnumerator ShowSelected(Transform button, Image img) {

@@ -95,6 +95,11 @@ namespace Calretro.Game.Gui.SingleScene.Pause
                     state.SetState(StChangeToNo);
                     break;
                 }
+                if (!isShow)
+                {
+                    state.SetState(StIdle);
+                    break;
+                }
 
                 if(parent.isPressA)
                 {

@@ -124,7 +124,7 @@ namespace Calretro.Game.UIDialog
 				Vector2 size = this.txt.rectTransform.rect.size;
 				TextGenerationSettings generationSettings = this.txt.GetGenerationSettings(size);
 				size *= generationSettings.scaleFactor;
-				if (tg.GetPreferredWidth(text, generationSettings) - (int)(UIDialog.OFFSET_TEXT_HEIGHT * generationSettings.scaleFactor) > size.x)
+				if (tg.GetPreferredWidth(text, generationSettings) - (int)(UIDialog.OFFSET_TEXT_HEIGHT * generationSettings.scaleFactor) > size.x && text.LastIndexOf(' ') > text.LastIndexOf('\n'))
 				{
 					text = text.Insert(text.LastIndexOf(' ') + 1, "\n");
 				}
