@@ -120,7 +120,7 @@ namespace Calretro.Game.Camera
 			Player p = null;
 			foreach (var item in allRemovePlayers) {
 				if (item.guy == guy) {
-					isRemovePlayers = false;
+					isRemovePlayers = allRemovePlayers.Count > 1;
 					p = item;
 					break;
 				}
@@ -129,6 +129,7 @@ namespace Calretro.Game.Camera
 				p = new Player (guy);
 			} else {
 				allRemovePlayers.Remove (p);
+				return;
 			}
 			allAddPlayers.AddLast (p);
 			isAddPlayers = true;
