@@ -150,6 +150,7 @@ namespace Calretro.Game.Camera
 
         private void WriteStartShake(ActivShake aShake)
         {
+            bool atRest = _lastAShake == null;
             _amplitude = Mathf.Clamp(aShake.zoom.amplitude, 0, 1);
             _speedTimeMove = aShake.zoom.frequency;
             _lastDirection = 1;
@@ -161,7 +162,8 @@ namespace Calretro.Game.Camera
             _lastAShake = aShake;
             _projectionNew = RandomPosition(_amplitude);
             _projectionOld = _currentCamera.orthographicSize;
-            _projectionBackup = _projectionOld;
+            if (atRest)
+                _projectionBackup = _projectionOld;
             _suppressAmplitude = aShake.zoom.suppressAmplitude;
         }
         
