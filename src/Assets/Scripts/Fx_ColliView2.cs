@@ -42,6 +42,8 @@ public class Fx_ColliView2 : MonoBehaviour {
 			__QuadMesh.Clear();
 			
 			BoxCollider colli = it.GetComponent<BoxCollider>();
+			if(colli == null)
+				continue;
 			Vector3 ex1 = colli.size;
 			ex1.x = Mathf.Abs (ex1.x);
 			ex1.y = Mathf.Abs (ex1.y);
