@@ -178,6 +178,59 @@ namespace Calretro.Tests
             Assert.Contains("Application.OpenURL http://www.shooter.example", log);
         }
 
+        [Fact]
+        public void APlayerTakenOffAndBackInOneFrameCountsOnceInTheCamerasAverage()
+        {
+            var guy = Level();
+            var second = World.Add(() => Calretro.Example.Scenes.Player("Guy2", new Vector2(-6, 0.6f), 1));
+            Engine.RunSeconds(3);
+            Assert.Equal(-3f, Cam.position.x, 0);
+            CameraLookPlayer.instance.OnRemovePlayer(second);
+            CameraLookPlayer.instance.OnAddPlayer(second);
+            Engine.RunSeconds(3);
+            Assert.Equal(-3f, Cam.position.x, 0);
+        }
+
+        [Fact]
+        public void AHigherShakeDuringAnotherLeavesTheCameraToReturnToItsZoom()
+        {
+            Level();
+            var size = Go("Main Camera/Cam In").GetComponent<UnityEngine.Camera>();
+            ZoomShake(0, 3);
+            Engine.RunSeconds(0.2f);
+            ZoomShake(1, 2);
+            Engine.RunSeconds(3);
+            Assert.Equal(5f, size.orthographicSize, 2);
+        }
+
+        static void ZoomShake(int priority, float zoom)
+        {
+            World.Add(() =>
+            {
+                var shake = new GameObject("shake").AddComponent<ActivShake>();
+                shake.priority = priority;
+                shake.zoom.isUsed = true;
+                shake.zoom.range.min = shake.zoom.range.max = zoom;
+                return shake;
+            });
+        }
+
+        [Fact]
+        public void TheWaterGivesEachAreaItsQuadPastAChildWithoutABox()
+        {
+            Level();
+            var water = World.Add(() =>
+            {
+                var go = new GameObject("water_2", typeof(Fx_ColliView2));
+                new GameObject("label").transform.parent = go.transform;
+                var area = new GameObject("area", typeof(BoxCollider));
+                area.transform.parent = go.transform;
+                return go;
+            });
+            Engine.Frames(2);
+            Assert.Equal(4, water.transform.Find("area").GetComponent<MeshFilter>().mesh.vertices.Length);
+        }
+
         // rules the jobs rest on
 
         [Fact]
