@@ -153,6 +153,10 @@ namespace Calretro.Game
                 {
                     num |= LayersManager.LAYER_MASK_SCREEN_OFFSET_BULLET;
                 }
+                else if (args[i] == LayersManager.LAYER_NAME_CAM_ZONE)
+                {
+                    num |= 1 << LayersManager.LAYER_INDEX_CAM_ZONE;
+                }
                 else if (args[i].Contains(LayersManager.LAYER_NAME_DEFAULT))
                 {
                     num |= LayersManager.LAYER_MASK_DEFAULT;
