@@ -14,14 +14,15 @@ namespace Calretro.Game.Fx
             public string unitName;
             private GameObject unit;
 
-            public Vector2? firstPosition { get; set; }
+            public Vector3? firstPosition { get; set; }
 
             public Quaternion? firstRotation { get; set; }
 
             public IEnumerator SwitchOnTime()
             {
                 yield return new WaitForSeconds(time);
-                unit.SetActive(true);
+                if (unit != null)
+                    unit.SetActive(true);
             }
 
             public void InitialSetings(Transform parent)
