@@ -11,7 +11,7 @@ namespace Calretro.Game.Fx
 		public void Start(){
 			Text txt = GetComponent<Text> ();
 			XmlSerializer ser = new	XmlSerializer(typeof(PropertyControls));
-			TextReader reader = new StreamReader(Utils.streamAssets + InputControl.DATA_MAP);
+			using TextReader reader = new StreamReader(Utils.streamAssets + InputControl.DATA_MAP);
 			PropertyControls allControls = ser.Deserialize (reader) as PropertyControls;
 			foreach(PropertyControl c in allControls.controls){
 
