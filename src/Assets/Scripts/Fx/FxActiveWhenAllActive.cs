@@ -60,7 +60,8 @@ namespace Calretro.Game.Fx
         IEnumerator TimeToActive()
         {
             yield return new WaitForSeconds(Mathf.Abs(toActive.timeToActive));
-            toActive.unit.SetActive(true);
+            if (!toActive.canInactive || isAllActive)
+                toActive.unit.SetActive(true);
         }
         IEnumerator LookUnitInactive()
         {
