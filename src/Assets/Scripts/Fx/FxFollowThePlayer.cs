@@ -132,7 +132,7 @@ namespace Calretro.Game.Fx
 
 			Transform g = guy;
 
-			Vector2 guyPos = g != null ? (Vector2)guy.position + guyOffset : Vector2.zero;
+			Vector2 guyPos = g != null ? (Vector2)guy.position + guyOffset : (Vector2)tme.position;
 			Vector2 dir = g != null ? GetDirection (guyPos) : lastDirection;
 
 
