@@ -58,7 +58,7 @@ namespace Calretro.Game.Fx
 		}
 		public void LateUpdate ()
 		{
-			UnityEngine.Camera c = UnityEngine.Camera.current;
+			UnityEngine.Camera c = UnityEngine.Camera.main;
 			if (c != null)
 				transform.position = (Vector2)c.transform.position;
 
