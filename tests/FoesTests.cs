@@ -413,5 +413,49 @@ namespace Calretro.Tests
             Assert.True(noCrush.gameObject.activeSelf);
             Assert.Equal(1.5f, second.transform.position.y, 1);
         }
+
+        [Fact]
+        public void ABoxWithAChildWithoutASpriteFallsAsAnyBox()
+        {
+            World.Arena(-5);
+            var box = World.Add(() => { var b = Scenes.Box<Box>("box", new Vector2(3, 4)); Scenes.Obj("hinge", b.transform); return b; });
+            Engine.RunSeconds(2);
+            Assert.Equal(0.5f, box.transform.position.y, 1);
+        }
+
+        [Fact]
+        public void TheShooterSeesThePlayerInTheOpenThoughACloserOneHidesBehindAWall()
+        {
+            var guy = World.Arena();
+            Engine.Build(() => { Scenes.Player("Guy2", new Vector2(9, 0.6f), 1); Scenes.Block("wall", new Vector2(8, 1), new Vector2(0.5f, 2)); });
+            var shooter = World.Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
+            Engine.Frames(10);
+            Assert.True(shooter.isGuyOnDetectionArea);
+            Assert.True(shooter.Direction.x < 0);
+        }
+
+        [Fact]
+        public void TheShooterFacingRightHasThePlayerJustBeforeItInFront()
+        {
+            World.Arena(7);
+            var shooter = World.Add(() => Scenes.Shooter(new Vector2(6, 0.6f)));
+            shooter.direction = Calretro.Game.Unit.UnitBase.SideDirect.right;
+            Engine.Frames(10);
+            Assert.True(shooter.IsGuyInFront);
+        }
+
+        [Fact]
+        public void BossL7ShowsItsTripleCannonPickedAfterALongMove()
+        {
+            World.Arena(-8);
+            var machine = World.Add(() => { var b = Scenes.L7Boss(20); b.attack.selectGun = 1; b.randomSmoothMove.timeMoveMin = b.randomSmoothMove.timeMoveMax = 3f; return b; });
+            var m = machine.transform;
+            Hit(GameObject.Find("generator").transform, 2);
+            Assert.True(Engine.RunUntil(() => On(machine, "down/guns/turrets/turrLeft/turretL"), 600));
+            Hit(m.Find("down/guns/turrets/turrLeft/turretL"), 3);
+            Hit(m.Find("down/guns/turrets/turrRight/turretR"), 3);
+            Assert.True(Engine.RunUntil(() => m.Find("down/guns/guns").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("guns_on"), 1000));
+            Assert.True(On(machine, "down/guns/guns/1_triple/unit"));
+        }
     }
 }

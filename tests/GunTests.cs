@@ -5,6 +5,7 @@ using System.Linq;
 using Calretro.Example;
 using Calretro.Game;
 using Calretro.Game.Bullets;
+using Calretro.Game.Guns;
 using Calretro.Game.SaveDatas.Shop;
 using Calretro.Game.Units.Bosses.L4;
 using Calretro.Game.Units.Player;
@@ -294,6 +295,35 @@ namespace Calretro.Tests
             Hold(KeyCode.DownArrow, 3f);
             Input.Release(KeyCode.RightArrow);
             Assert.False(guy.isDie);
+        }
+
+        [Fact]
+        public void TheCrateOfAShopWithNoHandGunLeftGivesNone()
+        {
+            var guy = Level();
+            ShopManager.instance.RemoveGun(GunsList.heavy);
+            ShopManager.instance.RemoveGun(GunsList.uzi);
+            Put(guy, 6f);
+            Assert.Empty(Engine.Errors);
+            Assert.Null(guy.mgGuns.ActiveGunNameA);
+        }
+
+        [Fact]
+        public void TheLaserPlaysOneSoundLoopWhenFireIsPressedAgainSoon()
+        {
+            var guy = World.Arena();
+            var laser = guy.transform.Find("guns/guns 1/SH_laser_gun").GetComponent<GunLaser>();
+            laser.sounds = new[] { new Gun.SoundUnitGun { type = Gun.SoundType.fire, clip = AudioClip.Create("beam", 1000, 1, 1000, false), pinchMin = 2f, pinchMax = 2f } };
+            Take(guy, GunsList.SH_laser);
+            var source = laser.GetComponent<AudioSource>();
+            Hold(KeyCode.X, 0.2f);
+            Engine.RunSeconds(0.3f);
+            Input.Press(KeyCode.X);
+            Engine.RunSeconds(0.2f);
+            Assert.True(source.isPlaying);
+            Engine.RunSeconds(0.5f); // its half-second sound played once a second: silent now
+            Assert.False(source.isPlaying);
+            Input.Release(KeyCode.X);
         }
     }
 }

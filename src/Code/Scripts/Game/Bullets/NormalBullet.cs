@@ -213,7 +213,7 @@ namespace Calretro.Game.Bullets
 				if (hits [i].collider != null) {
 					if (Vector2.Distance (start, hits [i].point) <= (dSpeed.magnitude + hitRay * 2) * 1.5f) {
 						if (WhoShoot != null && hits [i].collider.gameObject == WhoShoot) {
-							return null;
+							continue;
 						}
 						return TypeImpact (hits [i].collider, hits[i].transform, hits [i].point);
 					}

@@ -322,7 +322,7 @@ namespace Calretro.Game.Units.Enemys.Box
             foreach (Transform child in transform)
             {
                 if (child.name == Enemy.FX_BOX || child.name == FX_BOX_FELL || child.name == FX_BOX_STAND
-                    || !child.GetComponent<SpriteRenderer>().enabled) { continue; }
+                    || child.GetComponent<SpriteRenderer>() == null || !child.GetComponent<SpriteRenderer>().enabled) { continue; }
 
                 ls.Add(child);
             }

@@ -79,7 +79,9 @@ namespace Calretro.Game.Guns
                     pointPosition = (Vector2)pointsShoot[lastRandomNumber.Value].position;
                     pointDirection = (Vector2)GetChildShotPointDirection(lastRandomNumber.Value);
                 }
-                var laser = Physics2D.Raycast(pointPosition, pointDirection, gunLaser.distanceRay, gunLaser.layerMask);
+                var isCoOp = SingleTemp<Respawn.Respawn>.instance == null ? false : SingleTemp<Respawn.Respawn>.instance.isCoOp;
+                var laser = Physics2D.Raycast(pointPosition, pointDirection, gunLaser.distanceRay,
+                    gunLaser.layerMask & (isCoOp ? LayersManager.LAYER_MASK_PLAYER_FRIENDLY : LayersManager.LAYER_MASK_NO_PLAYER_FRIENDLY));
                 if (laser.collider != null) {
                     sprite.OnDrawLaser(pointPosition, laser.point);
                     gunLaser.OnFxPosition((Vector3)pointPosition, laser.point, laser.point, true, true, false );

@@ -28,6 +28,7 @@ namespace Calretro.Game.Guns
             }
             if (gun.target == null) {
                 Debug.Log(" --- gun grenade direction: brak targetu");
+                currentShotPointName = null;
                 return;
             }
             Vector2 originFrom = transform.position;

@@ -31,6 +31,7 @@ namespace Calretro.Game.Guns
         protected GameObject fxLaserStop;
         protected GameObject fxLaserEndNoHit;
         protected bool isSoundLoop;
+        protected Coroutine soundLoop;
         
         public void OnFxPosition(Vector3 fxPosStart, Vector3 fxPosStop, Vector3 fxPosEnd, bool fxShowStart, bool fxShowStop, bool fxShowEnd)
         {
@@ -130,7 +131,7 @@ namespace Calretro.Game.Guns
                 var soundsUnit = unitSounds[(int)soundType];
                 if (soundsUnit.Count > 0) {
                     var soundUnit = soundsUnit[Utils.RandomRange(0, soundsUnit.Count - 1)];
-                    StartCoroutine(PlaySoundLoop(soundUnit));
+                    soundLoop = StartCoroutine(PlaySoundLoop(soundUnit));
 
                 }
             } else {
@@ -157,6 +158,7 @@ namespace Calretro.Game.Guns
         protected override void PlaySoundStop()
         {
             isSoundLoop = false;
+            if (soundLoop != null) StopCoroutine(soundLoop);
             base.PlaySoundStop();
         }
     }

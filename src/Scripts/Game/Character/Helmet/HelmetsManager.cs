@@ -51,7 +51,7 @@ namespace Calretro.Game.Units.Player.Helmet
                 {
                     newActive = helmets[Utils.RandomRange(0, helmets.Count - 1)];
                 
-                } while (newActive == currentHelmet);
+                } while (newActive == currentHelmet && helmets.Count > 1);
 
                 return newActive;
             }

@@ -159,6 +159,8 @@ namespace Calretro.Game.Unit
                 IElevator e = hitLeft.collider.GetComponent<IElevator>();
                 if(e != null)
                 {
+                    if (_lift != null && _lift != e)
+                        _lift.OnUnstepUnit(this);
                     e.OnStepUnit(this);
                     _lift = e;
                     return;
@@ -170,6 +172,8 @@ namespace Calretro.Game.Unit
                 IElevator e = hitRight.collider.GetComponent<IElevator>();
                 if (e != null)
                 {
+                    if (_lift != null && _lift != e)
+                        _lift.OnUnstepUnit(this);
                     e.OnStepUnit(this);
                     _lift = e;
                     return;

@@ -148,6 +148,8 @@ namespace Calretro.Game.Units.Player.Shoes
 
 						allHits.Add(currentUnitHit);
 					}
+					else
+						continue;
 
 					if(effect.particle)
 						StartCoroutine(ShowEfect());

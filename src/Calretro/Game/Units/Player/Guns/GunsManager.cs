@@ -115,7 +115,7 @@ namespace Calretro.Game.Units.Player.Guns
         public void OnRandomWeapon(BoxWeapon boxGun, Gun excludeGun)
         {
             var l = new System.Collections.Generic.LinkedList<int>(System.Linq.Enumerable.Where(ShopManager.instance.activeWeapons, g => g != (int)GunsList.GB_mini && g != (int)GunsList.GB_turret));
-            if (l.Count < 2)
+            if (l.Count == 1)
             {
                 CurrentGun = GetGun((GunsList)(l.First.Value));
 

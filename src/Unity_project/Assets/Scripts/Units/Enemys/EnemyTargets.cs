@@ -56,9 +56,9 @@ namespace Calretro.Game.Units.Enemys {
 				if (guy == null) {
 					return false;
 				} else {
-					float posX = tme.position.x;
-					float obstLeft = posX + (obstacleZone.center.x - obstacleZone.size.x * 1f);
-					float obstRight = posX + (obstacleZone.center.x + obstacleZone.size.x * 1f);
+					float posX = obstaclePosition.x;
+					float obstLeft = posX - obstacleZone.size.x * .5f;
+					float obstRight = posX + obstacleZone.size.x * .5f;
 					float guyX = guy.transform.position.x;
 					return guyX >= obstLeft && guyX <= obstRight;
 				}
@@ -165,7 +165,7 @@ namespace Calretro.Game.Units.Enemys {
 				}
 				if (eyesExcludeGround) {
 					RaycastHit2D hit = Physics2D.Linecast(resGuys[i].transform.position, positionArea, LayersManager.LAYER_MASK_GROUND | LayersManager.LAYER_MASK_GROUND_NO_EDGE);
-					resTransform = (hit.collider == null || hit.collider.isTrigger) ? resGuys[i].transform : null;
+					resTransform = (hit.collider == null || hit.collider.isTrigger) ? resGuys[i].transform : resTransform;
 				} else {
 					resTransform = resGuys[i].transform;
 				}

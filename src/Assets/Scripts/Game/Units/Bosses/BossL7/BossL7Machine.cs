@@ -84,7 +84,7 @@ namespace Calretro.Game.Units.Bosses.L7
 		[Serializable]
 		public struct AttackTripcannon
 		{
-			[TooltipAttribute("czas liczony od poczatku ruchu")]
+			[TooltipAttribute("czas liczony od wybrania ataku")]
 			public float timeFrom;
 			[TooltipAttribute("czas trwania attaku")]
 			public float timeTo;
@@ -493,6 +493,11 @@ namespace Calretro.Game.Units.Bosses.L7
 				}
 				if (!msgCannonAttack && Time.time > currentTimeAttack && RandomSelectAttack())
 					break;
+				if (!msgCannonAttack)
+				{
+					timeStartTriple = attack.tripleCannon.timeFrom + Time.time;
+					timeEndTriple = timeStartTriple + attack.tripleCannon.timeTo;
+				}
 
 				myCurrentPosition = tm.position;
 				if (myCurrentPosition.x <= zone.xMin + RANDOM_MOVE_BORDER)
