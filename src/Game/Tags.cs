@@ -5,9 +5,5 @@ namespace Calretro.Game
 	public class Tags
 	{
 		public static readonly string TAG_BELT = "Belt";
-
-		public Tags()
-		{
-		}
 	}
 }
