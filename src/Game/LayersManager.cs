@@ -98,75 +98,75 @@ namespace Calretro.Game
 
         public static int GetLayerMask(string[] args)
         {
-            int num = 0;
+            int mask = 0;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == LayersManager.LAYER_NAME_GROUND)
                 {
-                    num |= LayersManager.LAYER_MASK_GROUND;
+                    mask |= LayersManager.LAYER_MASK_GROUND;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_UNITS)
                 {
-                    num |= LayersManager.LAYER_MASK_UNITS;
+                    mask |= LayersManager.LAYER_MASK_UNITS;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_PLAYER)
                 {
-                    num |= LayersManager.LAYER_MASK_PLAYER;
+                    mask |= LayersManager.LAYER_MASK_PLAYER;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_ITEMS)
                 {
-                    num |= LayersManager.LAYER_MASK_ITEMS;
+                    mask |= LayersManager.LAYER_MASK_ITEMS;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_BACKGROUND)
                 {
-                    num |= LayersManager.LAYER_MASK_BACKGROUND;
+                    mask |= LayersManager.LAYER_MASK_BACKGROUND;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_ENEMY)
                 {
-                    num |= LayersManager.LAYER_MASK_ENEMY;
+                    mask |= LayersManager.LAYER_MASK_ENEMY;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_WALK_DRIVER)
                 {
-                    num |= LayersManager.LAYER_MASK_WALK_DRIVER;
+                    mask |= LayersManager.LAYER_MASK_WALK_DRIVER;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_ENEMY_NO_BULLETS)
                 {
-                    num |= LayersManager.LAYER_MASK_ENEMY_NO_BULLETS;
+                    mask |= LayersManager.LAYER_MASK_ENEMY_NO_BULLETS;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_IGNORE_EXPLOFORCE)
                 {
-                    num |= LayersManager.LAYER_MASK_IGNORE_EXPLOFORCE;
+                    mask |= LayersManager.LAYER_MASK_IGNORE_EXPLOFORCE;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_IGNORE_PLAYER)
                 {
-                    num |= LayersManager.LAYER_MASK_IGNORE_PLAYER;
+                    mask |= LayersManager.LAYER_MASK_IGNORE_PLAYER;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_GROUND_NO_EDGE)
                 {
-                    num |= LayersManager.LAYER_MASK_GROUND_NO_EDGE;
+                    mask |= LayersManager.LAYER_MASK_GROUND_NO_EDGE;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_BOOM)
                 {
-                    num |= LayersManager.LAYER_MASK_BOOM;
+                    mask |= LayersManager.LAYER_MASK_BOOM;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_SCREEN_OFFSET_BULLET)
                 {
-                    num |= LayersManager.LAYER_MASK_SCREEN_OFFSET_BULLET;
+                    mask |= LayersManager.LAYER_MASK_SCREEN_OFFSET_BULLET;
                 }
                 else if (args[i] == LayersManager.LAYER_NAME_CAM_ZONE)
                 {
-                    num |= 1 << LayersManager.LAYER_INDEX_CAM_ZONE;
+                    mask |= 1 << LayersManager.LAYER_INDEX_CAM_ZONE;
                 }
                 else if (args[i].Contains(LayersManager.LAYER_NAME_DEFAULT))
                 {
-                    num |= LayersManager.LAYER_MASK_DEFAULT;
+                    mask |= LayersManager.LAYER_MASK_DEFAULT;
                 }
                 else
                 {
                     Debug.LogError(string.Format("layer name [{0}] does not exist", args[i]));
                 }
             }
-            return num;
+            return mask;
         }
     }
 }
