@@ -33,7 +33,7 @@ namespace Calretro.Game
 
             if (go == null)
             {
-                go = (GameObject)Instantiate(prefab, position, rotation);
+                go = Instantiate(prefab, position, rotation);
                 go.name = prefab.name;
                 prefabOf[go] = prefab;
                 go.SetActive(true);
