@@ -27,19 +27,19 @@ public class Fx_ColliView2 : MonoBehaviour {
 	public void Start () {
 		foreach (Transform it in transform) {
 			
-			MeshFilter __CurrMeshFilter = ((Transform)it).gameObject.GetComponent<MeshFilter>();
-			if (__CurrMeshFilter == null) {
-				__CurrMeshFilter = (((Transform)it).gameObject.AddComponent (typeof(MeshFilter)) as MeshFilter);
+			MeshFilter meshFilter = it.gameObject.GetComponent<MeshFilter>();
+			if (meshFilter == null) {
+				meshFilter = it.gameObject.AddComponent (typeof(MeshFilter)) as MeshFilter;
 			}
 			
-			MeshRenderer __CurrMeshRenderer = it.gameObject.GetComponent<MeshRenderer>();
-			if (__CurrMeshRenderer == null) {
-				__CurrMeshRenderer = it.gameObject.AddComponent (typeof(MeshRenderer)) as MeshRenderer;
+			MeshRenderer meshRenderer = it.gameObject.GetComponent<MeshRenderer>();
+			if (meshRenderer == null) {
+				meshRenderer = it.gameObject.AddComponent (typeof(MeshRenderer)) as MeshRenderer;
 			}
-			__CurrMeshRenderer.material = mat;
+			meshRenderer.material = mat;
 			
-			Mesh __QuadMesh = new Mesh();
-			__QuadMesh.Clear();
+			Mesh quadMesh = new Mesh();
+			quadMesh.Clear();
 			
 			BoxCollider colli = it.GetComponent<BoxCollider>();
 			if(colli == null)
@@ -57,21 +57,21 @@ public class Fx_ColliView2 : MonoBehaviour {
 			Vector3 ex5 = new Vector3(0.5f * ex.x + exCenter.x, 0.5f * ex.y + exCenter.y, 0.5f * ex.z + exCenter.z);
 			Vector3 ex4 = new Vector3(-0.5f * ex.x + exCenter.x, -0.5f * ex.y + exCenter.y, 0.5f * ex.z + exCenter.z);
 			Vector3 ex3 = new Vector3(-0.5f * ex.x + exCenter.x, 0.5f * ex.y + exCenter.y, 0.5f * ex.z + exCenter.z);
-			__QuadMesh.vertices = new Vector3[] {ex6 , ex5, ex4, ex3};
+			quadMesh.vertices = new Vector3[] {ex6 , ex5, ex4, ex3};
 			
 			//triangle vertexs
-			__QuadMesh.triangles = new int[] { 2, 1, 0 , 3, 1, 2};
+			quadMesh.triangles = new int[] { 2, 1, 0 , 3, 1, 2};
 			
 			//UVs
-			__QuadMesh.uv = new Vector2[] { new Vector2(1,1), new Vector2(1,0), new Vector2(0,1), new Vector2(0,0) };   
+			quadMesh.uv = new Vector2[] { new Vector2(1,1), new Vector2(1,0), new Vector2(0,1), new Vector2(0,0) };   
 			
 			
 			//Recalculate various properties of the mesh.
-			__QuadMesh.RecalculateBounds();
-			__QuadMesh.RecalculateNormals();
+			quadMesh.RecalculateBounds();
+			quadMesh.RecalculateNormals();
 			
 			//Attach mesh to mesh filter.
-			__CurrMeshFilter.mesh = __QuadMesh; 
+			meshFilter.mesh = quadMesh; 
 		}
 	}
 }
