@@ -31,7 +31,7 @@ namespace Calretro.Game.Camera
 		Shaking camShaking;
 		ShakingRotate camShakingRot;
 		ShakingZoom camShakingZoom;
-		GameObject camerria;
+		GameObject camIn;
 		bool isStart = true;
 
 		public void Awake ()
@@ -52,16 +52,16 @@ namespace Calretro.Game.Camera
 
 		void InitCamera ()
 		{
-			if (camerria == null)
-				camerria = GameObject.FindWithTag ("Cam In");
-			if (camShaking == null && camerria != null)
-				camShaking = camerria.GetComponent<Shaking> ();
+			if (camIn == null)
+				camIn = GameObject.FindWithTag ("Cam In");
+			if (camShaking == null && camIn != null)
+				camShaking = camIn.GetComponent<Shaking> ();
 
-			if (camShakingRot == null && camerria != null)
-				camShakingRot = camerria.GetComponent<ShakingRotate> ();
+			if (camShakingRot == null && camIn != null)
+				camShakingRot = camIn.GetComponent<ShakingRotate> ();
 
-			if (camShakingZoom == null && camerria != null)
-				camShakingZoom = camerria.GetComponent<ShakingZoom> ();
+			if (camShakingZoom == null && camIn != null)
+				camShakingZoom = camIn.GetComponent<ShakingZoom> ();
 
 		}
 
