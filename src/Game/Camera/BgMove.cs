@@ -27,16 +27,16 @@ namespace Calretro.Game.Camera
 		public float oxSpeed = 1;
 		public float oySpeed = 1;
 
-		Transform tme;
-		Transform player;
+		Transform tform;
+		Transform mainCamera;
 		Vector3 gLastPosition;
 		LockWriteData isWaitForWriteData;
 
 
 		public void Start ()
 		{
-			tme = transform;
-			player = GameObject.FindWithTag ("MainCamera").transform;
+			tform = transform;
+			mainCamera = GameObject.FindWithTag ("MainCamera").transform;
 			if (isWaitForWriteData != LockWriteData.isWrite) {
 				var saveGO = GameObject.Find (SaveDatas.SavePoint.SavePointData.SAVE_POINT_DATA_NAME);
 				if (saveGO != null) {
@@ -45,23 +45,23 @@ namespace Calretro.Game.Camera
 						isWaitForWriteData = save.IsLockGgForWrite (this) ? LockWriteData.lockWrite : LockWriteData.ok;
 					}
 				}
-				gLastPosition = player.position;
+				gLastPosition = mainCamera.position;
 			}
 		}
 
 		public void Update ()
 		{
 			if (isWaitForWriteData != LockWriteData.ok) {
-				if (isWaitForWriteData == LockWriteData.isWrite && Vector2.Distance (TargetCameraPosition, player.position) < 3f) {
+				if (isWaitForWriteData == LockWriteData.isWrite && Vector2.Distance (TargetCameraPosition, mainCamera.position) < 3f) {
 					isWaitForWriteData = LockWriteData.ok;
 				}
 				return;
 			}
-			var delta = (Vector2)(player.position - gLastPosition);
+			var delta = (Vector2)(mainCamera.position - gLastPosition);
 			delta.x *= oxSpeed;
 			delta.y *= oySpeed;
-			tme.Translate (delta);
-			gLastPosition = player.position;
+			tform.Translate (delta);
+			gLastPosition = mainCamera.position;
 		}
 
 		public class Datas
