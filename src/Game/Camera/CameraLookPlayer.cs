@@ -155,13 +155,13 @@ namespace Calretro.Game.Camera
 		/// <summary>
 		/// Moves the camera to the given position
 		/// </summary>
-		/// <param name="positon">new camera position</param>
-		public void OnTeleportPosition (Vector2 positon, string limitName)
+		/// <param name="position">new camera position</param>
+		public void OnTeleportPosition (Vector2 position, string limitName)
 		{
-			var distance = positon - (Vector2)transform.position;
+			var distance = position - (Vector2)transform.position;
 			transform.Translate (distance);
-			zone.OnTeleport (positon, limitName);
-			teleportedPosition = (Vector3)positon;
+			zone.OnTeleport (position, limitName);
+			teleportedPosition = (Vector3)position;
 		}
 
 
@@ -172,7 +172,7 @@ namespace Calretro.Game.Camera
 			tform = transform;
 			backupZPosition = tform.position;
 			backupZPosition.x = backupZPosition.y = 0;
-			zone.SetCammeraLook (this);
+			zone.SetCameraLook (this);
 			
 		}
 
@@ -181,17 +181,17 @@ namespace Calretro.Game.Camera
 		private Vector3 DeltaMove ()
 		{
 			if (allPlayers.Count > 0) {
-				var calcDump = allPlayers [0].tform.position;
+				var center = allPlayers [0].tform.position;
 				var vel = allPlayers [0].velocity;
 				bool haveAlive = allPlayers [0].guy.isDie ? false : true;
 				for (int i = 1; i < allPlayers.Count; i++) {
-					calcDump += allPlayers [i].tform.position;
+					center += allPlayers [i].tform.position;
 					vel += allPlayers [i].velocity;
 					haveAlive = allPlayers [i].guy.isDie ? haveAlive : true; 
 				}
-				calcDump /= allPlayers.Count;
+				center /= allPlayers.Count;
 				vel /= allPlayers.Count;
-				calcDump.y += tightenUp;
+				center.y += tightenUp;
 				var currentPosition = tform.position;
 				if (teleportedPosition.HasValue && Vector2.Distance(currentPosition, teleportedPosition.Value) > 0f) {
 					tform.Translate (Vector3.zero);
@@ -201,12 +201,12 @@ namespace Calretro.Game.Camera
 				}
 					
 				if (haveAlive) {
-					var targetPosition = calcDump + backupZPosition;
-					Vector3 tp = targetPosition + zone.DisplacementCamera (currentPosition) - currentPosition;
-					Vector3 vos = tp * 0.095f + vel * 0.01f;
-					vos = zone.Clamp (CheckOrYouAreClamZone (vos));
+					var targetPosition = center + backupZPosition;
+					Vector3 toTarget = targetPosition + zone.DisplacementCamera (currentPosition) - currentPosition;
+					Vector3 move = toTarget * 0.095f + vel * 0.01f;
+					move = zone.Clamp (CheckOrYouAreClamZone (move));
 		
-					return vos;
+					return move;
 				}
 				return Vector3.zero;
 			}

@@ -97,7 +97,7 @@ namespace Calretro.Game.ZoneLimit
         /// Przypisz skrypt sterowania kameram
         /// </summary>
         /// <param name="clp"></param>
-        public void SetCammeraLook(Camera.CameraLookPlayer clp)
+        public void SetCameraLook(Camera.CameraLookPlayer clp)
         {
             camLook = clp;
         }
