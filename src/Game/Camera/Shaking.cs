@@ -19,7 +19,7 @@ namespace Calretro.Game.Camera
         private float _speedTimeMove;
         private float _suppressAmplitude = 0.965f;
         private float _suppressMove = 0.989f;
-        private float _curretntFirstSleepTime;
+        private float _firstSleepEndTime;
 
         private Transform _tm;
         private Vector2 _nextPosition = Vector2.up;
@@ -35,7 +35,7 @@ namespace Calretro.Game.Camera
             _currentTime = 1;
             _time = 0;
             _lastAShake = null;
-            _curretntFirstSleepTime = Time.time + firstSleepTime;
+            _firstSleepEndTime = Time.time + firstSleepTime;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Calretro.Game.Camera
         /// <param name="aShake"></param>
         public void Shake(ActivShake aShake)
         {
-            if (UnityEngine.Time.time < _curretntFirstSleepTime)
+            if (UnityEngine.Time.time < _firstSleepEndTime)
                 return;
             if (_lastAShake != null)
             {
@@ -113,9 +113,9 @@ namespace Calretro.Game.Camera
                 return _nextPosition.normalized * -1 * distance;
             else
             {
-                Vector2 nN = _nextPosition.normalized * -1;
+                Vector2 opposite = _nextPosition.normalized * -1;
 
-                return UnityEngine.Quaternion.Euler(0, 0, Utils.RandomRange(-50f, 50f)) * nN * distance;
+                return UnityEngine.Quaternion.Euler(0, 0, Utils.RandomRange(-50f, 50f)) * opposite * distance;
             }
         }
     }

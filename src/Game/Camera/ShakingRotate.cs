@@ -137,13 +137,13 @@ namespace Calretro.Game.Camera
         private float RandomRotation(float amp)
         {
 
-            float ab = Mathf.Abs(_nextRotation) / _nextRotation * -1;
-            float rRo = Utils.RandomRange(0, 180 * amp) * ab;
+            float sign = Mathf.Abs(_nextRotation) / _nextRotation * -1;
+            float rotation = Utils.RandomRange(0, 180 * amp) * sign;
 
-            if (rRo < 0)
-                rRo = Mathf.Clamp(rRo, -180, -0.01f);
-            else rRo = Mathf.Clamp(rRo, 0.01f, 180);
-            return rRo;
+            if (rotation < 0)
+                rotation = Mathf.Clamp(rotation, -180, -0.01f);
+            else rotation = Mathf.Clamp(rotation, 0.01f, 180);
+            return rotation;
         }
     }
 }

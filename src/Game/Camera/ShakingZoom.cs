@@ -169,12 +169,12 @@ namespace Calretro.Game.Camera
         
         private float RandomPosition(float distance)
         {
-            float dire = Utils.RandomRange(0, 0.5f) * distance * _lastDirection;
+            float offset = Utils.RandomRange(0, 0.5f) * distance * _lastDirection;
             _lastDirection *= -1;
-            float rZP = Mathf.Lerp(_range.min,_range.max, 0.5f + dire);
+            float size = Mathf.Lerp(_range.min,_range.max, 0.5f + offset);
 
-            rZP = Mathf.Clamp(rZP, _range.min, _range.max);
-            return rZP;
+            size = Mathf.Clamp(size, _range.min, _range.max);
+            return size;
         }
     }
 }
