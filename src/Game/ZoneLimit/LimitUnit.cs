@@ -76,7 +76,7 @@ namespace Calretro.Game.ZoneLimit
         /// <summary>
         /// Pozycja obiektu sterującego limitem.
         /// </summary>
-        public Vector2 positinCameraLockZone
+        public Vector2 positionCameraLockZone
         {
             get
             {

@@ -31,7 +31,7 @@ namespace Calretro.Game.ZoneLimit
             {
                 if (currentLimitUnit != null)
                 {
-                    currentLimitUnit.positinCameraLockZone = value;
+                    currentLimitUnit.positionCameraLockZone = value;
                     currentLimitUnit.Clamp(Vector2.zero);
                 }
             }
@@ -62,16 +62,16 @@ namespace Calretro.Game.ZoneLimit
         {
             currentLimitUnit = null;
             LimitUnit findLimit = null;
-            foreach (LimitUnit une in units)
+            foreach (LimitUnit unit in units)
             {
-                if (limitName == une.name)
+                if (limitName == unit.name)
                 {
-                    findLimit = une;
+                    findLimit = unit;
                     break;
                 }
             }
             currentLimitUnit = findLimit;
-            findLimit.positinCameraLockZone = position;
+            findLimit.positionCameraLockZone = position;
 
             PutCameraToUnitZone();
         }
@@ -129,7 +129,7 @@ namespace Calretro.Game.ZoneLimit
         public void PutCameraToUnitZone()
         {
             Vector3 newZ = camLook.transform.position;
-            Vector2 vec = currentLimitUnit.positinCameraLockZone;
+            Vector2 vec = currentLimitUnit.positionCameraLockZone;
             camLook.transform.position = new Vector3(vec.x,vec.y,newZ.z);
         }
 
@@ -194,9 +194,9 @@ namespace Calretro.Game.ZoneLimit
         {
             List<DisplacementZone> tmpList = new List<DisplacementZone>();
             DisplacementZone dz;
-            foreach (LimitUnit une in allUnits)
+            foreach (LimitUnit unit in allUnits)
             {
-                dz = une.displacementZone;
+                dz = unit.displacementZone;
                 if (dz != null)
                 {
                     tmpList.Add(dz);
