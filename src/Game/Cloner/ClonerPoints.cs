@@ -97,10 +97,10 @@ namespace Calretro.Game.Cloner {
             GameObject gobj = null;
 
             if (isIncludeAxisZ == true) {
-               gobj = (GameObject)GameObject.Instantiate(cloneRandomObject, transform.position + (Vector3)clonePoints[id], isWithoutRotation ? Quaternion.identity : transform.rotation);
+               gobj = GameObject.Instantiate(cloneRandomObject, transform.position + (Vector3)clonePoints[id], isWithoutRotation ? Quaternion.identity : transform.rotation);
             }
             else {
-               gobj = (GameObject)GameObject.Instantiate(cloneRandomObject, ((Vector2)transform.position + clonePoints[id]), isWithoutRotation ? Quaternion.identity : transform.rotation);
+               gobj = GameObject.Instantiate(cloneRandomObject, ((Vector2)transform.position + clonePoints[id]), isWithoutRotation ? Quaternion.identity : transform.rotation);
             }
 
             gobj.SetActive(true);

@@ -44,7 +44,7 @@ namespace Calretro.Game.Fx {
             while (isGuyHaveSelectedStuff) {
                yield return new WaitForSeconds(0.5f);
             }
-            GameObject gobj = (GameObject)GameObject.Instantiate(cloneRandomObject, clonePosition, isWithoutRotation ? Quaternion.identity : transform.rotation);
+            GameObject gobj = GameObject.Instantiate(cloneRandomObject, clonePosition, isWithoutRotation ? Quaternion.identity : transform.rotation);
             gobj.SetActive(true);
 
             if (holdMaxCount > 0) {

@@ -88,7 +88,7 @@ namespace Calretro.Game.Fx {
          UnityEngine.Random.seed = (int)(DateTime.Now.Ticks);
          currentCountClone = 0;
          do {
-            GameObject gobj = (GameObject)GameObject.Instantiate(cloneRandomObject, clonePosition, isWithoutRotation ? Quaternion.identity : transform.rotation);
+            GameObject gobj = GameObject.Instantiate(cloneRandomObject, clonePosition, isWithoutRotation ? Quaternion.identity : transform.rotation);
             gobj.SetActive(true);
 
 
