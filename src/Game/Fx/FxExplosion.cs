@@ -17,7 +17,7 @@ namespace Calretro.Game.Fx
         private int layerCollision;
         private float currentLiveTime;
         private float currentUpdateTime;
-        private bool isForseUsed;
+        private bool isForceUsed;
 
         public void OnDrawGizmosSelected()
         {
@@ -34,7 +34,7 @@ namespace Calretro.Game.Fx
 
             currentLiveTime = liveTime;
             currentUpdateTime = updateTime;
-            isForseUsed = forceUded;
+            isForceUsed = forceUded;
             enabled = true;
 
         }
@@ -52,17 +52,17 @@ namespace Calretro.Game.Fx
 
                 currentUpdateTime = updateTime;
 
-                Vector2 e = (Vector2)transform.position;
-                Collider2D[] clds = Physics2D.OverlapCircleAll(e, radius, layerCollision | 1);
-                foreach (Collider2D c in clds)
+                Vector2 center = (Vector2)transform.position;
+                Collider2D[] colliders = Physics2D.OverlapCircleAll(center, radius, layerCollision | LayersManager.LAYER_MASK_DEFAULT);
+                foreach (Collider2D c in colliders)
                 {
-                    c.gameObject.SendMessage("OnHit", new HitMessage(new Vector2(((Vector2)c.transform.position - e).x < 0 ? -1 : 1, 0), e, power, gameObject, physicForce, hitType), SendMessageOptions.DontRequireReceiver);
-                    if (c.GetComponent<Rigidbody2D>() != null && isForseUsed)
+                    c.gameObject.SendMessage("OnHit", new HitMessage(new Vector2(((Vector2)c.transform.position - center).x < 0 ? -1 : 1, 0), center, power, gameObject, physicForce, hitType), SendMessageOptions.DontRequireReceiver);
+                    if (c.GetComponent<Rigidbody2D>() != null && isForceUsed)
                     {
-                        c.GetComponent<Rigidbody2D>().AddForceAtPosition(((Vector2)c.transform.position - e).normalized * physicForce, e);
+                        c.GetComponent<Rigidbody2D>().AddForceAtPosition(((Vector2)c.transform.position - center).normalized * physicForce, center);
                     }
                 }
-                isForseUsed = false;
+                isForceUsed = false;
             }
 
             float r = Time.deltaTime;
