@@ -25,29 +25,29 @@ namespace Calretro.Game
 			public Transform rootUnit;
 
 			private Vector3 offsetPosition;
-			private Transform currnetUnit;
-			private Transform tme;
+			private Transform currentUnit;
+			private Transform tform;
 			
 
 			public void OnEnable()
 			{
-				currnetUnit = this.rootUnit.Find(this.nameUnit);
+				currentUnit = this.rootUnit.Find(this.nameUnit);
 			}
 
 			// Use this for initialization
 			public void Start()
 			{
-				Transform tra=this.rootUnit.Find(this.nameUnit);
-				tme = this.transform;
-				offsetPosition = tme.position - tra.position;
+				Transform unit=this.rootUnit.Find(this.nameUnit);
+				tform = this.transform;
+				offsetPosition = tform.position - unit.position;
 			}
 
 			// Update is called once per frame
 			public void LateUpdate()
 			{
-				if (currnetUnit != null)
+				if (currentUnit != null)
 				{
-					tme.position = currnetUnit.position + offsetPosition;
+					tform.position = currentUnit.position + offsetPosition;
 				}
 			}
 

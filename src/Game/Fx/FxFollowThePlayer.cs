@@ -69,7 +69,7 @@ namespace Calretro.Game.Fx
 		private float currentRatio = 0.2f;
 		private Vector2 lastDirection = Vector2.right;
 
-		private Transform tme;
+		private Transform tform;
 		private Area areaIn;
 		private Area areaOut;
 		private bool isMoving;
@@ -119,20 +119,20 @@ namespace Calretro.Game.Fx
 		}
 		public void Start () {
 
-			tme = transform;
+			tform = transform;
 
 			offset.x = Mathf.Abs (offset.x);
 			offset.y = Mathf.Abs (offset.y);
 
-			areaOut = new Area (offset, tme) * 1.05f;
-			areaIn = new Area (offset, tme) * 0.95f;
+			areaOut = new Area (offset, tform) * 1.05f;
+			areaIn = new Area (offset, tform) * 0.95f;
 		}
 
 		public void Update () {
 
 			Transform g = guy;
 
-			Vector2 guyPos = g != null ? (Vector2)guy.position + guyOffset : (Vector2)tme.position;
+			Vector2 guyPos = g != null ? (Vector2)guy.position + guyOffset : (Vector2)tform.position;
 			Vector2 dir = g != null ? GetDirection (guyPos) : lastDirection;
 
 
@@ -158,14 +158,14 @@ namespace Calretro.Game.Fx
 				mv = dir.normalized * c;
 			}
 
-			tme.Translate (mv);
+			tform.Translate (mv);
 			SetUpToDirection (mv.x);
 			lastDirection = dir.x < 0 ? Vector2.left : Vector2.right;
 		}
 
 		private Vector2 GetDirection(Vector2 guyPosition){
 
-			Vector2 returnPos = guyPosition - (Vector2)tme.position;
+			Vector2 returnPos = guyPosition - (Vector2)tform.position;
 			if (lockAxisX)
 				returnPos.x = 0;
 			if (lockAxisY)

@@ -18,7 +18,7 @@ namespace Calretro.Game.Fx
         public float angleRatio = 2;
 
 		private Vector2 offsetTargetPosition = Vector2.zero;
-        private Transform tme;
+        private Transform tform;
         private Transform sprite;
         private float currentRatio = 0.2f;
 
@@ -43,7 +43,7 @@ namespace Calretro.Game.Fx
         public void Start()
         {
 
-            tme = transform;
+            tform = transform;
 
             offset.x = Mathf.Abs(offset.x);
             offset.y = Mathf.Abs(offset.y);
@@ -68,14 +68,14 @@ namespace Calretro.Game.Fx
 			if (dir.magnitude < mv.magnitude)
 				mv = dir;
 
-            tme.Translate(mv);
+            tform.Translate(mv);
             SetUpToDirection(mv.x);
         }
 
         private Vector2 GetDirection(Vector2 currentPosition)
         {
 
-			Vector2 returnPos = currentPosition - (Vector2)tme.position;
+			Vector2 returnPos = currentPosition - (Vector2)tform.position;
             if (lockAxisX)
                 returnPos.x = 0;
             if (lockAxisY)
