@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Calretro.Game.Fx
@@ -28,10 +27,6 @@ namespace Calretro.Game.Fx
 			public FxTriggerBase.ActionType action;
 			public GameObject target;
 			public float turnAfterTime;
-
-			public ActionObject()
-			{
-			}
 		}
 
 		public static readonly float UPDATE_WAIT_TIME = 0.1f;
@@ -67,41 +62,39 @@ namespace Calretro.Game.Fx
 				}
 				this._switch = value;
 				this.SpritesView = value;
-				bool flag = false;
-				FxTriggerBase.ActionObject[] array = this.actives;
-				for (int i = 0; i < array.Length; i++)
+				bool turnOn = false;
+				foreach (FxTriggerBase.ActionObject actionObject in this.actives)
 				{
-					FxTriggerBase.ActionObject actionObject = array[i];
-					flag = (actionObject.action == FxTriggerBase.ActionType.turnOn);
-					flag = (value ? flag : (flag ^ true));
+					turnOn = (actionObject.action == FxTriggerBase.ActionType.turnOn);
+					turnOn = (value ? turnOn : !turnOn);
 					switch (actionObject.component)
 					{
 					case FxTriggerBase.ComponentType.Script:
 						if (value && actionObject.turnAfterTime > 0f)
 						{
-							base.StartCoroutine(this.SwichDelayComponent((MonoBehaviour)actionObject.target.GetComponent<MonoBehaviour>(), actionObject.turnAfterTime, flag));
+							base.StartCoroutine(this.SwichDelayComponent(actionObject.target.GetComponent<MonoBehaviour>(), actionObject.turnAfterTime, turnOn));
 						}
 						else
 						{
-							((MonoBehaviour)actionObject.target.GetComponent<MonoBehaviour>()).enabled = flag;
+							actionObject.target.GetComponent<MonoBehaviour>().enabled = turnOn;
 						}
 						break;
 					case FxTriggerBase.ComponentType.GameObject:
 						if (value && actionObject.turnAfterTime > 0f)
 						{
-							base.StartCoroutine(this.SwichDelayGameObject(actionObject.target, actionObject.turnAfterTime, flag));
+							base.StartCoroutine(this.SwichDelayGameObject(actionObject.target, actionObject.turnAfterTime, turnOn));
 						}
 						else
 						{
-							actionObject.target.SetActive(flag);
+							actionObject.target.SetActive(turnOn);
 						}
 						break;
 					case FxTriggerBase.ComponentType.Animation:
 						if (value && actionObject.turnAfterTime > 0f)
 						{
-							base.StartCoroutine(this.SwichDelayAnimation(actionObject.target.GetComponent<Animation>(), actionObject.turnAfterTime, flag));
+							base.StartCoroutine(this.SwichDelayAnimation(actionObject.target.GetComponent<Animation>(), actionObject.turnAfterTime, turnOn));
 						}
-						else if (flag)
+						else if (turnOn)
 						{
 							actionObject.target.GetComponent<Animation>().Play();
 						}
@@ -113,9 +106,9 @@ namespace Calretro.Game.Fx
 					case FxTriggerBase.ComponentType.Audio:
 						if (value && actionObject.turnAfterTime > 0f)
 						{
-							base.StartCoroutine(this.SwichDelayAudio(actionObject.target.GetComponent<AudioSource>(), actionObject.turnAfterTime, flag));
+							base.StartCoroutine(this.SwichDelayAudio(actionObject.target.GetComponent<AudioSource>(), actionObject.turnAfterTime, turnOn));
 						}
-						else if (flag)
+						else if (turnOn)
 						{
 							actionObject.target.GetComponent<AudioSource>().Play();
 						}
@@ -146,10 +139,10 @@ namespace Calretro.Game.Fx
 
 		public void Start()
 		{
-			Transform transform = base.transform.Find("on");
-			Transform transform2 = base.transform.Find("off");
-			this.spriteOn = ((transform != null) ? transform.gameObject : null);
-			this.spriteOff = ((transform2 != null) ? transform2.gameObject : null);
+			Transform on = base.transform.Find("on");
+			Transform off = base.transform.Find("off");
+			this.spriteOn = ((on != null) ? on.gameObject : null);
+			this.spriteOff = ((off != null) ? off.gameObject : null);
 			this.SpritesView = false;
 		}
 
@@ -162,14 +155,12 @@ namespace Calretro.Game.Fx
 		{
 			yield return new WaitForSeconds(time);
 			component.enabled = action;
-			yield break;
 		}
 
 		protected IEnumerator SwichDelayGameObject(GameObject gameObject, float time, bool action)
 		{
 			yield return new WaitForSeconds(time);
 			gameObject.SetActive(action);
-			yield break;
 		}
 
 		protected IEnumerator SwichDelayAnimation(Animation anim, float time, bool action)
@@ -183,7 +174,6 @@ namespace Calretro.Game.Fx
 			{
 				anim.Stop();
 			}
-			yield break;
 		}
 
 		protected IEnumerator SwichDelayAudio(AudioSource audio, float time, bool action)
@@ -197,7 +187,6 @@ namespace Calretro.Game.Fx
 			{
 				audio.Stop();
 			}
-			yield break;
 		}
 
 		protected IEnumerator ActivateSwitcher()
@@ -216,7 +205,6 @@ namespace Calretro.Game.Fx
 				yield return new WaitForSeconds(FxTriggerBase.UPDATE_WAIT_TIME);
 			}
 			this.Switch = false;
-			yield break;
 		}
 
 		protected abstract void SearchUnit();
