@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 
@@ -13,22 +12,18 @@ namespace Calretro.Game.Fx
 		private int layerCollision;
 		private Collider2D[] colliResults = new Collider2D[10];
 
-		public FxTriggerAction()
-		{
-		}
-
 		public void OnDrawGizmos()
 		{
 			Gizmos.color = new Color(0f, 1f, 0f, 0.5f);
-			Vector2 vector = (Vector2)base.transform.position;
-			Vector2 vector2 = this.areaStart + vector;
-			Vector2 vector3 = new Vector2(this.areaEnd.x, this.areaStart.y) + vector;
-			Vector2 vector4 = new Vector2(this.areaStart.x, this.areaEnd.y) + vector;
-			Vector2 vector5 = this.areaEnd + vector;
-			Gizmos.DrawLine(vector2, vector3);
-			Gizmos.DrawLine(vector3, vector5);
-			Gizmos.DrawLine(vector5, vector4);
-			Gizmos.DrawLine(vector4, vector2);
+			Vector2 position = (Vector2)base.transform.position;
+			Vector2 start = this.areaStart + position;
+			Vector2 cornerEndX = new Vector2(this.areaEnd.x, this.areaStart.y) + position;
+			Vector2 cornerEndY = new Vector2(this.areaStart.x, this.areaEnd.y) + position;
+			Vector2 end = this.areaEnd + position;
+			Gizmos.DrawLine(start, cornerEndX);
+			Gizmos.DrawLine(cornerEndX, end);
+			Gizmos.DrawLine(end, cornerEndY);
+			Gizmos.DrawLine(cornerEndY, start);
 		}
 
 		public void OnEnable()
@@ -38,9 +33,9 @@ namespace Calretro.Game.Fx
 
 		protected override void SearchUnit()
 		{
-			Vector2 vector = (Vector2)base.transform.position;
-			int num = Physics2D.OverlapAreaNonAlloc(this.areaStart + vector, this.areaEnd + vector, this.colliResults, this.layerCollision);
-			if (num > 0)
+			Vector2 position = (Vector2)base.transform.position;
+			int count = Physics2D.OverlapAreaNonAlloc(this.areaStart + position, this.areaEnd + position, this.colliResults, this.layerCollision);
+			if (count > 0)
 			{
 				this.Switch = true;
 				this.isInside = true;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Calretro.Game.Units.Player;
 using UnityEngine;
 
@@ -12,22 +11,18 @@ namespace Calretro.Game.Fx
 		public bool activeWhenPressUp;
 		private int layerCollision;
 
-		public FxTriggerGuy()
-		{
-		}
-
 		public void OnDrawGizmos()
 		{
 			Gizmos.color = new Color(0f, 1f, 0f, 0.5f);
-			Vector2 vector = (Vector2)base.transform.position;
-			Vector2 vector2 = this.areaStart + vector;
-			Vector2 vector3 = new Vector2(this.areaEnd.x, this.areaStart.y) + vector;
-			Vector2 vector4 = new Vector2(this.areaStart.x, this.areaEnd.y) + vector;
-			Vector2 vector5 = this.areaEnd + vector;
-			Gizmos.DrawLine(vector2, vector3);
-			Gizmos.DrawLine(vector3, vector5);
-			Gizmos.DrawLine(vector5, vector4);
-			Gizmos.DrawLine(vector4, vector2);
+			Vector2 position = (Vector2)base.transform.position;
+			Vector2 start = this.areaStart + position;
+			Vector2 cornerEndX = new Vector2(this.areaEnd.x, this.areaStart.y) + position;
+			Vector2 cornerEndY = new Vector2(this.areaStart.x, this.areaEnd.y) + position;
+			Vector2 end = this.areaEnd + position;
+			Gizmos.DrawLine(start, cornerEndX);
+			Gizmos.DrawLine(cornerEndX, end);
+			Gizmos.DrawLine(end, cornerEndY);
+			Gizmos.DrawLine(cornerEndY, start);
 		}
 
 		public void OnEnable()
@@ -37,18 +32,16 @@ namespace Calretro.Game.Fx
 
 		protected override void SearchUnit()
 		{
-			Vector2 vector = (Vector2)base.transform.position;
-			Collider2D[] array = Physics2D.OverlapAreaAll(this.areaStart + vector, this.areaEnd + vector, this.layerCollision);
-			if (array != null && array.Length > 0)
+			Vector2 position = (Vector2)base.transform.position;
+			Collider2D[] colliders = Physics2D.OverlapAreaAll(this.areaStart + position, this.areaEnd + position, this.layerCollision);
+			if (colliders != null && colliders.Length > 0)
 			{
 				if (this.activeWhenPressUp)
 				{
 					Guy guy = null;
-					Collider2D[] array2 = array;
-					for (int i = 0; i < array2.Length; i++)
+					foreach (Collider2D collider in colliders)
 					{
-						Collider2D collider2D = array2[i];
-						guy = collider2D.GetComponent<Guy>();
+						guy = collider.GetComponent<Guy>();
 						if (guy.IsControlUp)
 						{
 							this.Switch = true;

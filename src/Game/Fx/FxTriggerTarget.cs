@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Calretro.Game.Fx
@@ -6,10 +5,6 @@ namespace Calretro.Game.Fx
 	public class FxTriggerTarget : FxTriggerBase
 	{
 		public GameObject target;
-
-		public FxTriggerTarget()
-		{
-		}
 
 		protected override void SearchUnit()
 		{

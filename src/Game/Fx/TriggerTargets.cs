@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 
@@ -8,23 +7,18 @@ namespace Calretro.Game.Fx
 	{
 		public GameObject[] targets;
 
-		public TriggerTargets()
-		{
-		}
-
 		protected override void SearchUnit()
 		{
-			int num = this.targets.Length;
-			GameObject[] array = this.targets;
+			int activeCount = this.targets.Length;
 
-			foreach (GameObject gameObject in array)
+			foreach (GameObject target in this.targets)
 			{
-				if (!gameObject.activeSelf)
+				if (!target.activeSelf)
 				{
-					num--;
+					activeCount--;
 				}
 			}
-			if (num < 1)
+			if (activeCount < 1)
 			{
 				this.Switch = true;
 				this.isInside = true;
