@@ -13,7 +13,7 @@ namespace Calretro.Game.Triggs
 
 		public void Start()
 		{
-			this.states = new States(new States.StateMethod(this.StIdle), true);
+			this.states = new States(this.StIdle, true);
 		}
 
 		public void LateUpdate()
@@ -32,16 +32,15 @@ namespace Calretro.Game.Triggs
 				{
 					if (this.isLocked)
 					{
-						this.states.SetState(new States.StateMethod(this.StLockOut));
+						this.states.SetState(this.StLockOut);
 						break;
 					}
-					this.states.SetState(new States.StateMethod(this.StInside));
+					this.states.SetState(this.StInside);
 					break;
 				}
 				else
 					yield return true;
 			}
-			yield break;
 		}
 
 		protected virtual IEnumerator<bool> StInside()
@@ -50,12 +49,11 @@ namespace Calretro.Game.Triggs
 			{
 				if (!this.isFindSomeone)
 				{
-					this.states.SetState(new States.StateMethod(this.StIdle));
+					this.states.SetState(this.StIdle);
 					break;
 				}
 				yield return true;
 			}
-			yield break;
 		}
 
 		protected virtual IEnumerator<bool> StLockOut()

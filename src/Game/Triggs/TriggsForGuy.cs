@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Calretro.Game.Units.Player;
 using UnityEngine;
 
@@ -24,19 +23,17 @@ namespace Calretro.Game.Triggs
 		{
 			get
 			{
-				Vector2 vector = (Vector2)base.transform.position + this.area.position;
-				Vector2 p = vector - this.area.size * 0.5f;
-				Vector2 p2 = vector + this.area.size * 0.5f;
-				Collider2D[] array = Physics2D.OverlapAreaAll(p, p2, LayersManager.LAYER_MASK_PLAYER);
+				Vector2 center = (Vector2)base.transform.position + this.area.position;
+				Vector2 from = center - this.area.size * 0.5f;
+				Vector2 to = center + this.area.size * 0.5f;
+				Collider2D[] colliders = Physics2D.OverlapAreaAll(from, to, LayersManager.LAYER_MASK_PLAYER);
 				Guy guy = null;
 				this.allGuys.Clear();
-				Collider2D[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				foreach (Collider2D collider in colliders)
 				{
-					Collider2D collider2D = array2[i];
-					if (collider2D != null && collider2D.gameObject != null)
+					if (collider != null && collider.gameObject != null)
 					{
-						guy = collider2D.GetComponent<Guy>();
+						guy = collider.GetComponent<Guy>();
 						if (guy != null && !guy.isDie)
 						{
 							this.allGuys.Add(guy);
@@ -49,9 +46,9 @@ namespace Calretro.Game.Triggs
 
 		public void OnDrawGizmos()
 		{
-			Vector2 vector = (Vector2)base.transform.position;
+			Vector2 position = (Vector2)base.transform.position;
 			Gizmos.color = Color.red;
-			Gizmos.DrawWireCube((Vector3)(this.area.position + vector), (Vector3)this.area.size);
+			Gizmos.DrawWireCube((Vector3)(this.area.position + position), (Vector3)this.area.size);
 		}
 
 		protected override IEnumerator<bool> StLockOut()
