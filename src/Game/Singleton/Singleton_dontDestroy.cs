@@ -8,13 +8,13 @@ namespace Calretro.Game.Singleton
 
         public virtual void Awake()
         {
-            T e = this as T;
-            if (instance == null && e != null)
+            T self = this as T;
+            if (instance == null && self != null)
             {
-                instance = e;
+                instance = self;
                 DontDestroyOnLoad(gameObject);
             }
-            else if (instance != e)
+            else if (instance != self)
             {
                 Destroy(gameObject);
             }
