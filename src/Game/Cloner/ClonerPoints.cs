@@ -48,9 +48,9 @@ namespace Calretro.Game.Cloner {
 
       public void OnDrawGizmos() {
          Gizmos.color = Color.white;
-         Vector2 vobj = transform.position;
-         foreach (Vector2 vp in clonePoints) {
-            Gizmos.DrawSphere(vobj + vp, 0.25f);
+         Vector2 position = transform.position;
+         foreach (Vector2 point in clonePoints) {
+            Gizmos.DrawSphere(position + point, 0.25f);
          }
       }
 
@@ -83,17 +83,17 @@ namespace Calretro.Game.Cloner {
 
       void CloneUnits() {
 
-         List<int> tabIndx = new List<int>();
+         List<int> pointIndexes = new List<int>();
          for (int i = 0; i < clonePoints.Length; i++) {
-            tabIndx.Add(i);
+            pointIndexes.Add(i);
          }
 
          removeClonePoints = Mathf.Clamp(removeClonePoints, 0, clonePoints.Length);
          for (int i = 0; i < removeClonePoints; i++) {
-            tabIndx.RemoveAt(Utils.RandomRange(0, tabIndx.Count - 1));
+            pointIndexes.RemoveAt(Utils.RandomRange(0, pointIndexes.Count - 1));
          }
 
-         foreach (int id in tabIndx) {
+         foreach (int id in pointIndexes) {
             GameObject gobj = null;
 
             if (isIncludeAxisZ == true) {
