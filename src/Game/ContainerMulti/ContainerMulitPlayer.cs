@@ -86,15 +86,15 @@ namespace Calretro.Game.ContainerMulti {
          yield return new WaitForSeconds((Respawn.Respawn.instance.isCoOp ? 0.25f : 2.0f));
          RespawnPoint resPos = null;
 
-         foreach (Container mpc in players) {
+         foreach (Container player in players) {
             do {
                yield return new WaitForSeconds(0.1f);
                resPos = Respawn.Respawn.instance.RandomPoint();
             } while (resPos == null);
 
-            GameObject playerInstance = GameObject.Instantiate(Respawn.Respawn.instance.multiPlayers[mpc.instanceID], resPos.position, Quaternion.identity) as GameObject;
+            GameObject playerInstance = GameObject.Instantiate(Respawn.Respawn.instance.multiPlayers[player.instanceID], resPos.position, Quaternion.identity);
             Guy guy = playerInstance.GetComponent<Guy>();
-            guy.mgMultiContainer = mpc;
+            guy.mgMultiContainer = player;
             guy.Direction = resPos.direction;
          }
 
