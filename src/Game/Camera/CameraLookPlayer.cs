@@ -204,7 +204,7 @@ namespace Calretro.Game.Camera
 					var targetPosition = center + backupZPosition;
 					Vector3 toTarget = targetPosition + zone.DisplacementCamera (currentPosition) - currentPosition;
 					Vector3 move = toTarget * 0.095f + vel * 0.01f;
-					move = zone.Clamp (CheckOrYouAreClamZone (move));
+					move = zone.Clamp (ApplyClampZones (move));
 		
 					return move;
 				}
@@ -237,7 +237,7 @@ namespace Calretro.Game.Camera
 			}
 		}
 
-		private Vector2 CheckOrYouAreClamZone (Vector2 move)
+		private Vector2 ApplyClampZones (Vector2 move)
 		{
 			var x = 1f;
 			var y = 1f;
