@@ -96,10 +96,10 @@ namespace Calretro.Game.ZoneLimit
         /// <summary>
         /// Przypisz skrypt sterowania kameram
         /// </summary>
-        /// <param name="clp"></param>
-        public void SetCameraLook(Camera.CameraLookPlayer clp)
+        /// <param name="cameraLook"></param>
+        public void SetCameraLook(Camera.CameraLookPlayer cameraLook)
         {
-            camLook = clp;
+            camLook = cameraLook;
         }
 
         /// <summary>
