@@ -37,10 +37,10 @@ namespace Calretro.Game.Fx
 		}
 		public void Update () {
 
-			Vector2 t = (Vector2)transform.position + triggArea.offset;
+			Vector2 center = (Vector2)transform.position + triggArea.offset;
 			Vector2 size = triggArea.size * 0.5f;
-			Vector2 from = t - size;
-			Vector2 to = t + size;
+			Vector2 from = center - size;
+			Vector2 to = center + size;
 
 			UnitInside u = null;
 			Collider2D[] units = Physics2D.OverlapAreaAll (from, to, layerCollision);
