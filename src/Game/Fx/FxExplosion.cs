@@ -65,11 +65,11 @@ namespace Calretro.Game.Fx
                 isForceUsed = false;
             }
 
-            float r = Time.deltaTime;
+            float deltaTime = Time.deltaTime;
 
-            currentUpdateTime -= r;
+            currentUpdateTime -= deltaTime;
             if (!neverStop) 
-                currentLiveTime -= r;
+                currentLiveTime -= deltaTime;
         }
     }
 }
