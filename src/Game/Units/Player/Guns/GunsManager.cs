@@ -89,10 +89,10 @@ namespace Calretro.Game.Units.Player.Guns
             get { return CurrentGun != null ? CurrentGun.name : null; }
             set
             {
-                Transform tme = transform.Find(value);
-                if (tme != null)
+                Transform child = transform.Find(value);
+                if (child != null)
                 {
-                    CurrentGun = tme.GetComponent<Gun>();
+                    CurrentGun = child.GetComponent<Gun>();
                 }
             }
         }
@@ -181,117 +181,117 @@ namespace Calretro.Game.Units.Player.Guns
 
         public virtual void Awake()
         {
-            Transform tme = null;
+            Transform child = null;
 
             Calretro.Game.Unit.IUnitRoot guyRoot = transform.parent.parent.GetComponent<Guy>();
-            tme = transform.Find("heavy_gun");
-            if (tme != null)
+            child = transform.Find("heavy_gun");
+            if (child != null)
             {
-                gunHeavy = tme.GetComponent<Gun>();
+                gunHeavy = child.GetComponent<Gun>();
                 if (gunHeavy != null) gunHeavy.unitArms = guyRoot;
             }
-            tme = transform.Find("uzi_gun");
-            if (tme != null)
+            child = transform.Find("uzi_gun");
+            if (child != null)
             {
-                gunUzi = tme.GetComponent<Gun>();
+                gunUzi = child.GetComponent<Gun>();
                 if (gunUzi != null) gunUzi.unitArms = guyRoot;
             }
-            tme = transform.Find("shoot_gun");
-            if (tme != null)
+            child = transform.Find("shoot_gun");
+            if (child != null)
             {
-                gunShoot = tme.GetComponent<Gun>();
+                gunShoot = child.GetComponent<Gun>();
                 if (gunShoot != null) gunShoot.unitArms = guyRoot;
             }
-            tme = transform.Find("rocket_gun");
-            if (tme != null)
+            child = transform.Find("rocket_gun");
+            if (child != null)
             {
-                gunRocket = tme.GetComponent<Gun>();
+                gunRocket = child.GetComponent<Gun>();
                 if (gunRocket != null) gunRocket.unitArms = guyRoot;
             }
-            tme = transform.Find("minigun_gun");
-            if (tme != null)
+            child = transform.Find("minigun_gun");
+            if (child != null)
             {
-                gunMini = tme.GetComponent<Gun>();
+                gunMini = child.GetComponent<Gun>();
                 if (gunMini != null) gunMini.unitArms = guyRoot;
             }
-            tme = transform.Find("blaster_gun");
-            if (tme != null)
+            child = transform.Find("blaster_gun");
+            if (child != null)
             {
-                gunBlaster = tme.GetComponent<Gun>();
+                gunBlaster = child.GetComponent<Gun>();
                 if (gunBlaster != null) gunBlaster.unitArms = guyRoot;
             }
-            tme = transform.Find("assaultrifle_gun");
-            if (tme != null)
+            child = transform.Find("assaultrifle_gun");
+            if (child != null)
             {
-                gunAssaultRifle = tme.GetComponent<Gun>();
+                gunAssaultRifle = child.GetComponent<Gun>();
                 if (gunAssaultRifle != null) gunAssaultRifle.unitArms = guyRoot;
             }
-            tme = transform.Find("3way_gun");
-            if (tme != null)
+            child = transform.Find("3way_gun");
+            if (child != null)
             {
-                gun3Way = tme.GetComponent<Gun>();
+                gun3Way = child.GetComponent<Gun>();
                 if (gun3Way != null) gun3Way.unitArms = guyRoot;
             }
-            tme = transform.Find("plasma_gun");
-            if (tme != null)
+            child = transform.Find("plasma_gun");
+            if (child != null)
             {
-                gunPlasma = tme.GetComponent<Gun>();
+                gunPlasma = child.GetComponent<Gun>();
                 if (gunPlasma != null) gunPlasma.unitArms = guyRoot;
             }
 
-            tme = transform.Find("SH_hotrifle_gun");
-            if (tme != null)
+            child = transform.Find("SH_hotrifle_gun");
+            if (child != null)
             {
-                gunSH_HotRifle = tme.GetComponent<Gun>();
+                gunSH_HotRifle = child.GetComponent<Gun>();
                 if (gunSH_HotRifle != null) gunSH_HotRifle.unitArms = guyRoot;
             }
-            tme = transform.Find("SH_flamethrower_gun");
-            if (tme != null)
+            child = transform.Find("SH_flamethrower_gun");
+            if (child != null)
             {
-                gunSH_Flamethrower = tme.GetComponent<Gun>();
+                gunSH_Flamethrower = child.GetComponent<Gun>();
                 if (gunSH_Flamethrower != null) gunSH_Flamethrower.unitArms = guyRoot;
             }
-            tme = transform.Find("SH_impulse_gun");
-            if (tme != null)
+            child = transform.Find("SH_impulse_gun");
+            if (child != null)
             {
-                gunSH_Impulse = tme.GetComponent<Gun>();
+                gunSH_Impulse = child.GetComponent<Gun>();
                 if (gunSH_Impulse != null) gunSH_Impulse.unitArms = guyRoot;
             }
-            tme = transform.Find("SH_laser_gun");
-            if (tme != null)
+            child = transform.Find("SH_laser_gun");
+            if (child != null)
             {
-                gunSH_Laser = tme.GetComponent<Gun>();
+                gunSH_Laser = child.GetComponent<Gun>();
                 if (gunSH_Laser != null) gunSH_Laser.unitArms = guyRoot;
             }
-            tme = transform.Find("SH_vacuum_gun");
-            if (tme != null)
+            child = transform.Find("SH_vacuum_gun");
+            if (child != null)
             {
-                gunSH_Vacuum = tme.GetComponent<Gun>();
+                gunSH_Vacuum = child.GetComponent<Gun>();
                 if (gunSH_Vacuum != null) gunSH_Vacuum.unitArms = guyRoot;
             }
-            tme = transform.Find("SH_banner_gun");
-            if (tme != null)
+            child = transform.Find("SH_banner_gun");
+            if (child != null)
             {
-                gunSH_Banner = tme.GetComponent<Gun>();
+                gunSH_Banner = child.GetComponent<Gun>();
                 if (gunSH_Banner != null) gunSH_Banner.unitArms = guyRoot;
             }
 
-            tme = transform.Find("mortar_gun");
-            if (tme != null)
+            child = transform.Find("mortar_gun");
+            if (child != null)
             {
-                gunMortar = tme.GetComponent<Gun>();
+                gunMortar = child.GetComponent<Gun>();
                 if (gunMortar != null) gunMortar.unitArms = guyRoot;
             }
-            tme = transform.Find("saw_gun");
-            if (tme != null)
+            child = transform.Find("saw_gun");
+            if (child != null)
             {
-                gunSaw = tme.GetComponent<Gun>();
+                gunSaw = child.GetComponent<Gun>();
                 if (gunSaw != null) gunSaw.unitArms = guyRoot;
             }
-            tme = transform.Find("repeater_gun");
-            if (tme != null)
+            child = transform.Find("repeater_gun");
+            if (child != null)
             {
-                gunRepeater = tme.GetComponent<Gun>();
+                gunRepeater = child.GetComponent<Gun>();
                 if (gunRepeater != null) gunRepeater.unitArms = guyRoot;
             }
 
