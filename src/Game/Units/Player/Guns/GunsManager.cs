@@ -114,10 +114,10 @@ namespace Calretro.Game.Units.Player.Guns
 
         public void OnRandomWeapon(BoxWeapon boxGun, Gun excludeGun)
         {
-            var l = new System.Collections.Generic.LinkedList<int>(System.Linq.Enumerable.Where(ShopManager.instance.activeWeapons, g => g != (int)GunsList.GB_mini && g != (int)GunsList.GB_turret));
-            if (l.Count == 1)
+            var weaponIds = new System.Collections.Generic.LinkedList<int>(System.Linq.Enumerable.Where(ShopManager.instance.activeWeapons, g => g != (int)GunsList.GB_mini && g != (int)GunsList.GB_turret));
+            if (weaponIds.Count == 1)
             {
-                CurrentGun = GetGun((GunsList)(l.First.Value));
+                CurrentGun = GetGun((GunsList)(weaponIds.First.Value));
 
                 CurrentGun.boxGun = boxGun;
                 TryShowBox(CurrentGun, boxGun);
@@ -129,8 +129,8 @@ namespace Calretro.Game.Units.Player.Guns
                     var excludeIndex = Calretro.Game.SaveDatas.Shop.Xml.Gun.GunIndedByName(excludeGun.name);
                     if (excludeIndex > 0)
                     {
-                        if (l.Count > 2)
-                            l.Remove(excludeIndex);
+                        if (weaponIds.Count > 2)
+                            weaponIds.Remove(excludeIndex);
                     }
                 }
 
@@ -139,17 +139,17 @@ namespace Calretro.Game.Units.Player.Guns
                     var currentGunIndex = Calretro.Game.SaveDatas.Shop.Xml.Gun.GunIndedByName(CurrentGun.name);
                     if (currentGunIndex > 0)
                     {
-                        l.Remove(currentGunIndex);
+                        weaponIds.Remove(currentGunIndex);
                     }
                 }
 
-                var index = Utils.RandomRange(0, l.Count - 1);
+                var index = Utils.RandomRange(0, weaponIds.Count - 1);
                 int i = 0;
-                foreach (int iG in l)
+                foreach (int weaponId in weaponIds)
                 {
                     if (i == index)
                     {
-                        CurrentGun = GetGun((GunsList)iG);
+                        CurrentGun = GetGun((GunsList)weaponId);
 
                         CurrentGun.boxGun = boxGun;
                         TryShowBox(CurrentGun, boxGun);
@@ -326,10 +326,10 @@ namespace Calretro.Game.Units.Player.Guns
             GameObject gun = PoolManager.Instance.Pull(tag, transform.position, Quaternion.identity);
             if (gun == null) return;
 
-            var bbg = gun.GetComponent<ThrowedGun>();
-            if (bbg != null)
+            var throwed = gun.GetComponent<ThrowedGun>();
+            if (throwed != null)
             {
-                bbg.boxGun = CurrentGun.boxGun;
+                throwed.boxGun = CurrentGun.boxGun;
             }
             Vector2 dir = gunThrowDirectionAndSpeed;
             float abs = Mathf.Abs(dir.x);
