@@ -10,7 +10,7 @@ namespace Calretro.Game.Units.Player.Guns
         public override void Awake()
         {
             Transform g = null;
-            Unit.IUnitRoot gP = transform.parent.parent.GetComponent<Guy>();
+            Unit.IUnitRoot guyRoot = transform.parent.parent.GetComponent<Guy>();
 
             g = transform.Find("G_BIG_mini");
             if (g != null)
@@ -18,7 +18,7 @@ namespace Calretro.Game.Units.Player.Guns
                 gunBigMini = g.GetComponent<Game.Guns.Gun>();
                 if (gunBigMini != null)
                 {
-                    gunBigMini.unitArms = gP;
+                    gunBigMini.unitArms = guyRoot;
                 }
             }
             g = transform.Find("G_BIG_turret");
@@ -27,7 +27,7 @@ namespace Calretro.Game.Units.Player.Guns
                 gunBigTurret = g.GetComponent<Game.Guns.Gun>();
                 if (gunBigTurret != null)
                 {
-                    gunBigTurret.unitArms = gP;
+                    gunBigTurret.unitArms = guyRoot;
                 }
             }
 
