@@ -15,13 +15,13 @@ namespace Calretro.Game.Units.Player.Climb
         private SafeClimbJump safeClimb;
         private Guy guy = null;
 
-        private ClimbHold(Vector2 p, float r, SafeClimbJump tm, Guy g)
+        private ClimbHold(Vector2 p, float r, SafeClimbJump safeClimbJump, Guy g)
         {
             position = p;
             radius = r;
             IsClimb = false;
             climbGround = null;
-            safeClimb = tm;
+            safeClimb = safeClimbJump;
             guy = g;
         }
 
@@ -51,14 +51,14 @@ namespace Calretro.Game.Units.Player.Climb
         public static ClimbHold BuildLeft(Transform climb, Guy g)
         {
             CircleCollider2D[] circles = Reorder(climb);
-            Transform tme = climb.Find("left");
-            if (tme != null)
+            Transform side = climb.Find("left");
+            if (side != null)
             {
                 return new ClimbHold
                 (
                     climb.localPosition + (Vector3)circles[0].offset,
                     circles[0].radius,
-                    tme.GetComponent<SafeClimbJump>(),
+                    side.GetComponent<SafeClimbJump>(),
                     g
                 );
             }
@@ -69,14 +69,14 @@ namespace Calretro.Game.Units.Player.Climb
         public static ClimbHold BuildRight(Transform climb, Guy g)
         {
             CircleCollider2D[] circles = Reorder(climb);
-            Transform tme = climb.Find("right");
-            if (tme != null)
+            Transform side = climb.Find("right");
+            if (side != null)
             {
                 return new ClimbHold
                 (
                     climb.localPosition + (Vector3)circles[1].offset,
                     circles[1].radius,
-                    tme.GetComponent<SafeClimbJump>(),
+                    side.GetComponent<SafeClimbJump>(),
                     g
                 );
             }
@@ -127,12 +127,12 @@ namespace Calretro.Game.Units.Player.Climb
             {
                 var scale = ground.transform.localScale;
 
-                Vector2 lef_size = new Vector2(0f, box.size.y * 0.5f * scale.y);
+                Vector2 halfHeight = new Vector2(0f, box.size.y * 0.5f * scale.y);
                 Vector2 le = new Vector2(-box.size.x * 0.5f *scale.x, 0f);
                 Vector2 re = new Vector2(box.size.x * 0.5f*scale.x, 0f);
 
                 Vector2 pos = ground.transform.position;
-                pos += box.offset + lef_size;
+                pos += box.offset + halfHeight;
 
                 if (Vector2.Distance(pos + le, offset) <= radius)
                 {
