@@ -44,14 +44,14 @@ namespace Calretro.Game.Guns
             var diff = target - origin;
             float diffX = diff.x;
             float diffY = diff.y;
-            float probe = Mathf.Abs(Mathf.Clamp(Mathf.CeilToInt(diffX / 30), 1, 4));
+            float flightTime = Mathf.Abs(Mathf.Clamp(Mathf.CeilToInt(diffX / 30), 1, 4));
 
-            float gravity = diffY / probe + 0.5f * probe * Physics.gravity.magnitude * (gravityScale * randomThrowRatio);
-            float time = diffX / probe;
+            float speedY = diffY / flightTime + 0.5f * flightTime * Physics.gravity.magnitude * (gravityScale * randomThrowRatio);
+            float speedX = diffX / flightTime;
 
             Vector2 vel = new Vector2(diffX, 0f).normalized;
-            vel *= time;
-            vel.y = gravity;
+            vel *= speedX;
+            vel.y = speedY;
             if (diff.x < 0) {
                 vel.x = -vel.x;
             }
