@@ -145,9 +145,9 @@ namespace Calretro.Game.Guns
 
             var shellGO = PoolManager.Instance.Pull(shell, pointBulletShells.position, Quaternion.identity);
             if (shellGO != null) {
-                var shell2 = shellGO.GetComponent<Bullets.Helper.BulletShell>();
-                if (shell2 != null) {
-                    shell2.Throw(pointBulletShells.position, pointBulletShells.localRotation * Vector2.up);
+                var bulletShell = shellGO.GetComponent<Bullets.Helper.BulletShell>();
+                if (bulletShell != null) {
+                    bulletShell.Throw(pointBulletShells.position, pointBulletShells.localRotation * Vector2.up);
                 }
             }
         }
@@ -158,13 +158,13 @@ namespace Calretro.Game.Guns
 
         protected void FindAllShootPoints()
         {
-            var tempParent = transform.Find(GUN_FIRE_POINT);
+            var firePoint = transform.Find(GUN_FIRE_POINT);
             pointsShoot.Clear();
-            pointsShoot.Add(tempParent);
-            if (tempParent.childCount > 0) {
-                for(int i = 0, len = tempParent.childCount; i < len; ++i)
+            pointsShoot.Add(firePoint);
+            if (firePoint.childCount > 0) {
+                for(int i = 0, len = firePoint.childCount; i < len; ++i)
                 {
-                    pointsShoot.Add(tempParent.GetChild(i));
+                    pointsShoot.Add(firePoint.GetChild(i));
                 }
             }
         }
