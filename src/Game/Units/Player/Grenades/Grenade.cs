@@ -54,10 +54,10 @@ namespace Calretro.Game.Units.Player.Grenades
             OnTakeGrenades(throwCount);
         }
 
-        public void OnTakeGrenades(int val)
+        public void OnTakeGrenades(int count)
         {
             isActive = true;
-            currentThrowCount = val;
+            currentThrowCount = count;
         }
 
         public void Awake()
@@ -85,9 +85,9 @@ namespace Calretro.Game.Units.Player.Grenades
         void ThrowGrenade()
         {
             bool isLeft = guy.Direction.x < 0;
-            Vector2 dir = isLeft ? pointLeft.position : pointRight.position;
+            Vector2 position = isLeft ? pointLeft.position : pointRight.position;
 
-            var go = PoolManager.Instance.Pull(bullet, (Vector3)dir, Quaternion.identity);
+            var go = PoolManager.Instance.Pull(bullet, position, Quaternion.identity);
             if (go != null)
             {
                 Rigidbody2D rg = go.GetComponent<Rigidbody2D>();
