@@ -133,8 +133,6 @@ namespace Calretro.Game.Units.Player
 		
 		IEnumerator<bool> StUsed()
 		{
-			Vector3 pos = transform.position;
-			
 			if(unitToShow != null)
 				Instantiate(unitToShow, transform.position,Quaternion.identity);
 			
