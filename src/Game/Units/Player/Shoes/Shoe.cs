@@ -123,7 +123,7 @@ namespace Calretro.Game.Units.Player.Shoes
 			Collider2D [] hits = Physics2D.OverlapAreaAll(position - extend , position + extend, layerMask);
 			List<UnitBase> allHits = new List<UnitBase>(5);
 
-			for(int i = 0, cout = hits.Length; i < cout; i++)
+			for(int i = 0, count = hits.Length; i < count; i++)
 				if(hits[i] != null) 
 				{
 					if(hits[i].gameObject == guy.gameObject)
