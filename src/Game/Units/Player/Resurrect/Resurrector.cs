@@ -88,7 +88,7 @@ namespace Calretro.Game.Units.Player.Resurrect
 			viewLoaded.SetActive(false);
 		}
 		
-		IEnumerator ShowClonerUser()
+		IEnumerator ShowClonerUnit()
 		{
 			Vector3 pos = transform.position;
 			GameObject currentCloneUnit = PoolManager.Instance.Pull(clonerUnit,transform.position,Quaternion.identity);
@@ -149,7 +149,7 @@ namespace Calretro.Game.Units.Player.Resurrect
 		
 		IEnumerator<bool> StUsed()
 		{
-			StartCoroutine(ShowClonerUser());
+			StartCoroutine(ShowClonerUnit());
 			guy.isTryResurrectSomeone = false;
 			views = Views.none;
 
