@@ -236,7 +236,7 @@ namespace Calretro.Game.Unit
                     {
                         if(Direction.x > 0f && CheckUtmostBend(l1, l2, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                         {
-                            return GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point);
+                            return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                         }
                     }
                 }
@@ -254,7 +254,7 @@ namespace Calretro.Game.Unit
                     {
                         if(Direction.x < 0f && CheckUtmostBend(l2, l1, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                         {
-                            return GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point);
+                            return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                         }
                     }
                 }
@@ -272,7 +272,7 @@ namespace Calretro.Game.Unit
                     Vector2 r = l2 - (l2 - l1) * 0.1f;
                     if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                     {
-                        return GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point);
+                        return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                     }
                 }
                 else
@@ -281,14 +281,14 @@ namespace Calretro.Game.Unit
                     Vector2 r = l1 - (l1 - l2) * 0.1f;
                     if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                     {
-                        return GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point);
+                        return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                     }
                 }
             }
           
             if(isGroundLeft && isGroundRight)
             {
-                Vector2 offsetTranslate = Vector2.Lerp((Vector2)offsetTranslateLeft, (Vector2)offsetTranslateRight, 0.5f);
+                Vector2 offsetTranslate = Vector2.Lerp(offsetTranslateLeft, offsetTranslateRight, 0.5f);
                 Vector2 hitPoint = Direction.x < 0f ? hitLeft.point : hitRight.point;
                 if(!GroundAdjustToSurface(offsetTranslate, hitPoint))
                 {
@@ -298,7 +298,7 @@ namespace Calretro.Game.Unit
             }
             else if (isGroundLeft)
             {
-                if(!GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point))
+                if(!GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point))
                 {
                     isGroundLeft = false;
                     isGroundRight = false;
@@ -306,7 +306,7 @@ namespace Calretro.Game.Unit
             }
             else if(isGroundRight)
             {
-                if(!GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point))
+                if(!GroundAdjustToSurface(offsetTranslateRight, hitRight.point))
                 {
                     isGroundLeft = false;
                     isGroundRight = false;
@@ -337,7 +337,7 @@ namespace Calretro.Game.Unit
 		{
 			if(!isJumped)
 			{
-                tme.Translate((Vector3)offsetTranslate);
+                tme.Translate(offsetTranslate);
                 return true;
 			}
 
@@ -490,7 +490,7 @@ namespace Calretro.Game.Unit
 
         protected void ShowDieInstant (HitDie hit)
         {
-			GameObject currentDie = (GameObject)Instantiate (hit.exploObject, hit.position, hit.rotation);
+			GameObject currentDie = Instantiate (hit.exploObject, hit.position, hit.rotation);
 
 			if (currentDie != null) 
 			{
