@@ -192,21 +192,21 @@ namespace Calretro.Game.Unit
         {
             Vector2 offsetMove = body != null? ConvertVelocityToTransformOffset(body.velocity) : Vector2.zero;
 
-            Vector2 l1 = footLeftPosition + position;
-            Vector2 l2 = footRightPosition + position;
+            Vector2 leftFoot = footLeftPosition + position;
+            Vector2 rightFoot = footRightPosition + position;
             if (Direction.x < 0f)
             {
                 if (speeMove > 0f)
-                    l1.x += offsetMove.x;
+                    leftFoot.x += offsetMove.x;
                 else
-                    l1.y -= offsetMove.y;
+                    leftFoot.y -= offsetMove.y;
             }
             else
             {
                 if (speeMove > 0f)
-                    l2.x += offsetMove.x;
+                    rightFoot.x += offsetMove.x;
                 else
-                    l2.y -= offsetMove.y;
+                    rightFoot.y -= offsetMove.y;
             }
 
             Vector3 offsetTranslateLeft = Vector3.zero;
@@ -216,8 +216,8 @@ namespace Calretro.Game.Unit
             float rayDistanceMove = rayDistance * 1.25f + Mathf.Abs(offsetMove.y);
             float oyFootLeft = footLeftPosition.y + position.y - rayDistance;
             float oyFootRight = footRightPosition.y + position.y - rayDistance;
-            bool isGroundLeft = IsGround(l1, l2, Vector2.left, offsetMove, rayDistanceMove, oyFootLeft, out hitLeft, ref offsetTranslateLeft);
-            bool isGroundRight = IsGround(l2, l1, Vector2.right, offsetMove, rayDistanceMove, oyFootRight, out hitRight, ref offsetTranslateRight);
+            bool isGroundLeft = IsGround(leftFoot, rightFoot, Vector2.left, offsetMove, rayDistanceMove, oyFootLeft, out hitLeft, ref offsetTranslateLeft);
+            bool isGroundRight = IsGround(rightFoot, leftFoot, Vector2.right, offsetMove, rayDistanceMove, oyFootRight, out hitRight, ref offsetTranslateRight);
 
             SetLift(hitLeft, hitRight);
 
@@ -231,10 +231,10 @@ namespace Calretro.Game.Unit
             {
                 if(!isJumped)
                 {
-                    Vector2 rpos = l2 + new Vector2(0f, offsetMove.y);
-                    if(!CheckBend(l1, rpos, Vector2.right, rayDistance, hitLeft, ref offsetBendSpeed))
+                    Vector2 rpos = rightFoot + new Vector2(0f, offsetMove.y);
+                    if(!CheckBend(leftFoot, rpos, Vector2.right, rayDistance, hitLeft, ref offsetBendSpeed))
                     {
-                        if(Direction.x > 0f && CheckUtmostBend(l1, l2, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
+                        if(Direction.x > 0f && CheckUtmostBend(leftFoot, rightFoot, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                         {
                             return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                         }
@@ -249,10 +249,10 @@ namespace Calretro.Game.Unit
             {
                 if(!isJumped)
                 {
-                    Vector2 lpos = l1 + new Vector2(0f, offsetMove.y);
-                    if(!CheckBend(l2, lpos, Vector2.left, rayDistance, hitRight, ref offsetBendSpeed))
+                    Vector2 lpos = leftFoot + new Vector2(0f, offsetMove.y);
+                    if(!CheckBend(rightFoot, lpos, Vector2.left, rayDistance, hitRight, ref offsetBendSpeed))
                     {
-                        if(Direction.x < 0f && CheckUtmostBend(l2, l1, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
+                        if(Direction.x < 0f && CheckUtmostBend(rightFoot, leftFoot, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                         {
                             return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                         }
@@ -268,8 +268,8 @@ namespace Calretro.Game.Unit
             {
                 if(Direction.x > 0f)
                 {
-                    Vector2 l = l1 + Vector2.down * rayDistance;
-                    Vector2 r = l2 - (l2 - l1) * 0.1f;
+                    Vector2 l = leftFoot + Vector2.down * rayDistance;
+                    Vector2 r = rightFoot - (rightFoot - leftFoot) * 0.1f;
                     if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                     {
                         return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
@@ -277,8 +277,8 @@ namespace Calretro.Game.Unit
                 }
                 else
                 {
-                    Vector2 l = l2 + Vector2.down * rayDistance;
-                    Vector2 r = l1 - (l1 - l2) * 0.1f;
+                    Vector2 l = rightFoot + Vector2.down * rayDistance;
+                    Vector2 r = leftFoot - (leftFoot - rightFoot) * 0.1f;
                     if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                     {
                         return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
@@ -419,9 +419,9 @@ namespace Calretro.Game.Unit
 
             hit = new RaycastHit2D();
 
-            Vector2 dir = position + (Vector2.down * distance * 1.3f);
+            Vector2 end = position + (Vector2.down * distance * 1.3f);
 
-            RaycastHit2D[] hits = Physics2D.LinecastAll(position, dir, mask);
+            RaycastHit2D[] hits = Physics2D.LinecastAll(position, end, mask);
             if (hits != null)
             {
                 RaycastHit2D firstHit = Physics2D.Raycast(position + Vector2.up * 0.5f, Vector2.down, 0.32f, mask);
