@@ -129,13 +129,13 @@ namespace Calretro.Game.Anim
 
         protected virtual void ShowCell(AnimCell cell)
         {
-            var i = Info;
-            if (this.material == null || i == null || i.maxColumns <= 0 || i.maxRows <= 0) return;
+            var sheet = Info;
+            if (this.material == null || sheet == null || sheet.maxColumns <= 0 || sheet.maxRows <= 0) return;
 
-            int column = cell.id % i.maxColumns;
-            int row = cell.id / i.maxColumns;
-            this.material.SetTextureScale(TEXTURE_NAME, new Vector2(i.SizeColumn, i.SizeRow));
-            this.material.SetTextureOffset(TEXTURE_NAME, new Vector2(column * i.SizeColumn, 1f - (row + 1) * i.SizeRow));
+            int column = cell.id % sheet.maxColumns;
+            int row = cell.id / sheet.maxColumns;
+            this.material.SetTextureScale(TEXTURE_NAME, new Vector2(sheet.SizeColumn, sheet.SizeRow));
+            this.material.SetTextureOffset(TEXTURE_NAME, new Vector2(column * sheet.SizeColumn, 1f - (row + 1) * sheet.SizeRow));
         }
 
         private AnimClip FindClip(string name)
