@@ -188,7 +188,7 @@ namespace Calretro.Game.Unit
         }
 
 
-        protected virtual bool CheckGround(Vector2 position, Vector2 footLeftPosition, Vector2 footRightPosition, float rayDistance, float speeMove, ref Vector2 offsetBendSpeed)
+        protected virtual bool CheckGround(Vector2 position, Vector2 footLeftPosition, Vector2 footRightPosition, float rayDistance, float speedMove, ref Vector2 offsetBendSpeed)
         {
             Vector2 offsetMove = body != null? ConvertVelocityToTransformOffset(body.velocity) : Vector2.zero;
 
@@ -196,14 +196,14 @@ namespace Calretro.Game.Unit
             Vector2 rightFoot = footRightPosition + position;
             if (Direction.x < 0f)
             {
-                if (speeMove > 0f)
+                if (speedMove > 0f)
                     leftFoot.x += offsetMove.x;
                 else
                     leftFoot.y -= offsetMove.y;
             }
             else
             {
-                if (speeMove > 0f)
+                if (speedMove > 0f)
                     rightFoot.x += offsetMove.x;
                 else
                     rightFoot.y -= offsetMove.y;
