@@ -76,19 +76,19 @@ namespace Calretro.Game.Guns
                 var pointDirection = (Vector2)GetChildShotPointDirection(0);
 
                 if (lastRandomNumber != null) {
-                    pointPosition = (Vector2)pointsShoot[lastRandomNumber.Value].position;
-                    pointDirection = (Vector2)GetChildShotPointDirection(lastRandomNumber.Value);
+                    pointPosition = pointsShoot[lastRandomNumber.Value].position;
+                    pointDirection = GetChildShotPointDirection(lastRandomNumber.Value);
                 }
                 var isCoOp = SingleTemp<Respawn.Respawn>.instance == null ? false : SingleTemp<Respawn.Respawn>.instance.isCoOp;
                 var laser = Physics2D.Raycast(pointPosition, pointDirection, gunLaser.distanceRay,
                     gunLaser.layerMask & (isCoOp ? LayersManager.LAYER_MASK_PLAYER_FRIENDLY : LayersManager.LAYER_MASK_NO_PLAYER_FRIENDLY));
                 if (laser.collider != null) {
                     sprite.OnDrawLaser(pointPosition, laser.point);
-                    gunLaser.OnFxPosition((Vector3)pointPosition, laser.point, laser.point, true, true, false );
+                    gunLaser.OnFxPosition(pointPosition, laser.point, laser.point, true, true, false );
                 } else {
                     pointDirection = pointDirection * gunLaser.distanceRay + pointPosition;
                     sprite.OnDrawLaser(pointPosition, pointDirection);
-                    gunLaser.OnFxPosition((Vector3)pointPosition, pointPosition, pointDirection, true, false, true );
+                    gunLaser.OnFxPosition(pointPosition, pointPosition, pointDirection, true, false, true );
                 }
             }
         }

@@ -84,7 +84,7 @@ namespace Calretro.Game.Units.Player
                 if (results[i] != null && results[i].gameObject != guy)
                 {
                     result = true;
-                    results[i].SendMessage("OnHit", new HitMessage((Vector2)this.guy.Direction.normalized, HitPoint.position, this.powerHit, this.guy.gameObject, this.energyHit, HitType.Deathtouch)
+                    results[i].SendMessage("OnHit", new HitMessage(this.guy.Direction.normalized, HitPoint.position, this.powerHit, this.guy.gameObject, this.energyHit, HitType.Deathtouch)
                         .SetParentSender(this.guy.gameObject), SendMessageOptions.DontRequireReceiver);
                 }
             

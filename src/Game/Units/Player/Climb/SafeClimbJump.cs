@@ -16,7 +16,7 @@ namespace Calretro.Game.Units.Player.Climb
         {
             get
             {
-                var col = Physics2D.OverlapCircle((Vector2)(tme.position + new Vector3(0, Calretro.Game.Unit.UnitBase.ConvertVelocityToTransformOffset(guy.body.velocity.y))), colliRay, layers);
+                var col = Physics2D.OverlapCircle(tme.position + new Vector3(0, Calretro.Game.Unit.UnitBase.ConvertVelocityToTransformOffset(guy.body.velocity.y)), colliRay, layers);
                 return col == null;
             }
         }
