@@ -268,18 +268,18 @@ namespace Calretro.Game.Unit
             {
                 if(Direction.x > 0f)
                 {
-                    Vector2 l = leftFoot + Vector2.down * rayDistance;
-                    Vector2 r = rightFoot - (rightFoot - leftFoot) * 0.1f;
-                    if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
+                    Vector2 from = leftFoot + Vector2.down * rayDistance;
+                    Vector2 to = rightFoot - (rightFoot - leftFoot) * 0.1f;
+                    if(CheckUtmostBend(from, to, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                     {
                         return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                     }
                 }
                 else
                 {
-                    Vector2 l = rightFoot + Vector2.down * rayDistance;
-                    Vector2 r = leftFoot - (leftFoot - rightFoot) * 0.1f;
-                    if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
+                    Vector2 from = rightFoot + Vector2.down * rayDistance;
+                    Vector2 to = leftFoot - (leftFoot - rightFoot) * 0.1f;
+                    if(CheckUtmostBend(from, to, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                     {
                         return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                     }
