@@ -159,7 +159,7 @@ namespace Calretro.Game.Units.Player.Grenades
 
         private IEnumerator<bool> StThrow()
         {
-            bool oneHit = false;
+            bool isThrown = false;
             while (true)
             {
                 if (guy.mgAnims.CurrentClipName == "guy_granade" && guy.mgAnims.isEndAnimation == true)
@@ -170,9 +170,9 @@ namespace Calretro.Game.Units.Player.Grenades
 
                 int currentAnimationCage = guy.mgAnims.CurrentClipIndex;
 
-                if (!oneHit && guy.mgAnims.CurrentClipName == "guy_granade" && currentAnimationCage == cageThrow)
+                if (!isThrown && guy.mgAnims.CurrentClipName == "guy_granade" && currentAnimationCage == cageThrow)
                 {
-                    oneHit = true;
+                    isThrown = true;
 
                     currentThrowCount--;
                     ThrowGrenade();
