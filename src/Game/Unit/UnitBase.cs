@@ -188,25 +188,25 @@ namespace Calretro.Game.Unit
         }
 
 
-        protected virtual bool CheckGround(Vector2 position, Vector2 footLeftPosition, Vector2 footRightPosition, float rayDistance, float speeMove, ref Vector2 offsetBendSpeed)
+        protected virtual bool CheckGround(Vector2 position, Vector2 footLeftPosition, Vector2 footRightPosition, float rayDistance, float speedMove, ref Vector2 offsetBendSpeed)
         {
             Vector2 offsetMove = body != null? ConvertVelocityToTransformOffset(body.velocity) : Vector2.zero;
 
-            Vector2 l1 = footLeftPosition + position;
-            Vector2 l2 = footRightPosition + position;
+            Vector2 leftFoot = footLeftPosition + position;
+            Vector2 rightFoot = footRightPosition + position;
             if (Direction.x < 0f)
             {
-                if (speeMove > 0f)
-                    l1.x += offsetMove.x;
+                if (speedMove > 0f)
+                    leftFoot.x += offsetMove.x;
                 else
-                    l1.y -= offsetMove.y;
+                    leftFoot.y -= offsetMove.y;
             }
             else
             {
-                if (speeMove > 0f)
-                    l2.x += offsetMove.x;
+                if (speedMove > 0f)
+                    rightFoot.x += offsetMove.x;
                 else
-                    l2.y -= offsetMove.y;
+                    rightFoot.y -= offsetMove.y;
             }
 
             Vector3 offsetTranslateLeft = Vector3.zero;
@@ -216,8 +216,8 @@ namespace Calretro.Game.Unit
             float rayDistanceMove = rayDistance * 1.25f + Mathf.Abs(offsetMove.y);
             float oyFootLeft = footLeftPosition.y + position.y - rayDistance;
             float oyFootRight = footRightPosition.y + position.y - rayDistance;
-            bool isGroundLeft = IsGround(l1, l2, Vector2.left, offsetMove, rayDistanceMove, oyFootLeft, out hitLeft, ref offsetTranslateLeft);
-            bool isGroundRight = IsGround(l2, l1, Vector2.right, offsetMove, rayDistanceMove, oyFootRight, out hitRight, ref offsetTranslateRight);
+            bool isGroundLeft = IsGround(leftFoot, rightFoot, Vector2.left, offsetMove, rayDistanceMove, oyFootLeft, out hitLeft, ref offsetTranslateLeft);
+            bool isGroundRight = IsGround(rightFoot, leftFoot, Vector2.right, offsetMove, rayDistanceMove, oyFootRight, out hitRight, ref offsetTranslateRight);
 
             SetLift(hitLeft, hitRight);
 
@@ -231,12 +231,12 @@ namespace Calretro.Game.Unit
             {
                 if(!isJumped)
                 {
-                    Vector2 rpos = l2 + new Vector2(0f, offsetMove.y);
-                    if(!CheckBend(l1, rpos, Vector2.right, rayDistance, hitLeft, ref offsetBendSpeed))
+                    Vector2 rpos = rightFoot + new Vector2(0f, offsetMove.y);
+                    if(!CheckBend(leftFoot, rpos, Vector2.right, rayDistance, hitLeft, ref offsetBendSpeed))
                     {
-                        if(Direction.x > 0f && CheckUtmostBend(l1, l2, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
+                        if(Direction.x > 0f && CheckUtmostBend(leftFoot, rightFoot, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                         {
-                            return GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point);
+                            return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                         }
                     }
                 }
@@ -249,12 +249,12 @@ namespace Calretro.Game.Unit
             {
                 if(!isJumped)
                 {
-                    Vector2 lpos = l1 + new Vector2(0f, offsetMove.y);
-                    if(!CheckBend(l2, lpos, Vector2.left, rayDistance, hitRight, ref offsetBendSpeed))
+                    Vector2 lpos = leftFoot + new Vector2(0f, offsetMove.y);
+                    if(!CheckBend(rightFoot, lpos, Vector2.left, rayDistance, hitRight, ref offsetBendSpeed))
                     {
-                        if(Direction.x < 0f && CheckUtmostBend(l2, l1, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
+                        if(Direction.x < 0f && CheckUtmostBend(rightFoot, leftFoot, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                         {
-                            return GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point);
+                            return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                         }
                     }
                 }
@@ -268,27 +268,27 @@ namespace Calretro.Game.Unit
             {
                 if(Direction.x > 0f)
                 {
-                    Vector2 l = l1 + Vector2.down * rayDistance;
-                    Vector2 r = l2 - (l2 - l1) * 0.1f;
-                    if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
+                    Vector2 from = leftFoot + Vector2.down * rayDistance;
+                    Vector2 to = rightFoot - (rightFoot - leftFoot) * 0.1f;
+                    if(CheckUtmostBend(from, to, rayDistance, ref offsetBendSpeed, oyFootRight, ref hitRight, ref offsetTranslateRight))
                     {
-                        return GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point);
+                        return GroundAdjustToSurface(offsetTranslateRight, hitRight.point);
                     }
                 }
                 else
                 {
-                    Vector2 l = l2 + Vector2.down * rayDistance;
-                    Vector2 r = l1 - (l1 - l2) * 0.1f;
-                    if(CheckUtmostBend(l, r, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
+                    Vector2 from = rightFoot + Vector2.down * rayDistance;
+                    Vector2 to = leftFoot - (leftFoot - rightFoot) * 0.1f;
+                    if(CheckUtmostBend(from, to, rayDistance, ref offsetBendSpeed, oyFootLeft, ref hitLeft, ref offsetTranslateLeft))
                     {
-                        return GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point);
+                        return GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point);
                     }
                 }
             }
           
             if(isGroundLeft && isGroundRight)
             {
-                Vector2 offsetTranslate = Vector2.Lerp((Vector2)offsetTranslateLeft, (Vector2)offsetTranslateRight, 0.5f);
+                Vector2 offsetTranslate = Vector2.Lerp(offsetTranslateLeft, offsetTranslateRight, 0.5f);
                 Vector2 hitPoint = Direction.x < 0f ? hitLeft.point : hitRight.point;
                 if(!GroundAdjustToSurface(offsetTranslate, hitPoint))
                 {
@@ -298,7 +298,7 @@ namespace Calretro.Game.Unit
             }
             else if (isGroundLeft)
             {
-                if(!GroundAdjustToSurface((Vector3)offsetTranslateLeft, hitLeft.point))
+                if(!GroundAdjustToSurface(offsetTranslateLeft, hitLeft.point))
                 {
                     isGroundLeft = false;
                     isGroundRight = false;
@@ -306,7 +306,7 @@ namespace Calretro.Game.Unit
             }
             else if(isGroundRight)
             {
-                if(!GroundAdjustToSurface((Vector3)offsetTranslateRight, hitRight.point))
+                if(!GroundAdjustToSurface(offsetTranslateRight, hitRight.point))
                 {
                     isGroundLeft = false;
                     isGroundRight = false;
@@ -337,7 +337,7 @@ namespace Calretro.Game.Unit
 		{
 			if(!isJumped)
 			{
-                tme.Translate((Vector3)offsetTranslate);
+                tme.Translate(offsetTranslate);
                 return true;
 			}
 
@@ -419,9 +419,9 @@ namespace Calretro.Game.Unit
 
             hit = new RaycastHit2D();
 
-            Vector2 dir = position + (Vector2.down * distance * 1.3f);
+            Vector2 end = position + (Vector2.down * distance * 1.3f);
 
-            RaycastHit2D[] hits = Physics2D.LinecastAll(position, dir, mask);
+            RaycastHit2D[] hits = Physics2D.LinecastAll(position, end, mask);
             if (hits != null)
             {
                 RaycastHit2D firstHit = Physics2D.Raycast(position + Vector2.up * 0.5f, Vector2.down, 0.32f, mask);
@@ -490,7 +490,7 @@ namespace Calretro.Game.Unit
 
         protected void ShowDieInstant (HitDie hit)
         {
-			GameObject currentDie = (GameObject)Instantiate (hit.exploObject, hit.position, hit.rotation);
+			GameObject currentDie = Instantiate (hit.exploObject, hit.position, hit.rotation);
 
 			if (currentDie != null) 
 			{
