@@ -19,7 +19,7 @@ namespace Calretro.Game.Gui
 		UIFuel uiFuel;
 		UIShoes uiShoes;
 		UIGrenade uiGrenade;
-		Animator _fideStart;
+		Animator _fadeStart;
 		
 		//=================================================== Virtual ==================================================//
 
@@ -37,16 +37,16 @@ namespace Calretro.Game.Gui
 			}
 		}
 
-		public virtual Animator FideStart(string name = "FADE_start")
+		public virtual Animator FadeStart(string name = "FADE_start")
 		{
-			if(_fideStart==null){
+			if(_fadeStart==null){
 				Transform t = transform.Find(name);
 				if(t!=null){
 
-					_fideStart = t.GetComponent<Animator>();
+					_fadeStart = t.GetComponent<Animator>();
 				}
 			}
-			return _fideStart;
+			return _fadeStart;
 
 		}
 		

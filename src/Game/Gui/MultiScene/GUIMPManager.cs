@@ -9,7 +9,7 @@ namespace Calretro.Game.Gui.MultiScene
 	{
 		GUIMPlayer[] mPlayers;
 		GUIMPWinner winner;
-		Animator _fideStart;
+		Animator _fadeStart;
 
 		public GUIMPlayer this[int i] {
 			get { return mPlayers[i]; }
@@ -35,14 +35,14 @@ namespace Calretro.Game.Gui.MultiScene
 			}
 		}
 
-		public virtual Animator FideStart(string name = "UIMP_DM_Start")
+		public virtual Animator FadeStart(string name = "UIMP_DM_Start")
 		{
-			if(_fideStart == null) {
+			if(_fadeStart == null) {
 				var t = transform.Find(name);
 				if(t != null)
-					_fideStart = t.GetComponent<Animator>();
+					_fadeStart = t.GetComponent<Animator>();
 			}
-			return _fideStart;
+			return _fadeStart;
 		}
 	}
 }

@@ -748,7 +748,7 @@ namespace Calretro.Game.Units.Player
 
 			if (mgMultiContainer == null)
 			{
-				Animator fade = GUIManager.instance != null ? GUIManager.instance.FideStart() : null;
+				Animator fade = GUIManager.instance != null ? GUIManager.instance.FadeStart() : null;
 				if (fade != null)
 				{
 					fade.SetBool("Guy_Die", true);

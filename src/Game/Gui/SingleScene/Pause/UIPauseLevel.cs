@@ -61,15 +61,15 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			}
 		}
 
-		protected bool isFideStartEnd
+		protected bool isFadeStartEnd
 		{
 			get{				
 				if(GUIManager.instance != null)
 				{
-					return GUIManager.instance.FideStart().GetCurrentAnimatorStateInfo(0).IsName("Fade_end");
+					return GUIManager.instance.FadeStart().GetCurrentAnimatorStateInfo(0).IsName("Fade_end");
 				}else if(GUIMPManager.instance != null)
 				{
-					return GUIMPManager.instance.FideStart("UIMP_DM_Start").GetCurrentAnimatorStateInfo(0).IsName("Start_counter");
+					return GUIMPManager.instance.FadeStart("UIMP_DM_Start").GetCurrentAnimatorStateInfo(0).IsName("Start_counter");
 				}
 				return false;
 			}
@@ -155,7 +155,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 				if( (InputControl.instance.controlHandling.JoyStartPress || Input.GetKeyDown(KeyCode.Escape)) && 
 				    !lockPause &&
 				    isPlayersLive &&
-				    isFideStartEnd && 
+				    isFadeStartEnd && 
 				    !isFxTimeActive)
 				{					
 					state.SetState(StShow);

@@ -55,7 +55,7 @@ namespace Calretro.Game.Gui.MobileGUI.Level.Pause
 				if(msgIsPause || (ch != null && ch.JoyStartPress) || Input.GetKeyDown(KeyCode.Escape))
 				{
 					msgIsPause = false;
-					if(!lockPause && isPlayersLive && isFideStartEnd){
+					if(!lockPause && isPlayersLive && isFadeStartEnd){
 						state.SetState(StShow);
 						break;
 					}
