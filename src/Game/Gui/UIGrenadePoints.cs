@@ -4,8 +4,8 @@ namespace Calretro.Game.Gui
 {
     class UIGrenadePoints
     {
-        static readonly string FUEL_POINTS = "_granade";
-        static readonly string FUEL_POINTS_SECOND_NAME = "_granades";
+        static readonly string GRENADE_POINTS = "_granade";
+        static readonly string GRENADE_POINTS_SECOND_NAME = "_granades";
 
         GameObject[] points;
         int _pointsCount = 0;
@@ -36,24 +36,24 @@ namespace Calretro.Game.Gui
 
         public static UIGrenadePoints Build(Transform root)
         {
-            Transform fuel = root.Find(FUEL_POINTS);
-            if (fuel == null) fuel = root.Find(FUEL_POINTS_SECOND_NAME);
-            if (fuel == null) return null;
+            Transform grenades = root.Find(GRENADE_POINTS);
+            if (grenades == null) grenades = root.Find(GRENADE_POINTS_SECOND_NAME);
+            if (grenades == null) return null;
 
-            if (fuel.childCount < 10) return null;
-            GameObject[] fuelPoints = new GameObject[15];
+            if (grenades.childCount < 10) return null;
+            GameObject[] grenadePoints = new GameObject[15];
 
-            Transform fuel_f;
-            for (int i = 1, max = Mathf.Min(fuel.childCount, fuelPoints.Length); i <= max; i++)
+            Transform point;
+            for (int i = 1, max = Mathf.Min(grenades.childCount, grenadePoints.Length); i <= max; i++)
             {
-                fuel_f = fuel.Find("f" + i);
+                point = grenades.Find("f" + i);
 
-                if (fuel_f == null) fuel_f = fuel.Find("" + i);
-                if (fuel_f != null) fuelPoints[i - 1] = fuel_f.gameObject;
+                if (point == null) point = grenades.Find("" + i);
+                if (point != null) grenadePoints[i - 1] = point.gameObject;
             }
                 
 
-            return new UIGrenadePoints() { points = fuelPoints };
+            return new UIGrenadePoints() { points = grenadePoints };
         }
 
         //=============================================================

@@ -19,14 +19,14 @@ namespace Calretro.Game.Gui.GameGUI.Fuel
             Transform lv = root.Find(name == null ? NAME : name);
             if (lv == null) return null;
 
-            UIFuelPoints lvFualPoints = UIFuelPoints.Build(lv);
-            if (lvFualPoints == null) return null;
+            UIFuelPoints fuelPoints = UIFuelPoints.Build(lv);
+            if (fuelPoints == null) return null;
 
 
             UIFuel ret = new UIFuel();
             ret.ui = lv.gameObject;
             ret.uiAnims = ret.ui.GetComponent<Animator>();
-            ret.fuelPoints = lvFualPoints;
+            ret.fuelPoints = fuelPoints;
 
             return ret;
         }

@@ -20,14 +20,14 @@ namespace Calretro.Game.Gui.GameGUI.Grenades
             if (lv == null) lv = root.Find(NAME_SECOND);
             if (lv == null) return null;
 
-            UIGrenadePoints lvFualPoints = UIGrenadePoints.Build(lv);
-            if (lvFualPoints == null) return null;
+            UIGrenadePoints grenadePoints = UIGrenadePoints.Build(lv);
+            if (grenadePoints == null) return null;
 
 
             UIGrenade ret = new UIGrenade();
             ret.ui = lv.gameObject;
             ret.uiAnims = ret.ui.GetComponent<Animator>();
-            ret.points = lvFualPoints;
+            ret.points = grenadePoints;
 
             return ret;
         }
