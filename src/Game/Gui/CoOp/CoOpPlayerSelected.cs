@@ -93,7 +93,7 @@ namespace Calretro.Game.Gui.CoOp
         public void CleanDatas()
         {
             control = null;
-            CleaImg();
+            CleanImg();
         }
 
         private void CopyImg(CoOpPlayerSelected copyFrom)
@@ -102,7 +102,7 @@ namespace Calretro.Game.Gui.CoOp
                 imgs[i].SetActive(copyFrom.imgs[i].activeSelf);
         }
 
-        private void CleaImg()
+        private void CleanImg()
         {
             foreach (var img in imgs)
                 img.SetActive(false);

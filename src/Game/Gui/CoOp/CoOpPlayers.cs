@@ -108,7 +108,7 @@ namespace Calretro.Game.Gui.CoOp
 
         //============================================================================================
 
-        private void MakeMultiContiner()
+        private void MakeMultiContainer()
         {
             GameObject gameObj = new GameObject("container");
             ContainerMulitPlayer meta = gameObj.AddComponent<ContainerMulitPlayer>();
@@ -191,7 +191,7 @@ namespace Calretro.Game.Gui.CoOp
         IStateMethod StLevelSelected()
         {
             foreach (var p in players) p.OnLevelSelected();
-            MakeMultiContiner();
+            MakeMultiContainer();
             while (true) yield return true;
         }
 

@@ -115,7 +115,7 @@ namespace Calretro.Game.Gui.Multiplayer
 					states.SetState(StJoyBack);
 					break;
 				}else if(Input.GetKeyUp(KeyCode.Escape) && isCanBack) {
-					states.SetState(StWaitForColose);
+					states.SetState(StWaitForClose);
 					break;
 				}
 				yield return true;
@@ -154,14 +154,14 @@ namespace Calretro.Game.Gui.Multiplayer
 					states.SetState(StAdd);
 					break;
 				}else if(joy != null && joy.IsBack) {
-					states.SetState(StWaitForColose);
+					states.SetState(StWaitForClose);
 					break;
 				}
 				yield return true;
 			}
 		}
 
-		System.Collections.Generic.IEnumerator<bool> StWaitForColose()
+		System.Collections.Generic.IEnumerator<bool> StWaitForClose()
 		{
 			var joy = SingleDontDestroy<InputControl>.instance.joypad;
 			var keys = SingleDontDestroy<InputControl>.instance.keyboardAll;

@@ -53,11 +53,11 @@ namespace Calretro.Game.Gui.Options
             if (buttonVSync != null)
             {
                 buttonVSync.transform.GetChild(0).GetComponent<Text>().text = 
-                    ConvertVSyntToString(QualitySettings.vSyncCount);
+                    ConvertVSyncToString(QualitySettings.vSyncCount);
             }
             lockButton = false;
         }
-        private string ConvertVSyntToString(int vsync)
+        private string ConvertVSyncToString(int vsync)
         {
             switch (vsync)
             {

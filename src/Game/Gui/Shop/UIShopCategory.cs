@@ -64,7 +64,7 @@ namespace Calretro.Game.Gui.Shop
 
         //Buttons
         private bool msgClickUp = false;
-        private bool msgClickDonwn = false;
+        private bool msgClickDown = false;
 
         #endregion
 
@@ -107,7 +107,7 @@ namespace Calretro.Game.Gui.Shop
 
         public void OnButtonClickDown()
         {
-            msgClickDonwn = true;
+            msgClickDown = true;
         }
 
         #endregion
@@ -232,9 +232,9 @@ namespace Calretro.Game.Gui.Shop
                     break;
                 }
 
-                if( CurrentGuy.IsControlDown || msgClickDonwn )
+                if( CurrentGuy.IsControlDown || msgClickDown )
                 {
-                    msgClickDonwn = false;
+                    msgClickDown = false;
                     states.SetState( StGoDown );
                     break;
                 }

@@ -40,7 +40,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		PropertyControl key;
 		Color backupColor;
 
-		UIPauseChoose chosse;
+		UIPauseChoose choose;
 		
 		Vector2? msgDir;
 		
@@ -144,7 +144,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			}
 
 			parent = transform.parent.GetComponent<UIPauseLevel>();
-			chosse = transform.Find("Choose").GetComponent<UIPauseChoose>();
+			choose = transform.Find("Choose").GetComponent<UIPauseChoose>();
 		}
 		public void Start()
 		{
@@ -369,15 +369,15 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		
 		IEnumerator<bool> StPressExit()
 		{
-			chosse.isShow = true;
+			choose.isShow = true;
 			while(true)
 			{
-				if(chosse.usedResult == UIPauseChoose.UsedResult.yes)
+				if(choose.usedResult == UIPauseChoose.UsedResult.yes)
 				{
 					state.SetState(StGoExit);
 					break;
 					
-				}else if(chosse.usedResult == UIPauseChoose.UsedResult.no)
+				}else if(choose.usedResult == UIPauseChoose.UsedResult.no)
 				{
 					state.SetState(StIdleExit);
 					break;
@@ -385,7 +385,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 				}
 				yield return true;
 			}
-			chosse.isShow = false;
+			choose.isShow = false;
 		}
 		
 		IEnumerator<bool> StGoExit()
