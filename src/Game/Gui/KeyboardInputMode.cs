@@ -59,9 +59,9 @@ namespace Calretro.Game.Gui
 		{ 
 			get
 			{ 
-				bool fx = (controlJoy && controlJoy.HorizontalDirection.x < 0) || (controlKey && controlKey.HorizontalDirection.x < 0);
+				bool pressed = (controlJoy && controlJoy.HorizontalDirection.x < 0) || (controlKey && controlKey.HorizontalDirection.x < 0);
 
-				if(fx)
+				if(pressed)
 				{
 					return !_inputLeftLock;
 				}
@@ -77,9 +77,9 @@ namespace Calretro.Game.Gui
 		{ 
 			get
 			{ 
-				bool fx = (controlJoy && controlJoy.HorizontalDirection.x > 0) || (controlKey && controlKey.HorizontalDirection.x > 0);
+				bool pressed = (controlJoy && controlJoy.HorizontalDirection.x > 0) || (controlKey && controlKey.HorizontalDirection.x > 0);
 				
-				if(fx)
+				if(pressed)
 				{
 					return !_inputRightLock;
 				}
@@ -95,9 +95,9 @@ namespace Calretro.Game.Gui
 		{
 			get 
 			{
-				bool fx = (controlJoy && controlJoy.IsUp) || (controlKey && controlKey.IsUp);
+				bool pressed = (controlJoy && controlJoy.IsUp) || (controlKey && controlKey.IsUp);
 
-				if(fx)
+				if(pressed)
 				{
 					return !_inputUpLock;
 				}
@@ -113,9 +113,9 @@ namespace Calretro.Game.Gui
 		{ 
 			get
 			{
-				bool fx = (controlJoy && controlJoy.IsDown) || (controlKey && controlKey.IsDown);
+				bool pressed = (controlJoy && controlJoy.IsDown) || (controlKey && controlKey.IsDown);
 
-				if(fx)
+				if(pressed)
 				{
 					return !_inputDownLock;
 				}

@@ -19,20 +19,20 @@ namespace Calretro.Game.Gui
         // Statemachine
         States state;
 
-        KeyCode? _isKeyPress;
+        KeyCode? _pressedKey;
 
-        private KeyCode? isKeyPress
+        private KeyCode? pressedKey
         {
             get
             {
-                var p = _isKeyPress;
-                _isKeyPress = null;
+                var p = _pressedKey;
+                _pressedKey = null;
 
                 return p;
             }
             set
             {
-                _isKeyPress = value;
+                _pressedKey = value;
             }
         }
 
@@ -46,7 +46,7 @@ namespace Calretro.Game.Gui
             {
                 if (e.isKey && e.type == EventType.keyDown)
                 {
-                    this.isKeyPress = e.keyCode;
+                    this.pressedKey = e.keyCode;
                 }
             }
         }
@@ -163,7 +163,7 @@ namespace Calretro.Game.Gui
         {
             while (true)
             {
-                if (PropertyKey.IsKeyRight(this.isKeyPress, true) || this.IsSomeButtonPressed)
+                if (PropertyKey.IsKeyRight(this.pressedKey, true) || this.IsSomeButtonPressed)
                 {
                     if (this.isKeyActive)
                     {
@@ -182,7 +182,7 @@ namespace Calretro.Game.Gui
             {
                 while (true)
                 {
-                    KeyCode? key = this.isKeyPress;
+                    KeyCode? key = this.pressedKey;
 
                     if (key != null)
                     {

@@ -8,7 +8,7 @@ namespace Calretro.Game.Gui.MultiScene
 
     public class KillsCounter : MonoBehaviour 
     {
-        private GameObject[] count;
+        private GameObject[] marks;
 
         private int _killCount;
         public int killCount
@@ -20,18 +20,18 @@ namespace Calretro.Game.Gui.MultiScene
             set
             {
                 _killCount = value;
-                if (_killCount > count.Length)
+                if (_killCount > marks.Length)
                 {
-                    _killCount = count.Length;
+                    _killCount = marks.Length;
                 }
                 int cnt = 0;
                 for (cnt = 0; cnt < _killCount; cnt ++)
                 {
-                    count[cnt].SetActive(true);
+                    marks[cnt].SetActive(true);
                 }
-                for (; cnt < count.Length; cnt ++)
+                for (; cnt < marks.Length; cnt ++)
                 {
-                    count[cnt].SetActive(false);
+                    marks[cnt].SetActive(false);
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace Calretro.Game.Gui.MultiScene
                     child.gameObject.SetActive(false);
                 }
             }
-            count = children.ToArray();
+            marks = children.ToArray();
 
             MultiPlayerControl.isLock = false;
         }
