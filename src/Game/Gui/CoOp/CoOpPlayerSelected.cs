@@ -118,23 +118,23 @@ namespace Calretro.Game.Gui.CoOp
 
         private bool MoveSelected()
         {
-            CoOpPlayerSelected parent = this;
+            CoOpPlayerSelected slot = this;
             CoOpPlayerSelected iter = null;
 
             bool isMoved = false;
 
             do
             {
-                if (parent.state != StSelected)
+                if (slot.state != StSelected)
                 {
-                    iter = parent.nextSelect;
+                    iter = slot.nextSelect;
                     do
                     {
                         if (iter != null)
                         {
                             if (iter.isReady && iter.container != null)
                             {
-                                parent.MoveDatas(iter);
+                                slot.MoveDatas(iter);
                                 isMoved = true;
                                 break;
                             }
@@ -143,9 +143,9 @@ namespace Calretro.Game.Gui.CoOp
                     }
                     while (iter != null);
                 }
-                parent = parent.nextSelect;
+                slot = slot.nextSelect;
             }
-            while (parent != null);
+            while (slot != null);
             if (isMoved) this.parent.OnCurrentSelected();
             return isMoved;
         }

@@ -24,12 +24,12 @@ namespace Calretro.Game.Gui.MultiScene
 		{
 			base.Awake ();
 			if(instance == this) {
-				var pss = new List<GUIMPlayer>();
+				var players = new List<GUIMPlayer>();
 				foreach(Transform p in transform) {
 					if(p.name.StartsWith("UIMP_P"))
-						pss.Add(p.GetComponent<GUIMPlayer>());
+						players.Add(p.GetComponent<GUIMPlayer>());
 				}
-				mPlayers = pss.ToArray();
+				mPlayers = players.ToArray();
 
 				winner = transform.Find("UIMP_DM_End").GetComponent<GUIMPWinner>();
 			}

@@ -15,11 +15,11 @@ namespace Calretro.Game.Gui.MultiScene.Winner
             public int countKills;
             public int countDie;
 
-            public WinnerData(int id, int countKills, int cDie)
+            public WinnerData(int id, int countKills, int countDie)
             {
                 this.id = id;
                 this.countKills = countKills;
-                this.countDie = cDie;
+                this.countDie = countDie;
             }
         }
 
@@ -59,8 +59,8 @@ namespace Calretro.Game.Gui.MultiScene.Winner
         private void SaveStatisticsKillPoints(GUIMPlayer gp)
         {
             Points points = Points.Load();
-            Level lp = points.GetLevel(Fx.FxLoaderView.currentLevelName);
-            lp.AddPlayerWinners(gp.playerId, 1);            
+            Level level = points.GetLevel(Fx.FxLoaderView.currentLevelName);
+            level.AddPlayerWinners(gp.playerId, 1);            
             Points.Save(points);
         }
 

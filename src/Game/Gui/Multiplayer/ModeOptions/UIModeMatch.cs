@@ -75,15 +75,15 @@ namespace Calretro.Game.Gui.Multiplayer.ModeOptions
         public void Initiation(Modesdoc modes)
         {
             this.modes = modes;
-            Mode curMenu = this.modes.GetMode(type);
+            Mode mode = this.modes.GetMode(type);
             foreach (UIModeUnit unit in units)
             {
                 if (unit.nameMode == Mode.PROP_NAME_KNIFE)
-                { unit.modeValue = curMenu.knife.ToString(); }
+                { unit.modeValue = mode.knife.ToString(); }
                 else if (unit.nameMode == Mode.PROP_NAME_BEST_OFF)
-                { unit.modeValue = curMenu.bestOff.ToString(); }
+                { unit.modeValue = mode.bestOff.ToString(); }
                 else if (unit.nameMode == Mode.PROP_NAME_GRENADE)
-                { unit.modeValue = curMenu.grenade.ToString(); }
+                { unit.modeValue = mode.grenade.ToString(); }
             }
         }
 

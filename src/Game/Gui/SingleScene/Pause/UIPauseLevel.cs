@@ -47,12 +47,12 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		protected bool isPlayersLive{
 			get{	
 				
-				GameObject[] gmp = GameObject.FindGameObjectsWithTag("Player");
-				Guy gm = null;				
-				foreach(GameObject g in gmp)
+				GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+				Guy guy = null;				
+				foreach(GameObject g in players)
 				{
-					gm = g.GetComponent<Guy>();	
-					if(gm != null && !gm.isDie)
+					guy = g.GetComponent<Guy>();	
+					if(guy != null && !guy.isDie)
 					{
 						return true;	
 					}
