@@ -37,15 +37,15 @@ namespace Calretro.Game.UIDialog
 			}
 		}
 
-		public void OnWriteText(DialogText[] txt)
+		public void OnWriteText(DialogText[] dialogs)
 		{
 			if (this.txts == null)
 			{
-				this.txts = new LinkedList<DialogText>(txt);
+				this.txts = new LinkedList<DialogText>(dialogs);
 			}
 			else
 			{
-				DialogText[] array = txt;
+				DialogText[] array = dialogs;
 				for (int i = 0; i < array.Length; i++)
 				{
 					DialogText value = array[i];
@@ -83,12 +83,12 @@ namespace Calretro.Game.UIDialog
 				{
 					new Dialog
 					{
-						id = new DialogIDs?(DialogIDs.empty),
+						id = DialogIDs.empty,
 						langs = new List<Lang>
 						{
 							new Lang
 							{
-								lang = new SystemLanguage?(SystemLanguage.English),
+								lang = SystemLanguage.English,
 								txt = "Hot Guns !"
 							}
 						}
@@ -99,15 +99,15 @@ namespace Calretro.Game.UIDialog
 
 		private string Find(DialogIDs id)
 		{
-			Dialog dialog = this.texts.dialogs.Find((Dialog x) => x.id == ((DialogIDs?)id));
+			Dialog dialog = this.texts.dialogs.Find((Dialog x) => x.id == id);
 			if (dialog != null)
 			{
-				Lang lang = dialog.langs.Find((Lang y) => y.lang == ((SystemLanguage?)Application.systemLanguage));
+				Lang lang = dialog.langs.Find((Lang y) => y.lang == Application.systemLanguage);
 				if (lang != null)
 				{
 					return lang.txt;
 				}
-				return dialog.langs.Find((Lang y) => y.lang == ((SystemLanguage?)SystemLanguage.English)).txt;
+				return dialog.langs.Find((Lang y) => y.lang == SystemLanguage.English).txt;
 			}
 			else
 				return null;
