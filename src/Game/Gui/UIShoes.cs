@@ -11,12 +11,12 @@ namespace Calretro.Game.Gui
 
 		public JumpsCount(Transform root)
 		{
-			Transform tRot = root.Find("_jumps");
+			Transform jumps = root.Find("_jumps");
 			List<GameObject> list = new List<GameObject>();
 			Transform t = null;
-			for(int i=0, l=tRot.childCount; i<l; i++){
+			for(int i=0, l=jumps.childCount; i<l; i++){
 
-				t = tRot.Find((i+1).ToString());
+				t = jumps.Find((i+1).ToString());
 				if(t!=null){
 
 					list.Add(t.gameObject);

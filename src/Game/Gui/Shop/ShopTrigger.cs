@@ -34,10 +34,10 @@ namespace Calretro.Game.Gui.Shop
         {
             get
             {
-                Vector2 fisrt = TriggerPosition - trigger.size * .5f;
-                Vector2 seconds = TriggerPosition + trigger.size * .5f;
+                Vector2 first = TriggerPosition - trigger.size * .5f;
+                Vector2 second = TriggerPosition + trigger.size * .5f;
 
-                Collider2D[] c2ds = Physics2D.OverlapAreaAll( fisrt, seconds, LayersManager.LAYER_MASK_PLAYER );
+                Collider2D[] c2ds = Physics2D.OverlapAreaAll( first, second, LayersManager.LAYER_MASK_PLAYER );
                 List<Guy> guys = new List<Guy>();
 
                 foreach( Collider2D item in c2ds )

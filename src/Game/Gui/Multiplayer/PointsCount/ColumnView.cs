@@ -25,7 +25,7 @@ namespace Calretro.Game.Gui.Multiplayer.PointsCount
 	
 		public void Update ()
 		{	
-			float per = (float)pointView / (float)maxPoints;
+			float per = (float)pointView / maxPoints;
 			Vector3 newPos = new Vector3(0f, Mathf.Abs(borderTop.localPosition.y - borderDown.localPosition.y) * per, 0f);
 			transform.localPosition = Vector3.Lerp(transform.localPosition, myPosition + newPos, Time.deltaTime * 6f);
 		}

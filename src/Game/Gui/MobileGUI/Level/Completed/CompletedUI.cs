@@ -78,7 +78,7 @@ namespace Calretro.Game.Gui.MobileGUI.Level.Completed
 			{
 				if(isWaitFor) 
 				{
-					states.SetState(StStarComplite);
+					states.SetState(StWaitForChoice);
 					break;
 				}
 
@@ -89,7 +89,7 @@ namespace Calretro.Game.Gui.MobileGUI.Level.Completed
 				SingleDontDestroy<AdvertAdmob>.instance.ShowInterstitial();
 		}
 
-		protected IEnumerator<bool> StStarComplite()
+		protected IEnumerator<bool> StWaitForChoice()
 		{
 			if(SingleTemp<Inputs.VControl.VControl>.instance != null)
 				SingleTemp<Inputs.VControl.VControl>.instance.OnHideOn();

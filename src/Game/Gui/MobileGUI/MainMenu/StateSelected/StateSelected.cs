@@ -108,8 +108,8 @@ namespace Calretro.Game.Gui.MobileGUI.MainMenu.StateSelected
 			{
 				Dictionary<int, Button> buttonsDic = new Dictionary<int, Button>();
 
-				Transform T = transform.Find("buttons");
-				foreach(Transform t in T)
+				Transform buttonsRoot = transform.Find("buttons");
+				foreach(Transform t in buttonsRoot)
 				{
 					buttonsDic.Add(
 						int.Parse(Regex.Replace (t.name, "[^0-9]+", String.Empty)),
@@ -117,9 +117,9 @@ namespace Calretro.Game.Gui.MobileGUI.MainMenu.StateSelected
 					);
 				}
 
-				var Sortedby = buttonsDic.OrderBy(k => k.Key).ToList();
+				var sorted = buttonsDic.OrderBy(k => k.Key).ToList();
 
-				foreach(var item in Sortedby)
+				foreach(var item in sorted)
 				{
 					buttons.Add(item.Value);
 				}
