@@ -64,7 +64,7 @@ namespace Calretro.Game.UIDialog
 			TextAsset textAsset = Resources.Load<TextAsset>("dialogs");
 			TextReader textReader = new StringReader(textAsset.text);
 			this.texts = (xmlSerializer.Deserialize(textReader) as Texts);
-			this.state = new States(new States.StateMethod(this.StIdle), true);
+			this.state = new States(this.StIdle, true);
 		}
 
 		public void Update()
@@ -140,7 +140,7 @@ namespace Calretro.Game.UIDialog
 			{
 				if (this.txts != null)
 				{
-					this.state.SetState(new States.StateMethod(this.StShow));
+					this.state.SetState(this.StShow);
 					break;
 				}
 				else
@@ -157,7 +157,7 @@ namespace Calretro.Game.UIDialog
 				yield return true;
 			}
 			while (!this.isDialogAnimShow);
-			this.state.SetState(new States.StateMethod(this.StWriteTxt));
+			this.state.SetState(this.StWriteTxt);
 			this.img.gameObject.SetActive(true);
 			yield break;
 		}
@@ -170,7 +170,7 @@ namespace Calretro.Game.UIDialog
 				yield return true;
 			}
 			while (!this.isDialogAnimHide);
-			this.state.SetState(new States.StateMethod(this.StIdle));
+			this.state.SetState(this.StIdle);
 			yield break;
 		}
 
@@ -183,7 +183,7 @@ namespace Calretro.Game.UIDialog
 			if (text == null)
 			{
 				this.state.SetStorage("time", 0.5f);
-				this.state.SetState(new States.StateMethod(this.StWaitToRead));
+				this.state.SetState(this.StWaitToRead);
 				yield break;
 			}
 			LinkedList<char> chars = this.GetCharsFromTxt(tg, text);
@@ -191,7 +191,7 @@ namespace Calretro.Game.UIDialog
 			this.txt.text = string.Empty;
 			this.img.sprite = current.img;
 			float time = this.timeOutputChar + Time.time + 0.25f;
-			this.state.SetState(new States.StateMethod(this.StIdle));
+			this.state.SetState(this.StIdle);
 			while (true)
 			{
 				if (Time.time > time)
@@ -217,7 +217,7 @@ namespace Calretro.Game.UIDialog
 				if (chars.Count < 1)
 				{
 					this.state.SetStorage("time", current.waitTime);
-					this.state.SetState(new States.StateMethod(this.StWaitToRead));
+					this.state.SetState(this.StWaitToRead);
 					break;
 				}
 				yield return true;
@@ -236,12 +236,12 @@ namespace Calretro.Game.UIDialog
 			while (Time.time < time);
 			if (this.txts.Count < 1)
 			{
-				this.state.SetState(new States.StateMethod(this.StHide));
+				this.state.SetState(this.StHide);
 				this.txts = null;
 			}
 			else
 			{
-				this.state.SetState(new States.StateMethod(this.StWriteTxt));
+				this.state.SetState(this.StWriteTxt);
 			}
 			yield break;
 		}

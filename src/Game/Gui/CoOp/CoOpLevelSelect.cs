@@ -61,7 +61,7 @@ namespace Calretro.Game.Gui.CoOp
         {
             get
             {
-                return this.state != new States.StateMethod(this.StCheck);
+                return this.state != this.StCheck;
             }
         }
 

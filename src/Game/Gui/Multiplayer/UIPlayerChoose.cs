@@ -32,7 +32,7 @@ namespace Calretro.Game.Gui.Multiplayer
 		}
 
 		public bool isDone {
-			get { return states == new State.States.StateMethod(StDone); }
+			get { return states == StDone; }
 		}
 
 		public MultiPlayerControl multiControl {
