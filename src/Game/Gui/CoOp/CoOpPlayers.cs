@@ -111,9 +111,9 @@ namespace Calretro.Game.Gui.CoOp
         private void MakeMultiContainer()
         {
             GameObject gameObj = new GameObject("container");
-            ContainerMulitPlayer meta = gameObj.AddComponent<ContainerMulitPlayer>();
-            meta.Add(players, msgLevelSelected);
-            meta.SetMultiLevel(msgLevelSelected);
+            ContainerMulitPlayer container = gameObj.AddComponent<ContainerMulitPlayer>();
+            container.Add(players, msgLevelSelected);
+            container.SetMultiLevel(msgLevelSelected);
 
             msgLevelSelected = string.Empty;
         }

@@ -109,14 +109,14 @@ namespace Calretro.Game.GUI.CoOp.GameUI
             yield return new WaitForSeconds(1f);
 
             fade.SetBool("allDie", true);
-            AnimatorStateInfo c;
+            AnimatorStateInfo stateInfo;
 
             do
             {
                 yield return new WaitForSeconds(0.25f);
-                c = fade.GetCurrentAnimatorStateInfo(0);
+                stateInfo = fade.GetCurrentAnimatorStateInfo(0);
             }
-            while (!c.IsName("Fade_wait"));
+            while (!stateInfo.IsName("Fade_wait"));
 
             FxLoaderView.LoadScene(FxLoaderView.currentLevelName);
         }

@@ -90,7 +90,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 
             while(true)
             {
-                if(parent.isMovePressDirection > 0)
+                if(parent.moveDirection > 0)
                 {
                     state.SetState(StChangeToNo);
                     break;
@@ -117,7 +117,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 
             while (true)
             {
-                if (parent.isMovePressDirection < 0)
+                if (parent.moveDirection < 0)
                 {
                     state.SetState(StChangeToYes);
                     break;

@@ -54,7 +54,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		}
 		
 
-		public float isMovePressDirection{
+		public float moveDirection{
 			
 			get{
 				return (joy!=null ? joy.HorizontalDirection.x : 0) + (key!=null ? key.HorizontalDirection.x : 0);
@@ -195,7 +195,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			while(true)
 			{
 				
-				if(isMovePressDirection > 0)
+				if(moveDirection > 0)
 				{
 					msgDir = Vector2.right;
 					state.SetState(StChangeToExit);
@@ -218,13 +218,13 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			while(true)
 			{
 				
-				if(isMovePressDirection < 0)
+				if(moveDirection < 0)
 				{
 					msgDir = Vector2.left;
 					state.SetState(StChangeToContinue);
 					break;
 					
-				}else if(isMovePressDirection > 0 && txtReset!=null)
+				}else if(moveDirection > 0 && txtReset!=null)
 				{
 					msgDir = Vector2.right;
 					state.SetState(StChangeToReset);
@@ -251,7 +251,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 
 			while(true)
 			{
-				if(isMovePressDirection < 0)
+				if(moveDirection < 0)
 				{
 					msgDir = Vector2.left;
 					state.SetState(StChangeToExit);
