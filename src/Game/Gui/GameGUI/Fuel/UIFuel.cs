@@ -16,15 +16,15 @@ namespace Calretro.Game.Gui.GameGUI.Fuel
 
         public static UIFuel Build(Transform root, string name = null)
         {
-            Transform lv = root.Find(name == null ? NAME : name);
-            if (lv == null) return null;
+            Transform panel = root.Find(name == null ? NAME : name);
+            if (panel == null) return null;
 
-            UIFuelPoints fuelPoints = UIFuelPoints.Build(lv);
+            UIFuelPoints fuelPoints = UIFuelPoints.Build(panel);
             if (fuelPoints == null) return null;
 
 
             UIFuel ret = new UIFuel();
-            ret.ui = lv.gameObject;
+            ret.ui = panel.gameObject;
             ret.uiAnims = ret.ui.GetComponent<Animator>();
             ret.fuelPoints = fuelPoints;
 

@@ -16,16 +16,16 @@ namespace Calretro.Game.Gui.GameGUI.Grenades
 
         public static UIGrenade Build(Transform root, string name = null)
         {
-            Transform lv = root.Find(name == null ? NAME : name);
-            if (lv == null) lv = root.Find(NAME_SECOND);
-            if (lv == null) return null;
+            Transform panel = root.Find(name == null ? NAME : name);
+            if (panel == null) panel = root.Find(NAME_SECOND);
+            if (panel == null) return null;
 
-            UIGrenadePoints grenadePoints = UIGrenadePoints.Build(lv);
+            UIGrenadePoints grenadePoints = UIGrenadePoints.Build(panel);
             if (grenadePoints == null) return null;
 
 
             UIGrenade ret = new UIGrenade();
-            ret.ui = lv.gameObject;
+            ret.ui = panel.gameObject;
             ret.uiAnims = ret.ui.GetComponent<Animator>();
             ret.points = grenadePoints;
 
