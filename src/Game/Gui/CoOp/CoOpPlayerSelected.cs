@@ -93,7 +93,7 @@ namespace Calretro.Game.Gui.CoOp
         public void CleanDatas()
         {
             control = null;
-            CleaImg();
+            CleanImg();
         }
 
         private void CopyImg(CoOpPlayerSelected copyFrom)
@@ -102,7 +102,7 @@ namespace Calretro.Game.Gui.CoOp
                 imgs[i].SetActive(copyFrom.imgs[i].activeSelf);
         }
 
-        private void CleaImg()
+        private void CleanImg()
         {
             foreach (var img in imgs)
                 img.SetActive(false);
@@ -118,23 +118,23 @@ namespace Calretro.Game.Gui.CoOp
 
         private bool MoveSelected()
         {
-            CoOpPlayerSelected parent = this;
+            CoOpPlayerSelected slot = this;
             CoOpPlayerSelected iter = null;
 
             bool isMoved = false;
 
             do
             {
-                if (parent.state != StSelected)
+                if (slot.state != StSelected)
                 {
-                    iter = parent.nextSelect;
+                    iter = slot.nextSelect;
                     do
                     {
                         if (iter != null)
                         {
                             if (iter.isReady && iter.container != null)
                             {
-                                parent.MoveDatas(iter);
+                                slot.MoveDatas(iter);
                                 isMoved = true;
                                 break;
                             }
@@ -143,9 +143,9 @@ namespace Calretro.Game.Gui.CoOp
                     }
                     while (iter != null);
                 }
-                parent = parent.nextSelect;
+                slot = slot.nextSelect;
             }
-            while (parent != null);
+            while (slot != null);
             if (isMoved) this.parent.OnCurrentSelected();
             return isMoved;
         }

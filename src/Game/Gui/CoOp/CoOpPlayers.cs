@@ -108,12 +108,12 @@ namespace Calretro.Game.Gui.CoOp
 
         //============================================================================================
 
-        private void MakeMultiContiner()
+        private void MakeMultiContainer()
         {
             GameObject gameObj = new GameObject("container");
-            ContainerMulitPlayer meta = gameObj.AddComponent<ContainerMulitPlayer>();
-            meta.Add(players, msgLevelSelected);
-            meta.SetMultiLevel(msgLevelSelected);
+            ContainerMulitPlayer container = gameObj.AddComponent<ContainerMulitPlayer>();
+            container.Add(players, msgLevelSelected);
+            container.SetMultiLevel(msgLevelSelected);
 
             msgLevelSelected = string.Empty;
         }
@@ -191,7 +191,7 @@ namespace Calretro.Game.Gui.CoOp
         IStateMethod StLevelSelected()
         {
             foreach (var p in players) p.OnLevelSelected();
-            MakeMultiContiner();
+            MakeMultiContainer();
             while (true) yield return true;
         }
 

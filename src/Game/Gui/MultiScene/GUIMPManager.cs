@@ -9,7 +9,7 @@ namespace Calretro.Game.Gui.MultiScene
 	{
 		GUIMPlayer[] mPlayers;
 		GUIMPWinner winner;
-		Animator _fideStart;
+		Animator _fadeStart;
 
 		public GUIMPlayer this[int i] {
 			get { return mPlayers[i]; }
@@ -24,25 +24,25 @@ namespace Calretro.Game.Gui.MultiScene
 		{
 			base.Awake ();
 			if(instance == this) {
-				var pss = new List<GUIMPlayer>();
+				var players = new List<GUIMPlayer>();
 				foreach(Transform p in transform) {
 					if(p.name.StartsWith("UIMP_P"))
-						pss.Add(p.GetComponent<GUIMPlayer>());
+						players.Add(p.GetComponent<GUIMPlayer>());
 				}
-				mPlayers = pss.ToArray();
+				mPlayers = players.ToArray();
 
 				winner = transform.Find("UIMP_DM_End").GetComponent<GUIMPWinner>();
 			}
 		}
 
-		public virtual Animator FideStart(string name = "UIMP_DM_Start")
+		public virtual Animator FadeStart(string name = "UIMP_DM_Start")
 		{
-			if(_fideStart == null) {
+			if(_fadeStart == null) {
 				var t = transform.Find(name);
 				if(t != null)
-					_fideStart = t.GetComponent<Animator>();
+					_fadeStart = t.GetComponent<Animator>();
 			}
-			return _fideStart;
+			return _fadeStart;
 		}
 	}
 }

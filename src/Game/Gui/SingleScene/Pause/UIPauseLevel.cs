@@ -47,12 +47,12 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 		protected bool isPlayersLive{
 			get{	
 				
-				GameObject[] gmp = GameObject.FindGameObjectsWithTag("Player");
-				Guy gm = null;				
-				foreach(GameObject g in gmp)
+				GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+				Guy guy = null;				
+				foreach(GameObject g in players)
 				{
-					gm = g.GetComponent<Guy>();	
-					if(gm != null && !gm.isDie)
+					guy = g.GetComponent<Guy>();	
+					if(guy != null && !guy.isDie)
 					{
 						return true;	
 					}
@@ -61,15 +61,15 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 			}
 		}
 
-		protected bool isFideStartEnd
+		protected bool isFadeStartEnd
 		{
 			get{				
 				if(GUIManager.instance != null)
 				{
-					return GUIManager.instance.FideStart().GetCurrentAnimatorStateInfo(0).IsName("Fade_end");
+					return GUIManager.instance.FadeStart().GetCurrentAnimatorStateInfo(0).IsName("Fade_end");
 				}else if(GUIMPManager.instance != null)
 				{
-					return GUIMPManager.instance.FideStart("UIMP_DM_Start").GetCurrentAnimatorStateInfo(0).IsName("Start_counter");
+					return GUIMPManager.instance.FadeStart("UIMP_DM_Start").GetCurrentAnimatorStateInfo(0).IsName("Start_counter");
 				}
 				return false;
 			}
@@ -155,7 +155,7 @@ namespace Calretro.Game.Gui.SingleScene.Pause
 				if( (InputControl.instance.controlHandling.JoyStartPress || Input.GetKeyDown(KeyCode.Escape)) && 
 				    !lockPause &&
 				    isPlayersLive &&
-				    isFideStartEnd && 
+				    isFadeStartEnd && 
 				    !isFxTimeActive)
 				{					
 					state.SetState(StShow);
