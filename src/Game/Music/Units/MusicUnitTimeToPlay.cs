@@ -18,7 +18,7 @@ namespace Calretro.Game.Music.Units
 
         public virtual void OnFasterEnd()
         {
-            this.state.SetMarkerBool("faster end", true);
+            this.state.SetMarkerBool(STATE_MSG_FASTER_END, true);
         }
 
         public static new MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
@@ -41,14 +41,14 @@ namespace Calretro.Game.Music.Units
             float playTime = Time.time + this.timeToPlay;
             while (true)
             {
-                if (Time.time > playTime || this.state.GetMarkerBoolAndClean("faster end"))
+                if (Time.time > playTime || this.state.GetMarkerBoolAndClean(STATE_MSG_FASTER_END))
                 {
-                    this.state.SetState(new States.StateMethod(base.StFadeOut));
+                    this.state.SetState(StFadeOut);
                     break;
                 }
                 if (this.state.GetMarkerBoolAndClean(MusicUnit.STATE_MSG_PAUSE_ON))
                 {
-                    this.state.SetState(new States.StateMethod(base.StPauseOn));
+                    this.state.SetState(StPauseOn);
                     break;
                 }
                 if (Time.time > time)
