@@ -18,19 +18,19 @@ namespace Calretro.Game.SteamAchievements
             Achievement ach = null;
 
             string id = SteamAchieveManager.GetId(name);
-            bool result = false;
+            bool achieved = false;
             if (id == null)
             {
                 Debug.LogWarningFormat("Wrong Achieve name!! [{0}]", name.ToString());
                 return null;
             }
-            bool stringResult = SteamUserStats.GetAchievement(id, out result);
+            bool found = SteamUserStats.GetAchievement(id, out achieved);
 
-            if (stringResult) {
+            if (found) {
                 ach = new Achievement();
                 ach.name = SteamUserStats.GetAchievementDisplayAttribute(id, "name");
                 ach.desc = SteamUserStats.GetAchievementDisplayAttribute(id, "desc");
-                ach.isAchieved = result;
+                ach.isAchieved = achieved;
                 ach.id = id;
                 ach.secondName = name.ToString();
 
