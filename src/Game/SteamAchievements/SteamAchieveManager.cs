@@ -697,9 +697,9 @@ namespace Calretro.Game.SteamAchievements
 
             currentAchieve.Clear();
 
-            foreach (Achievement ua in resetAchieve)
+            foreach (Achievement achievement in resetAchieve)
             {
-                ua.Reset();
+                achievement.Reset();
             }
 
             resetAchieve.Clear();
