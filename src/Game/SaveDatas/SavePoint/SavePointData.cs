@@ -98,13 +98,13 @@ namespace Calretro.Game.SaveDatas.SavePoint
             get
             {
                 List<DataGuyProperty> dts = null;
-                GameObject[] obj = GameObject.FindGameObjectsWithTag("Player");
-                if (obj != null && obj.Length > 0)
+                GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+                if (players != null && players.Length > 0)
                 {
-                    dts = new List<DataGuyProperty>(obj.Length);
-                    for (int i = 0; i < obj.Length; i++)
+                    dts = new List<DataGuyProperty>(players.Length);
+                    for (int i = 0; i < players.Length; i++)
                     {
-                        dts.Add(obj[i].GetComponent<Guy>().data);
+                        dts.Add(players[i].GetComponent<Guy>().data);
                     }
                 }
                 return dts;
@@ -130,10 +130,10 @@ namespace Calretro.Game.SaveDatas.SavePoint
         /// </summary>
         public void OnResulection()
         {
-            GameObject[] obj = GameObject.FindGameObjectsWithTag("Player");
+            GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
             Guy curGuy = null;
             DataGuyProperty guyProp = null;
-            foreach (GameObject gObj in obj)
+            foreach (GameObject gObj in players)
             {
                 curGuy = gObj.GetComponent<Guy>();
                 if (curGuy != null)
