@@ -44,11 +44,11 @@ namespace Calretro.Game.SaveDatas.SavePoint
         /// </summary>
         public List<BlueprintCollect> currentBlueprintCollected
         {
-            get { return _currentBlueprintCollected != null && _currentBlueprintCollected.Count > 0 ? _currentBlueprintCollected : savePoint.bluepirntConvert; }
+            get { return _currentBlueprintCollected != null && _currentBlueprintCollected.Count > 0 ? _currentBlueprintCollected : savePoint.blueprintConvert; }
             private set
             {
                 _currentBlueprintCollected = value;
-                savePoint.bluepirntConvert = _currentBlueprintCollected;
+                savePoint.blueprintConvert = _currentBlueprintCollected;
             }
         }
 
@@ -178,7 +178,7 @@ namespace Calretro.Game.SaveDatas.SavePoint
             resultPointSave.grenadeCurrentThrow = savePoint.grenadeCurrentThrow;
             resultPointSave.currentCoinsCollected = savePoint.coinsCollected;
             resultPointSave.currentWeaponsCollected = savePoint.currentWeaponsCollected;
-            resultPointSave.currentBlueprintCollected = savePoint.bluepirntConvert;
+            resultPointSave.currentBlueprintCollected = savePoint.blueprintConvert;
 
             resultPointSave.guyData = savePoint.guyData;
             resultPointSave.allBgMove = savePoint.allBgMove;

@@ -114,7 +114,7 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
         public bool isDefault;
 
         [XmlIgnore]
-        public List<BlueprintCollect> bluepirntConvert
+        public List<BlueprintCollect> blueprintConvert
         {
             get
             {
