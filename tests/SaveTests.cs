@@ -53,9 +53,9 @@ namespace Calretro.Tests
             Engine.RunSeconds(1.2f);
             World.Put(Object.FindObjectOfType<Calretro.Game.Units.Player.Guy>(), 31.5f);
             var bg = World.Find<BgMove>("bg_far");
-            Assert.False(SavePointData.instance.IsLockGgForWrite(bg));
+            Assert.False(SavePointData.instance.IsLockBgForWrite(bg));
             Engine.RunSeconds(1.5f);
-            Assert.True(SavePointData.instance.IsLockGgForWrite(bg));
+            Assert.True(SavePointData.instance.IsLockBgForWrite(bg));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Calretro.Game.Camera
 				if (saveGO != null) {
 					var save = saveGO.GetComponent<SaveDatas.SavePoint.SavePointData> ();
 					if (save != null) {
-						isWaitForWriteData = save.IsLockGgForWrite (this) ? LockWriteData.lockWrite : LockWriteData.ok;
+						isWaitForWriteData = save.IsLockBgForWrite (this) ? LockWriteData.lockWrite : LockWriteData.ok;
 					}
 				}
 				gLastPosition = player.position;

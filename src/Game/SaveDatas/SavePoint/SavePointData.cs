@@ -254,7 +254,7 @@ namespace Calretro.Game.SaveDatas.SavePoint
         /// <summary>
         /// Czy dany bg jest zapisany w tym punkcie save
         /// </summary>
-        public bool IsLockGgForWrite(BgMove bg)
+        public bool IsLockBgForWrite(BgMove bg)
         {
             if (FxLoaderView.currentLevelName != levelName || allBgMove == null)
                 return false;
