@@ -54,18 +54,18 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
         [XmlElement]
         public int guyId;
 
-        public DataGuyProperty(string gA, string gB, string gBig, bool iJ, bool iH, bool iS, int jCount, Vector2 jBoxPos, string guyName, int guyId)
+        public DataGuyProperty(string gunA, string gunB, string gunBig, bool isJet, bool isHelmet, bool isShoes, int jetCount, Vector2 jetBoxPos, string guyName, int guyId)
         {
-            this.gunA = gA;
-            this.gunB = gB;
-            this.gunBig = gBig;
+            this.gunA = gunA;
+            this.gunB = gunB;
+            this.gunBig = gunBig;
 
-            this.isJet = iJ;
-            this.isHelmet = iH;
-            this.isShoes = iS;
+            this.isJet = isJet;
+            this.isHelmet = isHelmet;
+            this.isShoes = isShoes;
 
-            this.jetCount = jCount;
-            this.jetBoxPos = jBoxPos;
+            this.jetCount = jetCount;
+            this.jetBoxPos = jetBoxPos;
 
             this.guyName = guyName;
             this.guyId = guyId;
