@@ -17,14 +17,14 @@ namespace Calretro.Game.Languages
 
         public void Start()
         {
-            Image component = base.GetComponent<Image>();
-            if (component != null)
+            Image image = GetComponent<Image>();
+            if (image != null)
             {
                 for (int i = 0; i < this.units.Length; i++)
                 {
                     if (this.units[i].lang == Application.systemLanguage)
                     {
-                        component.sprite = this.units[i].img;
+                        image.sprite = this.units[i].img;
                         break;
                     }
                 }
