@@ -15,16 +15,16 @@ namespace Calretro.Game.Languages
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(Calretro.Game.Languages.XML.Languages));
             TextAsset textAsset = Resources.Load<TextAsset>("Languages");
             TextReader textReader = new StringReader(textAsset.text);
-            this.langs = (xmlSerializer.Deserialize(textReader) as Calretro.Game.Languages.XML.Languages);
+            this.langs = xmlSerializer.Deserialize(textReader) as Calretro.Game.Languages.XML.Languages;
         }
 
         public string FindText(string id, SystemLanguage lang)
         {
             string result = null;
-            Keyword keyword = this.langs.keywords.Find((Keyword x) => x.id == id);
+            Keyword keyword = this.langs.keywords.Find(x => x.id == id);
             if (keyword != null)
             {
-                Translation translation = keyword.translations.Find((Translation y) => y.lang == lang);
+                Translation translation = keyword.translations.Find(y => y.lang == lang);
                 result = translation != null ? translation.value : null;
             }
             return result;
