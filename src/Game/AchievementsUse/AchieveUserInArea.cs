@@ -44,9 +44,9 @@ namespace Calretro.Game.AchievementsUse
             Collider2D colli2d = Physics2D.OverlapArea(pos - ex, pos + ex, LayersManager.LAYER_MASK_PLAYER);
             if (colli2d != null)
             {
-                Guy guysIn = colli2d.GetComponent<Guy>();
-                if (guysIn != null
-                    && guysIn.isDie == false)
+                Guy guy = colli2d.GetComponent<Guy>();
+                if (guy != null
+                    && guy.isDie == false)
                 {
                     if (SteamAchieveManager.instance)
                     {
