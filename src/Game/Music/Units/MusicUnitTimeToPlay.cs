@@ -23,16 +23,16 @@ namespace Calretro.Game.Music.Units
 
         public static new MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
         {
-            GameObject gameObject = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
-            MusicUnitTimeToPlay musicUnitTimeToPlay = gameObject.AddComponent<MusicUnitTimeToPlay>();
-            musicUnitTimeToPlay.audioSource = gameObject.AddComponent<AudioSource>();
-            musicUnitTimeToPlay.audioSource.clip = unit.music;
-            musicUnitTimeToPlay.audioSource.playOnAwake = false;
-            musicUnitTimeToPlay.audioSource.loop = true;
-            musicUnitTimeToPlay.unit = unit;
-            musicUnitTimeToPlay.timeToPlay = timeToPlay;
-            Object.DontDestroyOnLoad(gameObject);
-            return musicUnitTimeToPlay;
+            GameObject obj = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
+            MusicUnitTimeToPlay result = obj.AddComponent<MusicUnitTimeToPlay>();
+            result.audioSource = obj.AddComponent<AudioSource>();
+            result.audioSource.clip = unit.music;
+            result.audioSource.playOnAwake = false;
+            result.audioSource.loop = true;
+            result.unit = unit;
+            result.timeToPlay = timeToPlay;
+            DontDestroyOnLoad(obj);
+            return result;
         }
 
         protected override IEnumerator<bool> StPlay()
@@ -68,7 +68,7 @@ namespace Calretro.Game.Music.Units
                 MusicManager.instance.OnTimePlayEnd(this);
             }
             this.audioSource.Stop();
-            Object.Destroy(base.gameObject);
+            Destroy(this.gameObject);
             while (true)
             {
                 yield return true;
