@@ -25,9 +25,9 @@ public class PropertyKey {
   #endregion
 
   #region PUBLIC FUNCTION'S
-  public string ToXML(PropertyControl.ControlType t) {
+  public string ToXML(PropertyControl.ControlType controlType) {
     string nameKey = (Type.Value== KeyType.gunThrow) ? "throw" : Type.Value.ToString();
-    bool isJoy = t == PropertyControl.ControlType.joy;
+    bool isJoy = controlType == PropertyControl.ControlType.joy;
     string keyItem = string.Empty;
     if (isJoy) {
       keyItem = $"joyButton=\"{joyButton}\""; 
