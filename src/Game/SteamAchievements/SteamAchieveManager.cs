@@ -84,10 +84,10 @@ namespace Calretro.Game.SteamAchievements
             public Achievement achievement;
             public System.Action action;
 
-            public UpdateAchieve(Achievement a, System.Action sa)
+            public UpdateAchieve(Achievement achievement, System.Action action)
             {
-                this.achievement = a;
-                this.action = sa;
+                this.achievement = achievement;
+                this.action = action;
             }
         }
 
