@@ -121,13 +121,13 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
                 List<BlueprintCollect> blues = new List<BlueprintCollect>();
                 if (currentBlueprintCollected != null && currentBlueprintCollected.Count > 0)
                 {
-                    foreach (BlueCollections i in currentBlueprintCollected)
+                    foreach (BlueCollections saved in currentBlueprintCollected)
                     {
                         GameObject gObj = new GameObject("Save Point - Blueprint");
-                        BlueprintCollect _blue = gObj.AddComponent<BlueprintCollect>();
-                        _blue.nameId = i.nameId;
-                        _blue.type = i.type;
-                        blues.Add(_blue);
+                        BlueprintCollect blue = gObj.AddComponent<BlueprintCollect>();
+                        blue.nameId = saved.nameId;
+                        blue.type = saved.type;
+                        blues.Add(blue);
                     }
                 }
                 return blues;
@@ -137,12 +137,12 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
                 if (value == null || value.Count < 1)
                     return;
 
-                List<BlueCollections> _blues = new List<BlueCollections>();
-                foreach (BlueprintCollect i in value)
+                List<BlueCollections> blues = new List<BlueCollections>();
+                foreach (BlueprintCollect blue in value)
                 {
-                    _blues.Add(new BlueCollections(i));
+                    blues.Add(new BlueCollections(blue));
                 }
-                currentBlueprintCollected = _blues;
+                currentBlueprintCollected = blues;
             }
         }
 
