@@ -6,17 +6,17 @@ using UnityEngine;
 namespace Calretro.Game.Inputs {
 public class MultiPlayerControl : PropertyControl {
   [XmlIgnore] protected ControllerHandlingMulti multiHandl;
-  [XmlIgnore] protected ControllerHandling       cHand;
+  [XmlIgnore] protected ControllerHandling       controlHandling;
 
   public MultiPlayerControl (PropertyControl pc, ControllerHandlingMulti chm, int index, ControllerHandling ch) {
     controlIndex = index;
     isLock       = false;
     multiHandl   = chm;
-    cHand        = ch;
+    controlHandling        = ch;
     Copy (pc);
-    if (cHand != null) {
-      cHand.evtAddControl    += EventAddControl;
-      cHand.evtRemoveControl += EventRemoveControl;
+    if (controlHandling != null) {
+      controlHandling.evtAddControl    += EventAddControl;
+      controlHandling.evtRemoveControl += EventRemoveControl;
     }
   }
 
@@ -242,9 +242,9 @@ public class MultiPlayerControl : PropertyControl {
   #endregion
 
   ~MultiPlayerControl () {
-    if (cHand != null) {
-      cHand.evtAddControl    -= EventAddControl;
-      cHand.evtRemoveControl -= EventRemoveControl;
+    if (controlHandling != null) {
+      controlHandling.evtAddControl    -= EventAddControl;
+      controlHandling.evtRemoveControl -= EventRemoveControl;
     }
   }
 
@@ -283,7 +283,7 @@ public class MultiPlayerControl : PropertyControl {
   }
 
   private void EventAddControl (ControlBase cb) {
-    if (multiHandl != null && cHand != null && multiHandl.control == null) {
+    if (multiHandl != null && controlHandling != null && multiHandl.control == null) {
       if (cb.id == controlIndex) {
         multiHandl.control = cb;
       }
@@ -291,7 +291,7 @@ public class MultiPlayerControl : PropertyControl {
   }
 
   private void EventRemoveControl (ControlBase cb) {
-    if (multiHandl != null && cHand != null && multiHandl.control != null) {
+    if (multiHandl != null && controlHandling != null && multiHandl.control != null) {
       if (multiHandl.control.Compare (cb)) {
         multiHandl.control = null;
       }
