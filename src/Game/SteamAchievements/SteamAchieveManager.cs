@@ -84,10 +84,10 @@ namespace Calretro.Game.SteamAchievements
             public Achievement achievement;
             public System.Action action;
 
-            public UpdateAchieve(Achievement a, System.Action sa)
+            public UpdateAchieve(Achievement achievement, System.Action action)
             {
-                this.achievement = a;
-                this.action = sa;
+                this.achievement = achievement;
+                this.action = action;
             }
         }
 
@@ -697,9 +697,9 @@ namespace Calretro.Game.SteamAchievements
 
             currentAchieve.Clear();
 
-            foreach (Achievement ua in resetAchieve)
+            foreach (Achievement achievement in resetAchieve)
             {
-                ua.Reset();
+                achievement.Reset();
             }
 
             resetAchieve.Clear();

@@ -18,21 +18,21 @@ namespace Calretro.Game.Music.Units
 
         public virtual void OnFasterEnd()
         {
-            this.state.SetMarkerBool("faster end", true);
+            this.state.SetMarkerBool(STATE_MSG_FASTER_END, true);
         }
 
         public static new MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
         {
-            GameObject gameObject = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
-            MusicUnitTimeToPlay musicUnitTimeToPlay = gameObject.AddComponent<MusicUnitTimeToPlay>();
-            musicUnitTimeToPlay.audioSource = gameObject.AddComponent<AudioSource>();
-            musicUnitTimeToPlay.audioSource.clip = unit.music;
-            musicUnitTimeToPlay.audioSource.playOnAwake = false;
-            musicUnitTimeToPlay.audioSource.loop = true;
-            musicUnitTimeToPlay.unit = unit;
-            musicUnitTimeToPlay.timeToPlay = timeToPlay;
-            Object.DontDestroyOnLoad(gameObject);
-            return musicUnitTimeToPlay;
+            GameObject obj = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
+            MusicUnitTimeToPlay result = obj.AddComponent<MusicUnitTimeToPlay>();
+            result.audioSource = obj.AddComponent<AudioSource>();
+            result.audioSource.clip = unit.music;
+            result.audioSource.playOnAwake = false;
+            result.audioSource.loop = true;
+            result.unit = unit;
+            result.timeToPlay = timeToPlay;
+            DontDestroyOnLoad(obj);
+            return result;
         }
 
         protected override IEnumerator<bool> StPlay()
@@ -41,14 +41,14 @@ namespace Calretro.Game.Music.Units
             float playTime = Time.time + this.timeToPlay;
             while (true)
             {
-                if (Time.time > playTime || this.state.GetMarkerBoolAndClean("faster end"))
+                if (Time.time > playTime || this.state.GetMarkerBoolAndClean(STATE_MSG_FASTER_END))
                 {
-                    this.state.SetState(new States.StateMethod(base.StFadeOut));
+                    this.state.SetState(StFadeOut);
                     break;
                 }
                 if (this.state.GetMarkerBoolAndClean(MusicUnit.STATE_MSG_PAUSE_ON))
                 {
-                    this.state.SetState(new States.StateMethod(base.StPauseOn));
+                    this.state.SetState(StPauseOn);
                     break;
                 }
                 if (Time.time > time)
@@ -68,7 +68,7 @@ namespace Calretro.Game.Music.Units
                 MusicManager.instance.OnTimePlayEnd(this);
             }
             this.audioSource.Stop();
-            Object.Destroy(base.gameObject);
+            Destroy(this.gameObject);
             while (true)
             {
                 yield return true;

@@ -54,18 +54,18 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
         [XmlElement]
         public int guyId;
 
-        public DataGuyProperty(string gA, string gB, string gBig, bool iJ, bool iH, bool iS, int jCount, Vector2 jBoxPos, string guyName, int guyId)
+        public DataGuyProperty(string gunA, string gunB, string gunBig, bool isJet, bool isHelmet, bool isShoes, int jetCount, Vector2 jetBoxPos, string guyName, int guyId)
         {
-            this.gunA = gA;
-            this.gunB = gB;
-            this.gunBig = gBig;
+            this.gunA = gunA;
+            this.gunB = gunB;
+            this.gunBig = gunBig;
 
-            this.isJet = iJ;
-            this.isHelmet = iH;
-            this.isShoes = iS;
+            this.isJet = isJet;
+            this.isHelmet = isHelmet;
+            this.isShoes = isShoes;
 
-            this.jetCount = jCount;
-            this.jetBoxPos = jBoxPos;
+            this.jetCount = jetCount;
+            this.jetBoxPos = jetBoxPos;
 
             this.guyName = guyName;
             this.guyId = guyId;
@@ -114,20 +114,20 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
         public bool isDefault;
 
         [XmlIgnore]
-        public List<BlueprintCollect> bluepirntConvert
+        public List<BlueprintCollect> blueprintConvert
         {
             get
             {
                 List<BlueprintCollect> blues = new List<BlueprintCollect>();
                 if (currentBlueprintCollected != null && currentBlueprintCollected.Count > 0)
                 {
-                    foreach (BlueCollections i in currentBlueprintCollected)
+                    foreach (BlueCollections saved in currentBlueprintCollected)
                     {
                         GameObject gObj = new GameObject("Save Point - Blueprint");
-                        BlueprintCollect _blue = gObj.AddComponent<BlueprintCollect>();
-                        _blue.nameId = i.nameId;
-                        _blue.type = i.type;
-                        blues.Add(_blue);
+                        BlueprintCollect blue = gObj.AddComponent<BlueprintCollect>();
+                        blue.nameId = saved.nameId;
+                        blue.type = saved.type;
+                        blues.Add(blue);
                     }
                 }
                 return blues;
@@ -137,12 +137,12 @@ namespace Calretro.Game.SaveDatas.SavePoint.Xml
                 if (value == null || value.Count < 1)
                     return;
 
-                List<BlueCollections> _blues = new List<BlueCollections>();
-                foreach (BlueprintCollect i in value)
+                List<BlueCollections> blues = new List<BlueCollections>();
+                foreach (BlueprintCollect blue in value)
                 {
-                    _blues.Add(new BlueCollections(i));
+                    blues.Add(new BlueCollections(blue));
                 }
-                currentBlueprintCollected = _blues;
+                currentBlueprintCollected = blues;
             }
         }
 
