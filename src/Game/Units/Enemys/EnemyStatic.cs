@@ -55,23 +55,23 @@ namespace Calretro.Game.Units.Enemys
 
         public virtual void Update()
         {
-            Collider2D panda = null;
+            Collider2D guyCollider = null;
             Vector2 position = tme.position;
             if (isSphere)
             {
-                panda = Physics2D.OverlapCircle(collisionAreaPosition + position
+                guyCollider = Physics2D.OverlapCircle(collisionAreaPosition + position
                                                 , collisionRadius
                                                 , LayersManager.LAYER_MASK_PLAYER);
             }
             else
             {
-                Vector2 gas = collisionAreaSize * .5f;
+                Vector2 halfSize = collisionAreaSize * .5f;
                 position = collisionAreaPosition + position;
-                panda = Physics2D.OverlapArea(position - gas, position + gas, LayersManager.LAYER_MASK_PLAYER);
+                guyCollider = Physics2D.OverlapArea(position - halfSize, position + halfSize, LayersManager.LAYER_MASK_PLAYER);
 
             }
             
-            TryKill(panda);
+            TryKill(guyCollider);
         }
 
         protected void TryKill(Collider2D unitGuy)
