@@ -85,48 +85,48 @@ namespace Calretro.Game.Units.Enemys
 			{
 				if (diePrefabFire != null)
 				{
-					var xx = DieDirection ? HitDirection : Quaternion.identity;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabFire, transform.position, xx, timeDie, hitMsg)));
+					var rotation = DieDirection ? HitDirection : Quaternion.identity;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabFire, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 			else if (hitMsg.Hit == HitType.Deathtouch)
 			{
 				if (diePrefabTouch != null)
 				{
-					var xx = DieDirection ? HitDirection : Quaternion.identity;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabTouch, transform.position, xx, timeDie, hitMsg)));
+					var rotation = DieDirection ? HitDirection : Quaternion.identity;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabTouch, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 			else if (hitMsg.Hit == HitType.Crush)
 			{
 				if (diePrefabCrush != null)
 				{
-					var xx = EnemyDirection;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabCrush, transform.position, xx, timeDie, hitMsg)));
+					var rotation = EnemyDirection;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabCrush, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 			else if (hitMsg.Hit == HitType.Transform)
 			{
 				if (diePrefabTransform != null)
 				{
-					var xx = Quaternion.identity;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabTransform, transform.position, xx, timeDie, hitMsg)));
+					var rotation = Quaternion.identity;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabTransform, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 			else if (hitMsg.Hit == HitType.Cut)
 			{
 				if (diePrefabCut != null)
 				{
-					var xx = DieDirection ? HitDirection : Quaternion.identity;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabCut, transform.position, xx, timeDie, hitMsg)));
+					var rotation = DieDirection ? HitDirection : Quaternion.identity;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabCut, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 			else
 			{
 				if (diePrefabExplo != null)
 				{
-					var xx = DieDirection ? HitDirection : Quaternion.identity;
-					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabExplo, transform.position, xx, timeDie, hitMsg)));
+					var rotation = DieDirection ? HitDirection : Quaternion.identity;
+					PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefabExplo, transform.position, rotation, timeDie, hitMsg)));
 				}
 			}
 

@@ -83,14 +83,14 @@ namespace Calretro.Game.Units.Enemys.Box
             if (usedGravity)
             {
                 Vector2 size = ((BoxCollider2D)GetComponent<Collider2D>()).size; Vector2 offset = ((BoxCollider2D)GetComponent<Collider2D>()).offset;
-                float x = size.x * SHRINK_SIZE_X; Vector2 vector = this.transform.position;
-                Vector2 vector2 = vector + offset + new Vector2(-x * 0.5f, (0f - size.y) * 0.5f);
-                Vector2 vector3 = new Vector2(x / 4f, 0f);
+                float x = size.x * SHRINK_SIZE_X; Vector2 position = this.transform.position;
+                Vector2 rayPosition = position + offset + new Vector2(-x * 0.5f, -size.y * 0.5f);
+                Vector2 raySteep = new Vector2(x / 4f, 0f);
                 Gizmos.color = Color.red;
                 for (int i = 0; i < 5; i++)
                 {
-                    Gizmos.DrawRay(vector2, Vector3.down);
-                    vector2 += vector3;
+                    Gizmos.DrawRay(rayPosition, Vector3.down);
+                    rayPosition += raySteep;
                 }
             }
         }
@@ -116,9 +116,9 @@ namespace Calretro.Game.Units.Enemys.Box
             elevatorVelocity = Vector2.zero;
         }
 
-        public void OnCollisionStay2D(Collision2D units)
+        public void OnCollisionStay2D(Collision2D collision)
         {
-            GameObject go = units.gameObject;
+            GameObject go = collision.gameObject;
             UnitBase ub = go.GetComponent<UnitBase>();
             if (ub == null)
             {
@@ -252,9 +252,9 @@ namespace Calretro.Game.Units.Enemys.Box
             Vector2 size = myCollider.size;
             Vector2 offset = myCollider.offset;
             float x = size.x * SHRINK_SIZE_X;
-            Vector2 vector = (Vector2)transform.position;
+            Vector2 position = transform.position;
             Vector2 raySteep = new Vector2(x / 4f, 0f);
-            Vector2 rayPosition = vector + offset + new Vector2(-x * 0.5f, (0f - size.y) * 0.5f);
+            Vector2 rayPosition = position + offset + new Vector2(-x * 0.5f, -size.y * 0.5f);
 
             int len = 0;
             GameObject go = null;

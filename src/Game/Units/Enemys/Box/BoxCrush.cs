@@ -51,10 +51,10 @@ namespace Calretro.Game.Units.Enemys.Box
 	    Vector2 size      = myCollider.size;
       Vector2 offset    = myCollider.offset;
 
-      float isODD = size.x * SHRINK_SIZE_X;
+      float width = size.x * SHRINK_SIZE_X;
       Vector2 pos = (Vector2) transform.position;
-      Vector2 space = new Vector2(isODD / 4f, 0);
-      Vector2 position = pos + offset + new Vector2(-(isODD * 0.5f), -(size.y * 0.5f));
+      Vector2 space = new Vector2(width / 4f, 0);
+      Vector2 position = pos + offset + new Vector2(-(width * 0.5f), -(size.y * 0.5f));
 
       int numberHits;
       GameObject resultGround = null;
@@ -276,11 +276,11 @@ namespace Calretro.Game.Units.Enemys.Box
 
     protected override IEnumerator<bool> StNoGravity()
     {
-      Vector3 speed = tme.position;
+      Vector3 lastPosition = tme.position;
       GameObject target;
       while (true)
       {
-        target = CheckGround(tme.position - speed);
+        target = CheckGround(tme.position - lastPosition);
         if (target != null)
         {
           if (target.layer != LayersManager.LAYER_INDEX_GROUND && target.layer != LayersManager.LAYER_INDEX_GROUND_NO_EDGE)
@@ -292,7 +292,7 @@ namespace Calretro.Game.Units.Enemys.Box
             }
           }
         }
-        speed = tme.position;
+        lastPosition = tme.position;
         yield return true;
       }
     }

@@ -52,9 +52,9 @@ namespace Calretro.Game.Units.Enemys.Box
 		{
 			base.OnStepUnit(ub);
 
-			var xx = ub as Enemy;
+			var enemy = ub as Enemy;
 
-			if (xx != null && !additionallEnemyUnits) return;
+			if (enemy != null && !additionallEnemyUnits) return;
 
 			isUnitStep = true;
 		}
@@ -129,17 +129,17 @@ namespace Calretro.Game.Units.Enemys.Box
 
 		protected override IEnumerator<bool> StNoGravity()
 		{
-			var coSp = tme.position;
+			var lastPosition = tme.position;
 			while (true)
 			{
-				var go = CheckGround(tme.position - coSp, true);
+				var go = CheckGround(tme.position - lastPosition, true);
 				if (go != null && go.layer != LayersManager.LAYER_INDEX_GROUND && go.layer != LayersManager.LAYER_INDEX_GROUND_NO_EDGE)
 				{
-					var uu = go.GetComponent<UnitBase>();
-					if (uu != null && go.layer != LayersManager.LAYER_INDEX_PLAYER)
-					{ uu.OnInstancKill(new HitMessage().SetHit(HitType.Explosion).SetSpeed(uu.Direction)); }
+					var unit = go.GetComponent<UnitBase>();
+					if (unit != null && go.layer != LayersManager.LAYER_INDEX_PLAYER)
+					{ unit.OnInstancKill(new HitMessage().SetHit(HitType.Explosion).SetSpeed(unit.Direction)); }
 				}
-				coSp = tme.position;
+				lastPosition = tme.position;
 				yield return true;
 			}
 		}
