@@ -50,26 +50,26 @@ namespace Calretro.Game.Units
         States states;
         Vector2 firstPosition;
         Vector2 offsetMove;
-        Vector2 lastSpeed;
+        Vector2 lastPosition;
         float currentAngleMove;
 
         float speedRandomTime { get { return Utils.RandomRange(currentSpeedTimeMin, currentSpeedTimeMax) + Time.time; } }
         float speedRandomValue { get { return Utils.RandomRange(speedMin, speedMax); } }
 
         float angleRandomTime { get { return Utils.RandomRange(currentAngleTimeMin, currentAngleTimeMax) + Time.time; } }
-        Quaternion angleRandomValue { get { var zinv = Mathf.Abs(Utils.RandomRange(agnleMin, angleMax)); return Quaternion.Euler(0, 0, Utils.RandomRange(-zinv, zinv)); } }
+        Quaternion angleRandomValue { get { var angle = Mathf.Abs(Utils.RandomRange(agnleMin, angleMax)); return Quaternion.Euler(0, 0, Utils.RandomRange(-angle, angle)); } }
 
         #endregion MEMBERS VARIABLES
         #region MONO METHODS
 
         public void OnDrawGizmos()
         {
-            var tmp = (Vector2)transform.position + area.center - (area.size * 0.5f);
+            var origin = (Vector2)transform.position + area.center - (area.size * 0.5f);
             if (Application.isPlaying)
-                tmp = firstPosition + area.center - (area.size * 0.5f);
+                origin = firstPosition + area.center - (area.size * 0.5f);
 
             Gizmos.color = Color.yellow;
-            Gizmos.DrawWireCube(tmp, area.size);
+            Gizmos.DrawWireCube(origin, area.size);
         }
 
         public void Start()
@@ -78,7 +78,7 @@ namespace Calretro.Game.Units
             tm = transform;
 
             firstPosition = tm.position;
-            lastSpeed = rb.position;
+            lastPosition = rb.position;
 
             states = new States(StRandomMove, true);
         }
@@ -93,10 +93,10 @@ namespace Calretro.Game.Units
 
             pos += offsetMove;
             rb.position = pos;
-            float distance = (rb.position.x - lastSpeed.x) * 10f;
+            float distance = (rb.position.x - lastPosition.x) * 10f;
             rb.rotation = Mathf.SmoothDamp(rb.rotation, distance * -angleMoveMax, ref currentAngleMove, 1.5f);
             offsetMove = Vector2.zero;
-            lastSpeed = rb.position;
+            lastPosition = rb.position;
         }
         #endregion MONO METHODS
         #region STATES

@@ -59,17 +59,17 @@ namespace Calretro.Game.Units.Bosses.L2
 
         public void FixedUpdate()
         {
-            Vector2 move = this.move * Time.deltaTime;
+            Vector2 step = this.move * Time.deltaTime;
             this.move *= speedMultiplier;
-            if (move.magnitude > moveDistance)
+            if (step.magnitude > moveDistance)
             {
-                move = this.move.normalized * moveDistance;
+                step = this.move.normalized * moveDistance;
             }
 
             if (moveDistance > 0)
             {
-                moveDistance -= move.magnitude;
-                bossTr.Translate(move);
+                moveDistance -= step.magnitude;
+                bossTr.Translate(step);
             }
 
             if (stopTrackSpeed > 0)

@@ -170,7 +170,7 @@ namespace Calretro.Game.Units.Bosses.L7
 		private float currentSpeedUpLaserMove;
 		private Vector2? currentLaserLinePosition;
 
-		private Vector2 lastSpeed;
+		private Vector2 lastPosition;
 
 		private Vector2 offsetMove;
 
@@ -265,7 +265,7 @@ namespace Calretro.Game.Units.Bosses.L7
 			holders = tm.Find("down/holders").GetComponent<BossL7Holders>();
 
 			offsetMove = Vector2.zero;
-			lastSpeed = rb.position;
+			lastPosition = rb.position;
 
 			guns.evtTripleCannonEnd = () =>
 			{
@@ -285,19 +285,19 @@ namespace Calretro.Game.Units.Bosses.L7
 
 			if (states == StTurrentFreeMove)
 			{
-				float dx = (rb.position.x - lastSpeed.x) * 10;
+				float dx = (rb.position.x - lastPosition.x) * 10;
 				rb.rotation = Mathf.SmoothDamp(rb.rotation, dx * -angleTurrentMoveMax, ref currentAngleMove, 1.5f);
 			}
 			else if (states == StRandomMove)
 			{
-				float dx = (rb.position.x - lastSpeed.x) * 10;
+				float dx = (rb.position.x - lastPosition.x) * 10;
 				rb.rotation = Mathf.SmoothDamp(rb.rotation, dx * -angleMoveMax, ref currentAngleMove, 1.5f);
 			}
 			else
 				rb.rotation = Mathf.SmoothDamp(rb.rotation, 0, ref currentAngleMove, 1.5f);
 
 			offsetMove = Vector2.zero;
-			lastSpeed = rb.position;
+			lastPosition = rb.position;
 		}
 
 		private Vector2 MoveZoneFreeDx(Vector2 position, ref Direction dir, ref float currentSpeed,
@@ -464,7 +464,7 @@ namespace Calretro.Game.Units.Bosses.L7
 		protected IEnumerator<bool> StRandomMove()
 		{
 			Vector2 myCurrentPosition = Vector2.zero;
-			Vector2 currentSpeedDirection = (Vector2)(UnityEngine.Random.rotation * Vector3.right).normalized;
+			Vector2 currentSpeedDirection = (UnityEngine.Random.rotation * Vector3.right).normalized;
 			var nextSpeedDirection = currentSpeedDirection;
 			float currentSpeed = speedRandomValue;
 			float nextSpeed = currentSpeed;
@@ -970,7 +970,7 @@ namespace Calretro.Game.Units.Bosses.L7
 		#region STRATEGY DEAD
 		protected IEnumerator<bool> StDestroyBoss()
 		{
-			GameObject g = Instantiate(destroyPrefab, tm.position, tm.rotation);
+			Instantiate(destroyPrefab, tm.position, tm.rotation);
 
 			gameObject.SetActive(false);
 

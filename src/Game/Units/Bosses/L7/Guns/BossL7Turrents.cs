@@ -92,7 +92,7 @@ namespace Calretro.Game.Units.Bosses.L7.Guns
                 yield return true;
             } while (gunTurrentLeft.IsEnergy);
             Vector3 positionFallOut = fallOutLeft + (Vector2)gunTurrentLeft.transform.position;
-            GameObject outGun = Instantiate(fallOutGun, positionFallOut, Quaternion.identity);
+            Instantiate(fallOutGun, positionFallOut, Quaternion.identity);
 
             states.SetState(StDestroy);
         }
@@ -104,7 +104,7 @@ namespace Calretro.Game.Units.Bosses.L7.Guns
                 yield return true;
             } while (gunTurrentRight.IsEnergy);
             Vector3 positionFallOut = fallOutRight + (Vector2)gunTurrentRight.transform.position;
-            GameObject outGun = Instantiate(fallOutGun, positionFallOut, Quaternion.identity);
+            Instantiate(fallOutGun, positionFallOut, Quaternion.identity);
 
             states.SetState(StDestroy);
         }
