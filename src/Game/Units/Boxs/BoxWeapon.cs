@@ -39,12 +39,11 @@ namespace Calretro.Game.Units.Boxs
         IEnumerator WaitForNextClose()
         {
             OnStillBeOpen();
-            int i;
             do
             {
                 yield return new WaitForSeconds(WAIT_TIME);
             }
-            while ((i = supportWait--) > 0);
+            while (supportWait-- > 0);
             OnCloseAgain();
         }
     }

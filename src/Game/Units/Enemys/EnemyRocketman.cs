@@ -95,9 +95,9 @@ namespace Calretro.Game.Units.Enemys
 
 		public virtual void OnValidate()
 		{
-			var lx = Sprite.localScale.x * -1;
-			var x = Direction.x;
-			if ((lx < 0 && x < 0) || (lx > 0 && x > 0)) return;
+			var spriteScale = Sprite.localScale.x * -1;
+			var direct = Direction.x;
+			if ((spriteScale < 0 && direct < 0) || (spriteScale > 0 && direct > 0)) return;
 
 			SpriteScale = (direction == SideDirect.left) ? Vector3.left : Vector3.right;
 		}

@@ -108,9 +108,9 @@ namespace Calretro.Game.Units.Enemys
 
         public virtual void OnValidate()
         {
-            float currentMe = Sprite.localScale.x * -1;
+            float spriteScale = Sprite.localScale.x * -1;
             float direct = Direction.x;
-            if (currentMe < 0 && direct < 0 || currentMe > 0 && direct > 0)
+            if (spriteScale < 0 && direct < 0 || spriteScale > 0 && direct > 0)
                 return;
             
             if (direction == UnitBase.SideDirect.left)
@@ -183,8 +183,8 @@ namespace Calretro.Game.Units.Enemys
             {
                 if (!twoSides)
                 {
-                    Vector2 juicyToHit = guy.position - tme.position;
-                    if (Vector2.Dot(juicyToHit, Direction) < 0)
+                    Vector2 toGuy = guy.position - tme.position;
+                    if (Vector2.Dot(toGuy, Direction) < 0)
                     {
                         return;
                     }

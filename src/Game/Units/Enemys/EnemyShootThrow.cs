@@ -134,21 +134,21 @@ namespace Calretro.Game.Units.Enemys
             }
             
             GameObject blet = PoolManager.Instance.Pull(bullet, position, Quaternion.identity);
-            Rigidbody2D bulletBase = blet.GetComponent<Rigidbody2D>();
-            bulletBase.WakeUp();
+            Rigidbody2D bulletBody = blet.GetComponent<Rigidbody2D>();
+            bulletBody.WakeUp();
 
             if (!staticThrow)
             {
                 Vector2 src = transform.position;
                 Vector2 dest = currentGuy.position;
-                bulletBase.velocity = BallisticVel(src, dest, bulletBase.gravityScale);
+                bulletBody.velocity = BallisticVel(src, dest, bulletBody.gravityScale);
             }
             else
             {
-                bulletBase.velocity = ShootPointDirection.normalized * staticThrowSpeed;
+                bulletBody.velocity = ShootPointDirection.normalized * staticThrowSpeed;
             }
             
-            bulletBase.angularVelocity = Direction.x * -1000;
+            bulletBody.angularVelocity = Direction.x * -1000;
             StartCoroutine(ShowmeObject());
         }
 

@@ -50,10 +50,10 @@ namespace Calretro.Game.Units.Enemys {
 		}
 		protected virtual GameObject obstacleZoneUnit {
 			get {
-				float weidthSubX = obstacleZone.size.x * (-0.5f * Direction.x);
-				float weidth = Mathf.Abs(obstacleZone.size.x);
-				Vector2 pos = obstaclePosition + new Vector2(weidthSubX, 0);
-				RaycastHit2D hit = Physics2D.BoxCast(pos, obstacleZone.size * .5f, 0, Direction, weidth, LayersManager.LAYER_MASK_GROUND | LayersManager.LAYER_MASK_UNITS | LayersManager.LAYER_MASK_WALK_DRIVER | LayersManager.LAYER_MASK_GROUND_NO_EDGE);
+				float offsetX = obstacleZone.size.x * (-0.5f * Direction.x);
+				float distance = Mathf.Abs(obstacleZone.size.x);
+				Vector2 pos = obstaclePosition + new Vector2(offsetX, 0);
+				RaycastHit2D hit = Physics2D.BoxCast(pos, obstacleZone.size * .5f, 0, Direction, distance, LayersManager.LAYER_MASK_GROUND | LayersManager.LAYER_MASK_UNITS | LayersManager.LAYER_MASK_WALK_DRIVER | LayersManager.LAYER_MASK_GROUND_NO_EDGE);
 				if (hit.collider) {
 					return hit.collider.gameObject;
 				}
