@@ -27,7 +27,7 @@ namespace Calretro.Game.Units.Belt
         public void OnDrawGizmos()
         {
             Gizmos.color = Color.red;
-            Gizmos.DrawWireCube((Vector3)((Vector2)transform.position + areaUnitCollision.center), areaUnitCollision.size);
+            Gizmos.DrawWireCube((Vector2)transform.position + areaUnitCollision.center, areaUnitCollision.size);
         }
 
         public virtual void OnStepUnit(UnitBase ub)

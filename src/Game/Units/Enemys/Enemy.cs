@@ -165,7 +165,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			if (!hit) yield break;
 
-			var currentHit = PoolManager.Instance.Pull(hit, (Vector2)msg.Point,
+			var currentHit = PoolManager.Instance.Pull(hit, msg.Point,
 			(msg.Speed.x <= 0) ? HIT_DIRECTION_OYLEFT : HIT_DIRECTION_OYRIGHT);
 			yield return new WaitForSeconds(hitShowTime);
 

@@ -137,7 +137,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			if (hit == null) yield break;
 
-			var currentHit = PoolManager.Instance.Pull(hit, (Vector2)msg.Point, (DieDirection) ? HitDirection : Quaternion.identity);
+			var currentHit = PoolManager.Instance.Pull(hit, msg.Point, (DieDirection) ? HitDirection : Quaternion.identity);
 			yield return new WaitForSeconds(hitShowTime);
 
 

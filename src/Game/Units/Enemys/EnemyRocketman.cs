@@ -121,7 +121,7 @@ namespace Calretro.Game.Units.Enemys
 		{
 			waveDegre = ((waveDegre = waveDegre + Time.deltaTime * wave.speed) % 360f);
 			var pos = (Vector2)tme.position;
-			pos.y = startPositionY + wave.range * Mathf.Sin((Mathf.PI / 180.0f) * waveDegre);
+			pos.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegre);
 			tme.position = pos;
 
 			tme.Translate((speedMove * Time.deltaTime) * Direction.x, 0, 0);

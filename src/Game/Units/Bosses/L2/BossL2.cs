@@ -86,7 +86,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         private IEnumerator ShowDestroy()
         {
-            GameObject g = PoolManager.Instance.Pull(destroyUnit.unit, (Vector3)((Vector2)transform.position + destroyUnit.offsetPosition), Quaternion.identity);
+            GameObject g = PoolManager.Instance.Pull(destroyUnit.unit, (Vector2)transform.position + destroyUnit.offsetPosition, Quaternion.identity);
             yield return new WaitForSeconds(destroyUnit.timeShow);
 
             if (g != null)
@@ -233,7 +233,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         protected IEnumerator<bool> StCharge()
         {
-            track.Movement(chargeAttack.speed, (Vector2)normalAttack.firstPoint.transform.position, chargeAttack.speedMultiplied);
+            track.Movement(chargeAttack.speed, normalAttack.firstPoint.transform.position, chargeAttack.speedMultiplied);
             track.SetAnimTrack(true);
             track.OnTrackStopSpeed(1.5f);
             main.OnAnimCharge(true);
@@ -343,7 +343,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         protected IEnumerator<bool> StMadnessGoLeft()
         {
-            track.Movement(madnessAttack.speed, (Vector2)madnessAttack.pointLeft.transform.position);
+            track.Movement(madnessAttack.speed, madnessAttack.pointLeft.transform.position);
             track.SetAnimTrack(true);
             main.OnShowExhaustFire(madnessAttack.timeShowExhaustFire);
             main.OnAnimMadnessLeft();
@@ -372,7 +372,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         protected IEnumerator<bool> StMadnessGoRight()
         {
-            track.Movement(madnessAttack.speedRight, (Vector2)madnessAttack.pointRight.transform.position);
+            track.Movement(madnessAttack.speedRight, madnessAttack.pointRight.transform.position);
             track.SetAnimTrack(true);
             main.OnAnimMadnessRight();
             while (true)
@@ -437,7 +437,7 @@ namespace Calretro.Game.Units.Bosses.L2
 
         protected IEnumerator<bool> StMadnessGoDestroyPlace()
         {
-            track.Movement(destroyUnit.speed, (Vector2)destroyUnit.pointDestroyPlace.transform.position);
+            track.Movement(destroyUnit.speed, destroyUnit.pointDestroyPlace.transform.position);
             track.SetAnimMoveNormal(true);
             while (true)
             {

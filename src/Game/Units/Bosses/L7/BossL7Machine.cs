@@ -681,7 +681,7 @@ namespace Calretro.Game.Units.Bosses.L7
 			float dRotation = 0;
 			do
 			{
-				offsetMove = offsetMove * 0.985f;
+				offsetMove = offsetMove * STOP_MOVE_SLOW_RATIO;
 				rb.rotation = Mathf.SmoothDamp(rb.rotation, 0, ref dRotation, 0.5f);
 				yield return true;
 			}

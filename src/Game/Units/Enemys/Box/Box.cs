@@ -242,7 +242,7 @@ namespace Calretro.Game.Units.Enemys.Box
                 }
             }
             this.liftUnits.Clear();
-            backupPosition = (Vector2)tme.position;
+            backupPosition = tme.position;
         }
 
         protected virtual GameObject CheckGround(Vector2 speed, bool isTranslate = true)

@@ -52,7 +52,7 @@ namespace Calretro.Game.Units.Enemys.Box
       Vector2 offset    = myCollider.offset;
 
       float width = size.x * SHRINK_SIZE_X;
-      Vector2 pos = (Vector2) transform.position;
+      Vector2 pos = transform.position;
       Vector2 space = new Vector2(width / 4f, 0);
       Vector2 position = pos + offset + new Vector2(-(width * 0.5f), -(size.y * 0.5f));
 
