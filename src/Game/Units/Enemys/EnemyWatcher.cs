@@ -17,7 +17,7 @@ namespace Calretro.Game.Units.Enemys
        public static readonly string ANIM_CLIP_ATTACK = "attack";
 
        protected AnimSprite anim;
-       protected GameObject hUnit;
+       protected GameObject hitUnit;
        protected States states;
 
        public override void Start()
@@ -30,7 +30,7 @@ namespace Calretro.Game.Units.Enemys
 
            tr = tme.Find(OBJ_NAME_HIT);
            if (tr != null)
-               hUnit = tr.gameObject;
+               hitUnit = tr.gameObject;
 
            states = new States(StIdle, true);
        }
@@ -43,7 +43,7 @@ namespace Calretro.Game.Units.Enemys
 
        protected IEnumerator<bool> StIdle()
        {
-           hUnit.SetActive(false);
+           hitUnit.SetActive(false);
 
            while (true)
            {
@@ -54,7 +54,7 @@ namespace Calretro.Game.Units.Enemys
 
        protected IEnumerator<bool> StAction()
        {
-           hUnit.SetActive(true);
+           hitUnit.SetActive(true);
 
            while (true)
            {

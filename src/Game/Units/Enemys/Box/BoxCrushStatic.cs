@@ -112,11 +112,11 @@ namespace Calretro.Game.Units.Enemys.Box
         {
           yield break;
         }
-        GameObject gu = PoolManager.Instance.Pull(hit.unit, position + hit.position, Quaternion.identity);
+        GameObject hitObject = PoolManager.Instance.Pull(hit.unit, position + hit.position, Quaternion.identity);
         yield return new WaitForSeconds(hit.showTime);
-        if (gu != null)
+        if (hitObject != null)
         {
-          PoolManager.Instance.Push(gu);
+          PoolManager.Instance.Push(hitObject);
         }
       }
     }
