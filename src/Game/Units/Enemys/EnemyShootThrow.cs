@@ -101,8 +101,7 @@ namespace Calretro.Game.Units.Enemys
         public void EventShoot()
         {
             Transform currentGuy = state.GetStorageAndClean("tGuy") as Transform;
-            bool isGuyNoFront = IsGuyNoFront(currentGuy);
-            if (isGuyNoFront)
+            if (IsGuyNoFront(currentGuy))
             {
                 isShoot = false;
                 return;

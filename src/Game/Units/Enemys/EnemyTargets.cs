@@ -82,8 +82,7 @@ namespace Calretro.Game.Units.Enemys {
 		public virtual bool isGuyInObstacleZone {
 			get {
 				Vector2 pos = obstaclePosition;
-				bool isGuy = Physics2D.OverlapArea(pos + obstacleZone.size * -.5f, pos + obstacleZone.size * .5f, LayersManager.LAYER_MASK_PLAYER) != null;
-				return isGuy;
+				return Physics2D.OverlapArea(pos + obstacleZone.size * -.5f, pos + obstacleZone.size * .5f, LayersManager.LAYER_MASK_PLAYER) != null;
 			}
 		}
 		public bool isTimeToWaitLittle {

@@ -141,12 +141,12 @@ namespace Calretro.Game.Units.Bosses.L7
         protected IEnumerator<bool> StRaiseEngine()
         {
             float speedUp = machine.raiseMove.riseUpSpeed * 0.998f;
-            Vector2 positionBottom = machinePosition + new Vector2(0f, machine.freeMoveZone.yPositionUpStopRaise);
+            Vector2 positionStopRaise = machinePosition + new Vector2(0f, machine.freeMoveZone.yPositionUpStopRaise);
 
             isLaserActive = true;
             while (true)
             {
-                if (machine.transform.position.y > positionBottom.y)
+                if (machine.transform.position.y > positionStopRaise.y)
                 {
                     backupSpeedRaise = (machine.raiseMove.riseUpSpeed - speedUp) - backupSpeedRaise;
                     states.SetState(StRaiseStop);
@@ -176,10 +176,10 @@ namespace Calretro.Game.Units.Bosses.L7
         {
             float saveSpeed = backupSpeedRaise;
             float sizeY = (machine.freeMoveZone.size * 0.5f).y - machine.freeMoveZone.yPositionUpStopRaise;
-            Vector2 positionBottom = machinePosition + (machine.freeMoveZone.size * 0.5f);
+            Vector2 positionTop = machinePosition + (machine.freeMoveZone.size * 0.5f);
             while (true)
             {
-                float dy = machine.transform.position.y - positionBottom.y;
+                float dy = machine.transform.position.y - positionTop.y;
                 backupSpeedRaise = Mathf.Lerp(0f, saveSpeed, Mathf.Abs(dy) / sizeY);
                 saveRiseSpeed = backupSpeedRaise;
                 offsetMove = new Vector2(0f, backupSpeedRaise * Time.fixedDeltaTime);
