@@ -119,7 +119,7 @@ namespace Calretro.Game.Units.Enemys
 
 		public void FixedUpdate()
 		{
-			waveDegre = ((waveDegre = waveDegre + Time.deltaTime * wave.speed) % 360f);
+			waveDegre = (waveDegre + Time.deltaTime * wave.speed) % 360f;
 			var pos = (Vector2)tme.position;
 			pos.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegre);
 			tme.position = pos;
