@@ -95,9 +95,9 @@ namespace Calretro.Game.Units.Enemys
 
 		public virtual void OnValidate()
 		{
-			var lx = Sprite.localScale.x * -1;
-			var x = Direction.x;
-			if ((lx < 0 && x < 0) || (lx > 0 && x > 0)) return;
+			var spriteScale = Sprite.localScale.x * -1;
+			var direct = Direction.x;
+			if ((spriteScale < 0 && direct < 0) || (spriteScale > 0 && direct > 0)) return;
 
 			SpriteScale = (direction == SideDirect.left) ? Vector3.left : Vector3.right;
 		}
@@ -119,9 +119,9 @@ namespace Calretro.Game.Units.Enemys
 
 		public void FixedUpdate()
 		{
-			waveDegre = ((waveDegre = waveDegre + Time.deltaTime * wave.speed) % 360f);
+			waveDegre = (waveDegre + Time.deltaTime * wave.speed) % 360f;
 			var pos = (Vector2)tme.position;
-			pos.y = startPositionY + wave.range * Mathf.Sin((Mathf.PI / 180.0f) * waveDegre);
+			pos.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegre);
 			tme.position = pos;
 
 			tme.Translate((speedMove * Time.deltaTime) * Direction.x, 0, 0);
