@@ -10,7 +10,7 @@ namespace Calretro.Game.Bullets
 		/// <summary>
 		/// Cached transform, set when the bullet is enabled (pulled from the pool)
 		/// </summary>
-		protected Transform tme;
+		protected Transform tform;
 		protected Vector3 direction = Vector3.right;
 
 		/// <summary>
@@ -49,7 +49,7 @@ namespace Calretro.Game.Bullets
 		/// </summary>
 		public virtual void OnEnable ()
 		{
-			tme = transform;
+			tform = transform;
 			WhoShoot = null;
 			GunShoot = null;
 			isPlayersFriendly = false;

@@ -168,7 +168,7 @@ namespace Calretro.Game.Bullets
 				return;
 			}
 			currentLiveTime -= Time.deltaTime;
-			tme.position += dSpeed;
+			tform.position += dSpeed;
 			if (this is ManyDeathBullet) {
 				Debug.LogFormat (" - {2} -- {0}, {1}", dSpeed, Direction, name);
 
@@ -193,15 +193,15 @@ namespace Calretro.Game.Bullets
 
 		virtual protected BulletHit CheckCollision (Vector2 dSpeed)
 		{
-			Vector2 start = tme.position - Direction * hitRay;
+			Vector2 start = tform.position - Direction * hitRay;
 		
 			int maskLayerFriend = layerCollision & (isPlayersFriendly ? LayersManager.LAYER_MASK_PLAYER_FRIENDLY : LayersManager.LAYER_MASK_NO_PLAYER_FRIENDLY);
-			Collider2D[] check = Physics2D.OverlapPointAll (tme.position, maskLayerFriend);
+			Collider2D[] check = Physics2D.OverlapPointAll (tform.position, maskLayerFriend);
 
 			if (check != null) {
 				for (int i = 0, count = check.Length; i < count; i++) {
 					if ((WhoShoot == null) || (check [i].gameObject != WhoShoot)) {
-						return TypeImpact (check [i], check [i].transform, tme.position);
+						return TypeImpact (check [i], check [i].transform, tform.position);
 					}
 				}
 			}
@@ -233,7 +233,7 @@ namespace Calretro.Game.Bullets
 				}
 			}
 			if (collider.isTrigger && collider.gameObject.layer == LayersManager.LAYER_INDEX_SCREEN_OFFSET_BULLET) {
-				transform.parent.GetComponent<Ground.ScreenOffset> ().OnTeleport (tme);
+				transform.parent.GetComponent<Ground.ScreenOffset> ().OnTeleport (tform);
 				return null;
 			}
 			return new BulletHit (collider, hitPoint);

@@ -21,7 +21,7 @@ namespace Calretro.Game.Bullets
 				foreach (var item in guys) {
 					if (item.isDie)
 						continue;
-					distance = (item.transform.position - tme.position).magnitude;
+					distance = (item.transform.position - tform.position).magnitude;
 					if (distance < min) {
 						min = distance;
 						result = item;
@@ -63,7 +63,7 @@ namespace Calretro.Game.Bullets
 			if (currentTimeNoAttack <= 0) {
 				var guy = nearestGuy;
 				if (guy != null) {
-					Vector2 projectileNormilize = ((guy.transform.position - tme.position)).normalized;
+					Vector2 projectileNormilize = ((guy.transform.position - tform.position)).normalized;
 					var angle = Quaternion.FromToRotation (dSpeed, projectileNormilize);
 					startRot = Quaternion.Lerp (startRot, angle, Time.deltaTime * speedRotation);
 				}
@@ -86,7 +86,7 @@ namespace Calretro.Game.Bullets
 			}
 
 			currentLiveTime -= Time.deltaTime;
-			tme.position += dSpeed;
+			tform.position += dSpeed;
 			SpriteRotation = dSpeed;
 		}
 	}

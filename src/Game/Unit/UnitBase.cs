@@ -20,7 +20,7 @@ namespace Calretro.Game.Unit
 
 		public virtual  bool    isLockJump { get; set; }
 
-		protected Transform     tme;
+		protected Transform     tform;
 
 		protected IElevator _lift;
 
@@ -108,7 +108,7 @@ namespace Calretro.Game.Unit
 
         public virtual void Awake()
         {
-            tme = transform;
+            tform = transform;
             body = GetComponent<Rigidbody2D>();
         }
         
@@ -337,7 +337,7 @@ namespace Calretro.Game.Unit
 		{
 			if(!isJumped)
 			{
-                tme.Translate(offsetTranslate);
+                tform.Translate(offsetTranslate);
                 return true;
 			}
 

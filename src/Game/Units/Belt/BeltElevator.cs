@@ -50,7 +50,7 @@ namespace Calretro.Game.Units.Belt
 
         public void FixedUpdate()
         {
-            Vector2 pos = (Vector2)tme.position + areaUnitCollision.center;
+            Vector2 pos = (Vector2)tform.position + areaUnitCollision.center;
             Vector2 span = areaUnitCollision.size * 0.5f;
             Collider2D[] colls = Physics2D.OverlapAreaAll(pos - span, pos + span, layersMask);
             Rigidbody2D rb = null;

@@ -113,18 +113,18 @@ namespace Calretro.Game.Units.Enemys
 		public override void Start()
 		{
 			base.Start();
-			startPositionY = tme.position.y;
+			startPositionY = tform.position.y;
 			state = new States(StateIdle, true);
 		}
 
 		public void FixedUpdate()
 		{
 			waveDegre = (waveDegre + Time.deltaTime * wave.speed) % 360f;
-			var pos = (Vector2)tme.position;
+			var pos = (Vector2)tform.position;
 			pos.y = startPositionY + wave.range * Mathf.Sin(Mathf.Deg2Rad * waveDegre);
-			tme.position = pos;
+			tform.position = pos;
 
-			tme.Translate((speedMove * Time.deltaTime) * Direction.x, 0, 0);
+			tform.Translate((speedMove * Time.deltaTime) * Direction.x, 0, 0);
 
 			if (state) { state.Update(); }
 		}
@@ -138,7 +138,7 @@ namespace Calretro.Game.Units.Enemys
 
 		private void AddSmoke()
 		{
-			currentSmoke = PoolManager.Instance.Pull(smoke.prefab, (Vector2)tme.position + smoke.position, Quaternion.identity);
+			currentSmoke = PoolManager.Instance.Pull(smoke.prefab, (Vector2)tform.position + smoke.position, Quaternion.identity);
 			var component = currentSmoke.GetComponent<FxFollow>();
 			component.someObject = transform;
 			component.offsetPosition = smoke.position;

@@ -93,12 +93,12 @@ namespace Calretro.Game.Units.Enemys
 
         protected Vector2 VerticalAxisUp
         {
-            get {return tme.rotation * Vector3.up;}
+            get {return tform.rotation * Vector3.up;}
         }
 
         protected Vector2 VerticalAxisDown
         {
-            get {return tme.rotation * Vector3.down;}
+            get {return tform.rotation * Vector3.down;}
         }
 
         protected float ResetShootTime
@@ -183,20 +183,20 @@ namespace Calretro.Game.Units.Enemys
             {
                 if (!twoSides)
                 {
-                    Vector2 toGuy = guy.position - tme.position;
+                    Vector2 toGuy = guy.position - tform.position;
                     if (Vector2.Dot(toGuy, Direction) < 0)
                     {
                         return;
                     }
                 }
                 
-                Direction = guy.position - tme.position;
+                Direction = guy.position - tform.position;
             }
         }
 
         protected virtual bool IsGuyNoFront(Transform guy)
         {
-            float guyDir = (guy.position - tme.position).normalized.x; //juicy direct
+            float guyDir = (guy.position - tform.position).normalized.x; //juicy direct
             float myDir = Direction.x;                                //juicy looking
             if ((guyDir > 0 && myDir < 0) || (guyDir < 0 && myDir > 0))
             {

@@ -40,7 +40,7 @@ namespace Calretro.Game.Units.Enemys
             bool inBehind = Vector3.Dot(Direction, dir) > 0;
             if (inBehind)
             {
-                float angle = Vector2.Angle(tme.rotation * Direction, dir);
+                float angle = Vector2.Angle(tform.rotation * Direction, dir);
                 Quaternion playerDirection = Quaternion.FromToRotation(Direction, dir);
 
                 if (angle < shootAngle)
@@ -59,8 +59,8 @@ namespace Calretro.Game.Units.Enemys
                 }
                 else
                 {
-                    Quaternion axisMax = Quaternion.AngleAxis(-shootAngle, Vector3.forward) * tme.rotation;
-                    Quaternion axisMin = Quaternion.AngleAxis(shootAngle, Vector3.forward) * tme.rotation;
+                    Quaternion axisMax = Quaternion.AngleAxis(-shootAngle, Vector3.forward) * tform.rotation;
+                    Quaternion axisMin = Quaternion.AngleAxis(shootAngle, Vector3.forward) * tform.rotation;
 
                     Vector3 maxDir = axisMax * Direction;
                     Vector3 minDir = axisMin * Direction;

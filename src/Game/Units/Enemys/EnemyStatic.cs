@@ -56,7 +56,7 @@ namespace Calretro.Game.Units.Enemys
         public virtual void Update()
         {
             Collider2D guyCollider = null;
-            Vector2 position = tme.position;
+            Vector2 position = tform.position;
             if (isSphere)
             {
                 guyCollider = Physics2D.OverlapCircle(collisionAreaPosition + position
@@ -82,14 +82,14 @@ namespace Calretro.Game.Units.Enemys
                 {
                     unitGuy.GetComponent<UnitBase>()
                         .OnInstancKill(new HitMessage(
-                                (unitGuy.transform.position - tme.position).normalized *.5f,
+                                (unitGuy.transform.position - tform.position).normalized *.5f,
                                 gameObject.transform.position, power, gameObject, force,hitType));
                 }
                 else
                 {
                     unitGuy.GetComponent<UnitBase>()
                         .OnHit(new HitMessage(
-                                (unitGuy.transform.position - tme.position).normalized *.5f,
+                                (unitGuy.transform.position - tform.position).normalized *.5f,
                                 gameObject.transform.position, power, gameObject, force,hitType));
                 }
             }

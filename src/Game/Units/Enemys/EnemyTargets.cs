@@ -74,7 +74,7 @@ namespace Calretro.Game.Units.Enemys {
 					return false;
 				} else {
 					float dir = Direction.x;
-					float dis = guy.transform.position.x - tme.position.x;
+					float dis = guy.transform.position.x - tform.position.x;
 					return (dis < 0 && dir < 0) || (dis > 0 && dir > 0);
 				}
 			}
@@ -121,7 +121,7 @@ namespace Calretro.Game.Units.Enemys {
 		}
 		public virtual void DirectToCurrentGuy(Transform guy) {
 			if (guy) {
-				Vector3 dir = guy.position - tme.position;
+				Vector3 dir = guy.position - tform.position;
 				SideDirect nextSide = (dir.x < 0) ? SideDirect.left : SideDirect.right;
 				if (nextSide != direction) {
 					Direction = dir;
@@ -130,7 +130,7 @@ namespace Calretro.Game.Units.Enemys {
 		}
 
 		protected virtual void CheckDetectionArea() {
-			Vector2 positionArea = (Vector2)tme.position + areaCenter;
+			Vector2 positionArea = (Vector2)tform.position + areaCenter;
 			Collider2D[] players = GetGuysOnDetectionArea(positionArea);
 			guyOnDetectionArea = GetGuyOnDetection(positionArea, players);
 			if (guyOnDetectionArea != null) {

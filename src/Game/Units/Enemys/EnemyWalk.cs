@@ -118,14 +118,14 @@ namespace Calretro.Game.Units.Enemys {
 		public override void Awake() {
 			base.Awake();
 			saveGravityScale = body.gravityScale;
-			tme = transform;
-			footLeft = tme.Find("footLeft");
-			footRight = tme.Find("footRight");
+			tform = transform;
+			footLeft = tform.Find("footLeft");
+			footRight = tform.Find("footRight");
 			anim = GetComponent<AnimSprite>();
 		}
 		public virtual void FixedUpdate() {
 			Vector2 fixedPos = Vector2.zero;
-			Vector2 pos = tme.position;
+			Vector2 pos = tform.position;
 			currentVelocity = velocity;
 			IsGrounded = CheckGround(pos, footLeft.localPosition, footRight.localPosition, footDistance, speedMove, ref fixedPos);
 			if (IsGrounded) {
@@ -155,12 +155,12 @@ namespace Calretro.Game.Units.Enemys {
 		}
 		public virtual void TurnAroundFromObstacle() {
 			if (currentObstacleUnit != null) {
-				Direction = tme.position.x - currentObstacleUnit.transform.position.x < 0 ? Vector3.left : Vector3.right;
+				Direction = tform.position.x - currentObstacleUnit.transform.position.x < 0 ? Vector3.left : Vector3.right;
 			}
 		}
 		public virtual void TurnAroundToDirection(Vector2 position) {
 			speedMove = 0;
-			Direction = tme.position.x - position.x < 0 ? Vector3.left : Vector3.right;
+			Direction = tform.position.x - position.x < 0 ? Vector3.left : Vector3.right;
 		}
 	}
 }

@@ -24,13 +24,13 @@ namespace Calretro.Game.Units.Enemys {
 			get {
 				Vector2 
 					size = aboveArea.size * .5f,
-					areaPosition = (Vector2)tme.position + aboveArea.center;
+					areaPosition = (Vector2)tform.position + aboveArea.center;
 				Collider2D[] guysInAbove = Physics2D.OverlapAreaAll(areaPosition - size, areaPosition + size, LayersManager.LAYER_MASK_PLAYER);
 				if (guysInAbove != null && guysInAbove.Length > 0) {
 					currentAboveArea = aboveArea;
 				} else {
 					size = aboveAreaSecond.size * .5f;
-					areaPosition = (Vector2)tme.position + aboveAreaSecond.center;
+					areaPosition = (Vector2)tform.position + aboveAreaSecond.center;
 					currentAboveArea = aboveAreaSecond;
 					guysInAbove = Physics2D.OverlapAreaAll(areaPosition - size, areaPosition + size, LayersManager.LAYER_MASK_PLAYER);
 				}
@@ -57,14 +57,14 @@ namespace Calretro.Game.Units.Enemys {
 				if (currentGuyInAboveArea == null) {
 					if (isTimeToWaitLittle) {
 						if (guysInAbove != null && guysInAbove.Length > 0) {
-							currentGuyInAboveArea = GetNearestPlayer(guysInAbove, (Vector2)tme.position + currentAboveArea.Value.center);
+							currentGuyInAboveArea = GetNearestPlayer(guysInAbove, (Vector2)tform.position + currentAboveArea.Value.center);
 						} else {
 							currentGuyInAboveArea = null;
 						}
 					}
 				} else {
 					if (guysInAbove != null && guysInAbove.Length > 0) {
-						currentGuyInAboveArea = GetNearestPlayer(guysInAbove, (Vector2)tme.position + currentAboveArea.Value.center);
+						currentGuyInAboveArea = GetNearestPlayer(guysInAbove, (Vector2)tform.position + currentAboveArea.Value.center);
 					} else {
 						currentGuyInAboveArea = null;
 					}
@@ -74,7 +74,7 @@ namespace Calretro.Game.Units.Enemys {
 
 		public virtual void WatchWhereMoveInAbove() {
 			if (currentGuyInAboveArea != null) {
-				float dir = currentGuyInAboveArea.position.x - (tme.position.x + currentAboveArea.Value.center.x);
+				float dir = currentGuyInAboveArea.position.x - (tform.position.x + currentAboveArea.Value.center.x);
 				float halfSize = currentAboveArea.Value.size.x * .5f;
 				if (Mathf.Abs(dir) >= halfSize * .8f) {
 					Direction = new Vector3(dir, 0);
@@ -96,7 +96,7 @@ namespace Calretro.Game.Units.Enemys {
 		//methods
 
 		protected virtual void CheckDetectionArea(Collider2D[] guysInAbove) {
-			Vector2 positionArea = (Vector2)tme.position + areaCenter;
+			Vector2 positionArea = (Vector2)tform.position + areaCenter;
 			Collider2D[] players = GetGuysOnDetectionArea(positionArea);
 			if (guysInAbove != null && guysInAbove.Length > 0) {
 				guyOnDetectionArea = GetGuyOnDetection(positionArea, FindDetectionAndAbove(guysInAbove, players));

@@ -76,9 +76,9 @@ namespace Calretro.Game.Units.Enemys {
                 if (!isDontMove && guyOnDetectionArea) {
                     Vector2 guyPos = guyOnDetectionArea.position;
                     if (isRunnOpposite) {
-                        Direction = tme.position.x - guyPos.x < 0 ? Vector3.left : Vector3.right;
+                        Direction = tform.position.x - guyPos.x < 0 ? Vector3.left : Vector3.right;
                     } else {
-                        Direction = guyPos.x - tme.position.x < 0 ? Vector3.left : Vector3.right;
+                        Direction = guyPos.x - tform.position.x < 0 ? Vector3.left : Vector3.right;
                     }
                     state.SetState(StRun);
                     isRunning = true;
@@ -107,7 +107,7 @@ namespace Calretro.Game.Units.Enemys {
             }
         }
         protected virtual IEnumerator<bool> StRun() {
-            Transform fxRun = tme.Find("fx_run");
+            Transform fxRun = tform.Find("fx_run");
             if (fxRun != null) { 
                 fxRun.gameObject.SetActive(true);
             }

@@ -40,7 +40,7 @@ namespace Calretro.Game.Units.Enemys
 
             soundFx = GetComponent<EnemySoundFX>();
 
-            Transform shootPointTr = tme.Find("shootPoints");
+            Transform shootPointTr = tform.Find("shootPoints");
             if (shootPointTr)
             {
                 foreach (Transform p in shootPointTr)
@@ -339,7 +339,7 @@ namespace Calretro.Game.Units.Enemys
         protected virtual IEnumerator<bool> StSomebodyHitMe()
         {
             var hit = (Calretro.Game.Hit.HitMessage)state.GetStorageAndClean("on hit");
-            Direction = hit.ParentSender.transform.position - tme.position;
+            Direction = hit.ParentSender.transform.position - tform.position;
             yield return true;
 
             if (Utils.RandomRange(0, 5) < 2)

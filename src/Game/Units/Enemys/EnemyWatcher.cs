@@ -24,11 +24,11 @@ namespace Calretro.Game.Units.Enemys
        {
            base.Start();
            Transform tr;
-           tr = tme.Find(OBJ_NAME_ANIM);
+           tr = tform.Find(OBJ_NAME_ANIM);
            if (tr != null)
                anim = tr.GetComponent<AnimSprite>();
 
-           tr = tme.Find(OBJ_NAME_HIT);
+           tr = tform.Find(OBJ_NAME_HIT);
            if (tr != null)
                hitUnit = tr.gameObject;
 

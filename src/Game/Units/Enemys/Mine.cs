@@ -32,7 +32,7 @@ namespace Calretro.Game.Units.Enemys
         public override void Start()
         {
             base.Start();
-            sprite = tme.Find("sprite").gameObject;
+            sprite = tform.Find("sprite").gameObject;
         }
 
         public override void OnEnable()
@@ -45,7 +45,7 @@ namespace Calretro.Game.Units.Enemys
         {
             if (isIdle)
             {
-                var col = Physics2D.OverlapCircle(tme.position, rayObserv, LayersManager.LAYER_MASK_PLAYER);
+                var col = Physics2D.OverlapCircle(tform.position, rayObserv, LayersManager.LAYER_MASK_PLAYER);
                 if (col != null)
                 {
                     isIdle = false;
@@ -74,7 +74,7 @@ namespace Calretro.Game.Units.Enemys
 
         IEnumerator LiveDestroyPref()
         {
-            var g = PoolManager.Instance.Pull(destroyPrefab, tme.position, Quaternion.identity);
+            var g = PoolManager.Instance.Pull(destroyPrefab, tform.position, Quaternion.identity);
             yield return new WaitForSeconds(liveDestroyPref);
             PoolManager.Instance.Push(g);
         }

@@ -259,7 +259,7 @@ namespace Calretro.Game.Units.Player
 
 		public void OnResulection(Vector2 position, DataGuyProperty guyData, int grenades)
 		{
-			tme.position = position;
+			tform.position = position;
 			if (!string.IsNullOrEmpty(guyData.gunA))
 				mgGuns.ActiveGunNameA = guyData.gunA;
 			if (!string.IsNullOrEmpty(guyData.gunB))
@@ -323,7 +323,7 @@ namespace Calretro.Game.Units.Player
 			shoe = GetComponentInChildren<Shoe>();
 			sounds = GetComponent<GuySoundsFx>();
 
-			Transform climbs = tme.Find("climb");
+			Transform climbs = tform.Find("climb");
 			if (climbs != null)
 			{
 				climbLeft = ClimbHold.BuildLeft(climbs, this);
@@ -391,7 +391,7 @@ namespace Calretro.Game.Units.Player
 			if (isJumped && jumpSpeed <= 0f && v.y <= 0f && jv.y <= .01f)
 				isJumped = false;
 
-			IsGrounded = CheckGround(tme.position, feet.leftPosition, feet.rightPosition, feet.radius, Mathf.Abs(moveSpeed), ref bend);
+			IsGrounded = CheckGround(tform.position, feet.leftPosition, feet.rightPosition, feet.radius, Mathf.Abs(moveSpeed), ref bend);
 			body.gravityScale = IsGrounded ? 0f : gravityScale;
 			if (IsGrounded)
 			{
@@ -514,7 +514,7 @@ namespace Calretro.Game.Units.Player
 			body.gravityScale = 0f;
 			Visible = false;
 			if (diePrefab != null)
-				PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefab, tme.position, Quaternion.identity, timeDie, hitMsg)));
+				PoolManager.Instance.StartCoroutine(ShowDie(new HitDie(diePrefab, tform.position, Quaternion.identity, timeDie, hitMsg)));
 
 			if (GUIManager.instance != null)
 				GUIManager.instance.GuyDie(this);
@@ -524,7 +524,7 @@ namespace Calretro.Game.Units.Player
 
 		void Revive(Vector3 position)
 		{
-			tme.position = position;
+			tform.position = position;
 			isDie = false;
 			OnResurrection();
 			body.velocity = Vector2.zero;
@@ -668,7 +668,7 @@ namespace Calretro.Game.Units.Player
 						break;
 					}
 					climb = Direction.x < 0f ? climbLeft : climbRight;
-					if (climb != null && !IsControlDown && climb.IsHold(tme.position))
+					if (climb != null && !IsControlDown && climb.IsHold(tform.position))
 					{
 						state.SetState(StClimb);
 						break;
@@ -682,7 +682,7 @@ namespace Calretro.Game.Units.Player
 		{
 			moveSpeed = 0f;
 			isThrown = false;
-			tme.position = climb.GetHoldPosition(tme.position);
+			tform.position = climb.GetHoldPosition(tform.position);
 			float time = Time.time + Properties.CurrentProperty.timeStayOnGrip;
 			while (true)
 			{

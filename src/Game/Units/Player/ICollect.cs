@@ -15,10 +15,10 @@ namespace Calretro.Game.Units.Player
             Gizmos.DrawWireCube(area.center + (Vector2)transform.position, area.size);
         }
 
-        protected Transform tme;
+        protected Transform tform;
         public void Awake()
         {
-            tme = transform;
+            tform = transform;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Calretro.Game.Units.Player
 
         public void Update()
         {
-            Vector2 pos = tme.position;
+            Vector2 pos = tform.position;
             Collider2D hit = Physics2D.OverlapArea(area.min + pos, area.max + pos, LayersManager.LAYER_MASK_PLAYER);
 
             if (hit && hit.tag == "Player")
@@ -44,7 +44,7 @@ namespace Calretro.Game.Units.Player
 
         private IEnumerator ShowCatchEfekt()
         {
-            var effect = PoolManager.Instance.Pull(catchEffect,tme.position, Quaternion.identity);
+            var effect = PoolManager.Instance.Pull(catchEffect,tform.position, Quaternion.identity);
             yield return new WaitForSeconds(effectTime);
             PoolManager.Instance.Push(effect);
         }

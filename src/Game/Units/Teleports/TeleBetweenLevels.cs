@@ -27,14 +27,14 @@ namespace Calretro.Game.Units.Teleports
 		public bool isExitContinue;
 
 		protected States state;
-		protected Transform tme;
+		protected Transform tform;
 		protected Guy currentGuy;
 
 		protected bool IsGuy
 		{
 			get
 			{
-				Vector2 positon = tme.position, extend = area * 0.5f;
+				Vector2 positon = tform.position, extend = area * 0.5f;
 				Collider2D col = Physics2D.OverlapArea(positon - extend, positon + extend, LayersManager.LAYER_MASK_PLAYER);
 				
 				if(col)
@@ -92,7 +92,7 @@ namespace Calretro.Game.Units.Teleports
 		
 		public void Awake()
 		{
-			tme = transform;
+			tform = transform;
 			state = new States(StIdle);
 		}
 		

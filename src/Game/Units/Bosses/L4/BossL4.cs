@@ -124,7 +124,7 @@ namespace Calretro.Game.Units.Bosses.L4
         {
             get
             {
-                Vector2 offset = new Vector2(meleeZone.position.x * Direction.x, meleeZone.position.y) + (Vector2)tme.position;
+                Vector2 offset = new Vector2(meleeZone.position.x * Direction.x, meleeZone.position.y) + (Vector2)tform.position;
 
                 return Physics2D.OverlapArea(offset + meleeZone.size * -0.5f, offset + meleeZone.size * 0.5f, LayersManager.LAYER_MASK_PLAYER);
             }

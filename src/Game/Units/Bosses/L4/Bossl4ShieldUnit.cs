@@ -18,7 +18,7 @@ namespace Calretro.Game.Units.Bosses.L4
             if (isKillPlayer)
             {
                 Vector2 hs = collisionAreaSize * 0.5f;
-                Vector2 offset = (Vector2)tme.position + collisionAreaPosition;
+                Vector2 offset = (Vector2)tform.position + collisionAreaPosition;
                 var c = Physics2D.OverlapArea(offset - hs, offset + hs, LayersManager.LAYER_MASK_PLAYER);
                 TryKill(c);
             }

@@ -206,7 +206,7 @@ namespace Calretro.Game.Units.Enemys.Box
 
         protected override IEnumerator ShowDie(HitDie hit)
         {
-            GameObject currentDie = PoolManager.Instance.Pull(hit.exploObject, hit.position, isRotateExploZ ? tme.rotation : hit.rotation);
+            GameObject currentDie = PoolManager.Instance.Pull(hit.exploObject, hit.position, isRotateExploZ ? tform.rotation : hit.rotation);
             if (currentDie != null) {
                 CheckThrowSite(currentDie.transform, hit);
             }
@@ -223,7 +223,7 @@ namespace Calretro.Game.Units.Enemys.Box
             {
                 if (isElevator)
                 {
-                    this.elevatorVelocity = (Vector2)tme.position - backupPosition;
+                    this.elevatorVelocity = (Vector2)tform.position - backupPosition;
                     if (this.elevatorVelocity.y > 0) {
                         this.elevatorVelocity = new Vector2(this.elevatorVelocity.x, 0);
                     }
@@ -242,7 +242,7 @@ namespace Calretro.Game.Units.Enemys.Box
                 }
             }
             this.liftUnits.Clear();
-            backupPosition = tme.position;
+            backupPosition = tform.position;
         }
 
         protected virtual GameObject CheckGround(Vector2 speed, bool isTranslate = true)
@@ -277,7 +277,7 @@ namespace Calretro.Game.Units.Enemys.Box
                         {
                             if (isTranslate)
                             {
-                                tme.Translate(hit.point - rayPosition);
+                                tform.Translate(hit.point - rayPosition);
                             }
                             return ctrans.gameObject;
                         }
@@ -524,7 +524,7 @@ namespace Calretro.Game.Units.Enemys.Box
                     break;
                 }
 
-                tme.Translate(speed);
+                tform.Translate(speed);
                 angle += ANGLE_CONST * Time.deltaTime;
 
                 yield return true;

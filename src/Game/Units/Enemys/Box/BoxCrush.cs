@@ -88,7 +88,7 @@ namespace Calretro.Game.Units.Enemys.Box
 
 		        if (usedGravity && isTranslate)
 		        {
-              tme.Translate(raycastHit.point - position);
+              tform.Translate(raycastHit.point - position);
 		        }
 
             return tr.gameObject;
@@ -105,7 +105,7 @@ namespace Calretro.Game.Units.Enemys.Box
 
     protected IEnumerator ShowGroundHit()
     {
-      GameObject currentDie = PoolManager.Instance.Pull(showGroundHit, (Vector2) tme.position + showGroundHitPosition, Quaternion.identity);
+      GameObject currentDie = PoolManager.Instance.Pull(showGroundHit, (Vector2) tform.position + showGroundHitPosition, Quaternion.identity);
       yield return new WaitForSeconds(showGroundHitTime);
       if (currentDie != null)
       {
@@ -214,7 +214,7 @@ namespace Calretro.Game.Units.Enemys.Box
           }
         }
 
-        tme.Translate(speed);
+        tform.Translate(speed);
         angle += ANGLE_CONST * Time.deltaTime;
         yield return true;
       }
@@ -276,11 +276,11 @@ namespace Calretro.Game.Units.Enemys.Box
 
     protected override IEnumerator<bool> StNoGravity()
     {
-      Vector3 lastPosition = tme.position;
+      Vector3 lastPosition = tform.position;
       GameObject target;
       while (true)
       {
-        target = CheckGround(tme.position - lastPosition);
+        target = CheckGround(tform.position - lastPosition);
         if (target != null)
         {
           if (target.layer != LayersManager.LAYER_INDEX_GROUND && target.layer != LayersManager.LAYER_INDEX_GROUND_NO_EDGE)
@@ -292,7 +292,7 @@ namespace Calretro.Game.Units.Enemys.Box
             }
           }
         }
-        lastPosition = tme.position;
+        lastPosition = tform.position;
         yield return true;
       }
     }

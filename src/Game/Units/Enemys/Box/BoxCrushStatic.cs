@@ -187,7 +187,7 @@ namespace Calretro.Game.Units.Enemys.Box
     {
       get
       {
-        Vector2 pos = (Vector2) tme.position + colliArea.offset;
+        Vector2 pos = (Vector2) tform.position + colliArea.offset;
         Vector2 offset = colliArea.size * 0.5f;
         Vector2 a = pos - offset;
         Vector2 b = pos + offset;
@@ -267,7 +267,7 @@ namespace Calretro.Game.Units.Enemys.Box
     public override void OnEnable()
     {
       base.OnEnable();
-      backupPosition = tme.position;
+      backupPosition = tform.position;
 
       BoxCollider2D boxCollider = null;
       foreach (CrashZone c in secondCrashTarget)
@@ -311,7 +311,7 @@ namespace Calretro.Game.Units.Enemys.Box
         {
           if (catchU.collider.isTrigger)
           {
-            catchU.unit.additionalVelocity = UnitBase.ConvertTransformToVelosity((Vector2) tme.position - backupPosition);
+            catchU.unit.additionalVelocity = UnitBase.ConvertTransformToVelosity((Vector2) tform.position - backupPosition);
           }
         }
       }
@@ -325,7 +325,7 @@ namespace Calretro.Game.Units.Enemys.Box
       {
         if (isElevator)
         {
-          elevatorVelocity = (Vector2) tme.position - backupPosition;
+          elevatorVelocity = (Vector2) tform.position - backupPosition;
           if (elevatorVelocity.y > 0)
           {
             elevatorVelocity = new Vector2(elevatorVelocity.x, 0);
@@ -348,17 +348,17 @@ namespace Calretro.Game.Units.Enemys.Box
 
       liftUnits.Clear();
 
-      backupPosition = tme.position;
+      backupPosition = tform.position;
     }
 
     protected void CrashZonesNewPositon()
     {
-      currentSpeed = (Vector2) tme.position - backupPosition;
+      currentSpeed = (Vector2) tform.position - backupPosition;
       if (useSpeedDirToCursh)
       {
         foreach (CrashZone zone in secondCrashTarget)
         {
-          zone.SetActive(currentSpeed, (Vector2) tme.position + colliArea.offset);
+          zone.SetActive(currentSpeed, (Vector2) tform.position + colliArea.offset);
         }
       }
     }

@@ -101,7 +101,7 @@ namespace Calretro.Game.Units.Enemys.Box
         yield break;
       }
 
-      GameObject unit = PoolManager.Instance.Pull(showUnit, tme.position, Quaternion.identity);
+      GameObject unit = PoolManager.Instance.Pull(showUnit, tform.position, Quaternion.identity);
       yield return new WaitForSeconds(showUnitTime);
       if (unit != null)
       {

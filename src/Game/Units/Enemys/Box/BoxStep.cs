@@ -111,7 +111,7 @@ namespace Calretro.Game.Units.Enemys.Box
 			unitsShowCount++;
 			isUnitInside = true;
 			yield return new WaitForSeconds(Mathf.Abs(ioUnit.timeToShow));
-			var go = PoolManager.Instance.Pull(ioUnit.unit, (Vector2)tme.position + ioUnit.unitPosition, tme.localRotation);
+			var go = PoolManager.Instance.Pull(ioUnit.unit, (Vector2)tform.position + ioUnit.unitPosition, tform.localRotation);
 
 			if (ioUnit.timeStay <= 0) yield break;
 
@@ -129,17 +129,17 @@ namespace Calretro.Game.Units.Enemys.Box
 
 		protected override IEnumerator<bool> StNoGravity()
 		{
-			var lastPosition = tme.position;
+			var lastPosition = tform.position;
 			while (true)
 			{
-				var go = CheckGround(tme.position - lastPosition, true);
+				var go = CheckGround(tform.position - lastPosition, true);
 				if (go != null && go.layer != LayersManager.LAYER_INDEX_GROUND && go.layer != LayersManager.LAYER_INDEX_GROUND_NO_EDGE)
 				{
 					var unit = go.GetComponent<UnitBase>();
 					if (unit != null && go.layer != LayersManager.LAYER_INDEX_PLAYER)
 					{ unit.OnInstancKill(new HitMessage().SetHit(HitType.Explosion).SetSpeed(unit.Direction)); }
 				}
-				lastPosition = tme.position;
+				lastPosition = tform.position;
 				yield return true;
 			}
 		}

@@ -23,7 +23,7 @@ namespace Calretro.Game.Units.Enemys.Thug
             {
                 var target = guyOnDetectionArea ?? currentGuyInAboveArea;
                 if (target != null)
-                    return (((target.position - tme.position).x < 0f) ? Vector2.left : Vector2.right);
+                    return (((target.position - tform.position).x < 0f) ? Vector2.left : Vector2.right);
 
                 return null;
             }
@@ -101,7 +101,7 @@ namespace Calretro.Game.Units.Enemys.Thug
                 SetAnimationJump();
 
                 if (guyOnDetectionArea != null)
-                    Direction = new Vector3((guyOnDetectionArea.position.x - tme.position.x < 0f) ? -1f : 1f, 0, 0);
+                    Direction = new Vector3((guyOnDetectionArea.position.x - tform.position.x < 0f) ? -1f : 1f, 0, 0);
 
                 speedMove = JUMP_X * jumpVerticalSpeed;
             }

@@ -9,14 +9,14 @@ namespace Calretro.Game.Units.Player.Climb
         public float colliRay = 1f;
 
         private int layers;
-        private Transform tme;
+        private Transform tform;
         private Guy guy;
 
         public bool isCanCatch
         {
             get
             {
-                var col = Physics2D.OverlapCircle(tme.position + new Vector3(0, Calretro.Game.Unit.UnitBase.ConvertVelocityToTransformOffset(guy.body.velocity.y)), colliRay, layers);
+                var col = Physics2D.OverlapCircle(tform.position + new Vector3(0, Calretro.Game.Unit.UnitBase.ConvertVelocityToTransformOffset(guy.body.velocity.y)), colliRay, layers);
                 return col == null;
             }
         }
@@ -29,8 +29,8 @@ namespace Calretro.Game.Units.Player.Climb
 
         public void Start()
         {
-            tme = transform;
-            guy = tme.parent.parent.GetComponent<Guy>();
+            tform = transform;
+            guy = tform.parent.parent.GetComponent<Guy>();
             layers = LayersManager.GetLayerMask(colliLayers);
         }
     }

@@ -41,7 +41,7 @@ namespace Calretro.Game.Units.Player.Shoes
 		public HitShow hitShow;
 
 		int layerMask;
-		Transform tme;
+		Transform tform;
 		int currentHitCount;
 		Guy guy;
 		GameObject fx;
@@ -104,9 +104,9 @@ namespace Calretro.Game.Units.Player.Shoes
 
 		public void Awake()
 		{
-			tme = transform;
-			fx = tme.Find("fx").gameObject;
-			guy = tme.parent.GetComponent<Guy>();
+			tform = transform;
+			fx = tform.Find("fx").gameObject;
+			guy = tform.parent.GetComponent<Guy>();
 			layerMask = LayersManager.GetLayerMask(layers);
 		}
 
@@ -155,7 +155,7 @@ namespace Calretro.Game.Units.Player.Shoes
 						StartCoroutine(ShowEfect());
 
 					if(hitShow.hit != null)
-						StartCoroutine(ShowHit(tme.position + (Vector3)hitShow.offsetPosition));
+						StartCoroutine(ShowHit(tform.position + (Vector3)hitShow.offsetPosition));
 
 					if(!isInfinity)
 						if(--currentHitCount <= 0)
