@@ -10,10 +10,6 @@ namespace Calretro.Game.Gui
 
 		private Text txt;
 
-		public UICach()
-		{
-		}
-
 		public string Text
 		{
 			get{

@@ -13,7 +13,6 @@ namespace Calretro.Game.Gui
         // Statemachine
         States states;
 
-        public UIManagerInputJoy() { }
         public void Start()
         {
             states = new States(StIdle, true);

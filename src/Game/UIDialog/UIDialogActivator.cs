@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Calretro.Game.UIDialog
@@ -6,10 +5,6 @@ namespace Calretro.Game.UIDialog
 	public class UIDialogActivator : MonoBehaviour
 	{
 		public DialogText[] dialogs;
-
-		public UIDialogActivator()
-		{
-		}
 
 		public void OnEnable()
 		{
