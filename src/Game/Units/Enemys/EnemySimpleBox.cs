@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using System.Collections;
 using Calretro.Game.Hit;
