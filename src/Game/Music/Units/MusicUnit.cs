@@ -48,7 +48,7 @@ namespace Calretro.Game.Music.Units
 		{
 			get
 			{
-				return this.state == new States.StateMethod(StPause);
+				return this.state == StPause;
 			}
 			set
 			{
@@ -68,7 +68,7 @@ namespace Calretro.Game.Music.Units
 		{
 			get
 			{
-				return state == new States.StateMethod(StPlay);
+				return state == StPlay;
 			}
 		}
 
