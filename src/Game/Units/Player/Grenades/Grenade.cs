@@ -14,7 +14,7 @@ namespace Calretro.Game.Units.Player.Grenades
     :
     MonoBehaviour
     {
-        public bool isThrow { get { return state == new States.StateMethod(StThrow); } }
+        public bool isThrow { get { return state == StThrow; } }
         public bool isActive { get; set; }
 
         public bool isThrowCount { get { return currentThrowCount > 0; } }
