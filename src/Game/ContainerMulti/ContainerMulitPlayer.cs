@@ -35,7 +35,7 @@ namespace Calretro.Game.ContainerMulti {
 
       public object container { get; set; }
 
-      public string nexSceneName { get; set; }
+      public string nextSceneName { get; set; }
 
       public void OnLevelWasLoaded() {
 

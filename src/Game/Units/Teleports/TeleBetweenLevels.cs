@@ -218,7 +218,7 @@ namespace Calretro.Game.Units.Teleports
 		protected override IEnumerator<bool> StExit()
 		{
 			ContainerMulitPlayer.instance.container = ((GUI.CoOp.GameUI.UIPlayersManager)Gui.GUIManager.instance).cashCount;
-			ContainerMulitPlayer.instance.nexSceneName = nextSceneName;
+			ContainerMulitPlayer.instance.nextSceneName = nextSceneName;
 			return base.StExit();
 		}
 

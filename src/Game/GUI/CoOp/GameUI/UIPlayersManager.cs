@@ -56,7 +56,7 @@ namespace Calretro.Game.GUI.CoOp.GameUI
         {
             if (SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.container != null && SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.container is int)
             {
-                if (SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.nexSceneName == Application.loadedLevelName)
+                if (SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.nextSceneName == Application.loadedLevelName)
                 {
                     this.SetCachCount(null, (int)SingleDontDestroy<ContainerMulti.ContainerMulitPlayer>.instance.container);
                 }
