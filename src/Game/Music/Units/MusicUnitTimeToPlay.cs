@@ -21,7 +21,7 @@ namespace Calretro.Game.Music.Units
             this.state.SetMarkerBool(STATE_MSG_FASTER_END, true);
         }
 
-        public static new MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
+        public static MusicUnitTimeToPlay Build(MusicManager.Unit unit, float timeToPlay)
         {
             GameObject obj = new GameObject(string.Format("[Music Unit Time To Play: {0}]", unit.name));
             MusicUnitTimeToPlay result = obj.AddComponent<MusicUnitTimeToPlay>();
